@@ -539,7 +539,7 @@ namespace ValbeDex.Controllers
             }
             catch (Exception ex)
             {
-                ExceptionHandler.ExceptionLog.SaveLog(ex);
+                Utilities.ExceptionHandler.ExceptionLog.SaveLog(ex);
                 return Json(((new { status = "ERROR", errorMessage = ex.Message }).ToString()), JsonRequestBehavior.AllowGet);
             }
 

@@ -18,9 +18,11 @@ using ValbeDex.Helpers.Filters;
 using ValbeDex.Models;
 using ValbeDex.RestClient;
 using ValbeDex.ViewModel;
+using Meal = Entity.Meal;
 
 namespace ValbeDex.Controllers
 {
+    using Utilities = ValbeDex.Models.Utilities;
 
     [ExcludeFilter(typeof(LoginFilterAttribute))]
     public partial class SellerController : BaseController
@@ -364,8 +366,8 @@ namespace ValbeDex.Controllers
                                 }
                                 curFile.SaveAs(filePath);
                                 //Create Thumb Image
-                                Utilities.Utilitie.CreateSquareThumb(Server.MapPath("~/Uploads/Product/" + FolderID + "/") + fileName, Server.MapPath("~/Uploads/Product/" + FolderID + "/thumb-60/") + fileName, 80);
-                                Utilities.Utilitie.CreateSquareThumb(Server.MapPath("~/Uploads/Product/" + FolderID + "/") + fileName, Server.MapPath("~/Uploads/Product/" + FolderID + "/thumb-200/") + fileName, 200);
+                                global::Utilities.Utilitie.CreateSquareThumb(Server.MapPath("~/Uploads/Product/" + FolderID + "/") + fileName, Server.MapPath("~/Uploads/Product/" + FolderID + "/thumb-60/") + fileName, 80);
+                                global::Utilities.Utilitie.CreateSquareThumb(Server.MapPath("~/Uploads/Product/" + FolderID + "/") + fileName, Server.MapPath("~/Uploads/Product/" + FolderID + "/thumb-200/") + fileName, 200);
 
                                 Gallery gallery = new Gallery();
                                 gallery.galleryTypeID = 1;

@@ -15,7 +15,7 @@ namespace ValbeDex.Controllers
     using Utilities = ValbeDex.Models.Utilities;
 
     [ExcludeFilter(typeof(LoginFilterAttribute))]
-    public class HomeController : BaseController
+    public partial class HomeController : BaseController
     {
         [OutputCache(NoStore = true, Duration = 0)]
         public async Task<ActionResult> Index(string Page = "")

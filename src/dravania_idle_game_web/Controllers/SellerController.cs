@@ -14,6 +14,7 @@ using ValbeDex.Helpers;
 using ValbeDex.Helpers.Filters;
 using ModelBinders = ValbeDex.Helpers.ModelBinders;
 using ServiceLink;
+using Meal = Entity.Meal;
 using System.Xml.Serialization;
 
 namespace ValbeDex.Controllers{

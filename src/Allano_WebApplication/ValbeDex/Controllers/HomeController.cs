@@ -7,6 +7,7 @@ namespace ValbeDex.Controllers
     using System.Configuration;
     using System.Threading.Tasks;
     using System.Web.Mvc;
+    using Category = Entity.Category;
 
     public partial class HomeController : BaseController
     {

@@ -77,7 +77,7 @@ namespace ValbeDex.Controllers.Admin
                 var sortDetails = request.Columns.Where(x => x.Sort != null).Select(y => new DataTableSorting()
                 {
                     //SortDirection.Ascending === 0 SortDirection.Descending === 1
-                    Direction = y.Sort.Direction == 0 ? System.Web.UI.SortDirection.Ascending : System.Web.UI.SortDirection.Descending,
+                    Direction = y.Sort.Direction == 0 ? Entity.SortDirection.Ascending : Entity.SortDirection.Descending,
                     Column = y.Field
                 }).SingleOrDefault();
                 if (sortDetails != null)
@@ -107,7 +107,7 @@ namespace ValbeDex.Controllers.Admin
             }
             catch (Exception ex)
             {
-                ExceptionHandler.ExceptionLog.SaveLog(ex);
+                Utilities.ExceptionHandler.ExceptionLog.SaveLog(ex);
                 return Json(JObject.FromObject(new { ERROR = ex.Message }).ToString(), JsonRequestBehavior.AllowGet);
             }
             return new DataTablesJsonResult(response, JsonRequestBehavior.AllowGet);

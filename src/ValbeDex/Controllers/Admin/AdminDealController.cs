@@ -1,4 +1,6 @@
 using DataTables.AspNet.Mvc5;
+using DataTables.AspNet.Core;
+using Meal = Entity.Meal;
 using Entity;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;

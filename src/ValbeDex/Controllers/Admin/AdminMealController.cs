@@ -137,7 +137,7 @@ namespace ValbeDex.Controllers.Admin
             }
             catch (Exception ex)
             {
-                ExceptionHandler.ExceptionLog.SaveLog(ex);
+                Utilities.ExceptionHandler.ExceptionLog.SaveLog(ex);
                 return Json(JObject.FromObject(new { ERROR = ex.Message }).ToString(), JsonRequestBehavior.AllowGet);
             }
             return new DataTablesJsonResult(response, JsonRequestBehavior.AllowGet);

@@ -80,7 +80,7 @@ namespace ValbeDex.Controllers.Admin
             }
             catch (Exception ex)
             {
-                ExceptionHandler.ExceptionLog.SaveLog(ex);
+                Utilities.ExceptionHandler.ExceptionLog.SaveLog(ex);
                 return Json(JObject.FromObject(new { ERROR = ex.Message }).ToString(), JsonRequestBehavior.AllowGet); ;
             }
 

@@ -1,0 +1,8 @@
+namespace Entity
+{
+    public class AddressType
+    {
+        public int addressTypeID { get; set; }
+        public string name { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Entity
+{
+    public class FavouriteSearchModel : SearchModel
+    {
+        public int buyerID { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Entity
+{
+    public class NotificationGroup
+    {
+        public int groupID { get; set; }
+        public string name { get; set; }
+    }
+}

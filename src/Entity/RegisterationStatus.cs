@@ -1,0 +1,8 @@
+namespace Entity
+{
+    public class RegisterationStatus
+    {
+        public int registrationStatusID { get; set; }
+        public string name { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Entity
+{
+    public class SellerSearchModel : SearchModel
+    {
+        public int RegistrationStatus { get; set; }
+    }
+}

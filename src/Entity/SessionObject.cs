@@ -1,0 +1,7 @@
+namespace Entity
+{
+    public class SessionObject
+    {
+        public User node { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Entity
+{
+    public static class SortingDirection
+    {
+        public const int Ascending = 0;
+        public const int Descending = 1;
+        public const int Decending = 1;
+    }
+}

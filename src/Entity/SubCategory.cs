@@ -1,0 +1,14 @@
+namespace Entity
+{
+    public class SubCategory
+    {
+        public int subCategoryID { get; set; }
+        public int TotalRecords { get; set; }
+        public int createdBy { get; set; }
+        public int modifiedBy { get; set; }
+        public bool isActive { get; set; }
+        public int categoryID { get; set; }
+        public string name { get; set; }
+        public string description { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Entity
+{
+    public class TimelineSearchModel : SearchModel
+    {
+        public int profileID { get; set; }
+    }
+}
