@@ -19,7 +19,7 @@ var valbedex = {
                 valbedex.post(form.action, form).then(function (answer) {
                     var result = form.querySelector('.result');
                     if (result) result.textContent = typeof answer === 'string' ? answer : JSON.stringify(answer);
-                    if (form.dataset.next) location.href = form.dataset.next;
+                    if (form.dataset.next && (!form.dataset.nextWhen || (answer && answer.status === form.dataset.nextWhen))) location.href = form.dataset.next;
                 });
             });
         });
