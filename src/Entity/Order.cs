@@ -19,6 +19,8 @@ namespace Entity
         public int rating { get; set; }
         public string deliveryAddress { get; set; }
         public string comment { get; set; }
+        public string deliveryPrice { get; set; }
+        public string displayTitle { get; set; }
         public string buyerName { get; set; }
         public string sellerName { get; set; }
         public int countryID { get; set; }
