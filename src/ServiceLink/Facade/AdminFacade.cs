@@ -7,9 +7,10 @@ namespace ServiceLink.Facade
 {
     public class AdminFacade
     {
+        /// <summary>The active offer with this coupon code; OfferID 0 when there is none.</summary>
         public Offer CheckCouponExist(string couponCode, string conn)
         {
-            throw new NotImplementedException();
+            return Db.One<Offer>("SELECT OfferID, coupon FROM Offer WHERE coupon = @p0 AND isActive = 1", couponCode);
         }
     }
 }
