@@ -15,5 +15,9 @@ namespace Entity
         public decimal amount { get; set; }
         public int statusID { get; set; }
         public bool payed { get; set; }
+        public string email { get; set; }
+        public string firstName { get; set; }
+        public string lastName { get; set; }
+        public string status { get; set; }
     }
 }

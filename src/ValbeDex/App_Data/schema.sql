@@ -19,6 +19,7 @@ CREATE TABLE ContactUsStatus (statusID INTEGER PRIMARY KEY, name TEXT NOT NULL);
 CREATE TABLE ContactUsType (typeID INTEGER PRIMARY KEY, name TEXT NOT NULL);
 CREATE TABLE NotificationType (notificationTypeID INTEGER PRIMARY KEY, name TEXT NOT NULL);
 CREATE TABLE NotificationGroup (groupID INTEGER PRIMARY KEY, name TEXT NOT NULL);
+CREATE TABLE FeatureRequestStatus (statusID INTEGER PRIMARY KEY, name TEXT NOT NULL);
 
 CREATE TABLE Profile (
   profileID INTEGER PRIMARY KEY, username TEXT, email TEXT, password TEXT,
@@ -97,6 +98,7 @@ INSERT INTO ContactUsStatus VALUES (1, 'New'), (2, 'In progress'), (3, 'Replied'
 INSERT INTO ContactUsType VALUES (1, 'Query'), (2, 'Complaint'), (3, 'Suggestion');
 INSERT INTO NotificationType VALUES (1, 'Announcement'), (2, 'Notification');
 INSERT INTO NotificationGroup VALUES (1, 'Dashboard'), (2, 'Sellers'), (3, 'Buyers');
+INSERT INTO FeatureRequestStatus VALUES (1, 'Requested'), (2, 'Approved'), (3, 'Rejected');
 INSERT INTO Category (categoryID, name, description) VALUES (1, 'Pakistani', 'Home-cooked Pakistani food'), (2, 'Arabic', 'Arabic home food'), (3, 'Desserts', 'Sweets and desserts');
 INSERT INTO SubCategory (subCategoryID, categoryID, name) VALUES (1, 1, 'Curries'), (2, 1, 'Rice'), (3, 2, 'Grills'), (4, 3, 'Cakes');
 -- The administrator: username "admin", password "Admin@123" (encrypted by Utilities.Encryption).
