@@ -23,5 +23,10 @@ namespace Entity
         public bool isDeleted { get; set; }
         public int modifiedBy { get; set; }
         public DateTime? lastLogin { get; set; }
+        public int? genderID { get; set; }
+        public int? maritalStatusID { get; set; }
+        public int? cityID { get; set; }
+        public int? addressTypeID { get; set; }
+        public string address { get; set; }
     }
 }

@@ -77,16 +77,17 @@ namespace ServiceLink
                 "WHERE f.buyerID = @p0 AND f.isDeleted = 0 ORDER BY f.dateCreated DESC", profileID));
         }
 
-        /// <summary>Inserts (profileID 0, with role 4) or updates a buyer; on edit the password is kept (the caller encrypts it only for new buyers).</summary>
+        /// <summary>Inserts (profileID 0, with role 4) or updates a buyer; on edit the password is kept (the caller encrypts it only for new buyers); a changed address becomes a new address row.</summary>
         public static Task<string> AddEditBuyer(User user, string adminName)
         {
             int rows;
             if (user.profileID == 0)
             {
                 user.profileID = Db.Insert(
-                    "INSERT INTO Profile (username, password, email, firstName, lastName, phoneNumber, profilePhoto, titleID, countryID, isSeller, isActive, createdBy, modifiedBy) " +
-                    "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, 0, @p9, @p10, @p10)",
-                    user.username, user.password, user.email, user.firstName, user.lastName, user.phoneNumber, user.profilePhoto, user.titleID, user.countryID, user.isActive, user.modifiedBy);
+                    "INSERT INTO Profile (username, password, email, firstName, lastName, phoneNumber, profilePhoto, titleID, countryID, isSeller, isActive, createdBy, modifiedBy, " +
+                    "genderID, maritalStatusID, cityID) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, 0, @p9, @p10, @p10, @p11, @p12, @p13)",
+                    user.username, user.password, user.email, user.firstName, user.lastName, user.phoneNumber, user.profilePhoto, user.titleID, user.countryID, user.isActive, user.modifiedBy,
+                    user.genderID, user.maritalStatusID, user.cityID);
                 rows = Db.Execute("INSERT INTO UserRole (profileID, roleID) VALUES (@p0, 4)", user.profileID);
                 Log(user.modifiedBy, "Buyer", adminName + " added buyer " + (user.username ?? user.email));
             }
@@ -95,11 +96,17 @@ namespace ServiceLink
                 rows = Db.Execute(
                     "UPDATE Profile SET username = COALESCE(@p1, username), email = COALESCE(@p2, email), firstName = COALESCE(@p3, firstName), lastName = COALESCE(@p4, lastName), " +
                     "phoneNumber = COALESCE(@p5, phoneNumber), profilePhoto = COALESCE(NULLIF(@p6, ''), profilePhoto), titleID = COALESCE(@p7, titleID), countryID = COALESCE(@p8, countryID), " +
+                    "genderID = COALESCE(@p10, genderID), maritalStatusID = COALESCE(@p11, maritalStatusID), cityID = COALESCE(@p12, cityID), " +
                     "modifiedBy = @p9, dateModified = CURRENT_TIMESTAMP WHERE profileID = @p0",
-                    user.profileID, user.username, user.email, user.firstName, user.lastName, user.phoneNumber, user.profilePhoto, user.titleID, user.countryID, user.modifiedBy);
+                    user.profileID, user.username, user.email, user.firstName, user.lastName, user.phoneNumber, user.profilePhoto, user.titleID, user.countryID, user.modifiedBy,
+                    user.genderID, user.maritalStatusID, user.cityID);
                 if (rows > 0)
                     Log(user.modifiedBy, "Buyer", adminName + " edited buyer " + (user.username ?? "#" + user.profileID));
             }
+            if (rows > 0 && !string.IsNullOrEmpty(user.address))
+                Db.Execute("INSERT INTO UserAddress (profileID, addressTypeID, address, cityID, countryID) SELECT @p0, @p1, @p2, @p3, @p4 WHERE NOT EXISTS " +
+                    "(SELECT 1 FROM UserAddress WHERE addressID = (SELECT MAX(addressID) FROM UserAddress WHERE profileID = @p0 AND isDeleted = 0) AND address = @p2 AND cityID IS @p3)",
+                    user.profileID, user.addressTypeID, user.address, user.cityID, user.countryID);
             return Task.FromResult(rows > 0 ? "1" : "0");
         }
     }

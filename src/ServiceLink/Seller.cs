@@ -60,39 +60,42 @@ namespace ServiceLink
             var p = seller.profile ?? new Client();
             DateTime? dob = p.DOB ?? (p.DOBTicks > 0 ? new DateTime((long)p.DOBTicks) : (DateTime?)null);
             bool isNew = seller.profileID == 0;
+            var a = seller.address;
+            int? countryID = p.countryID ?? a?.countryID, cityID = p.cityID ?? a?.cityID;
             if (isNew)
             {
                 seller.profileID = Db.Insert("INSERT INTO Profile (username, email, password, firstName, lastName, titleID, genderID, maritalStatusID, DOB, phoneNumber, " +
-                    "profilePhoto, countryID, cityID, isSeller, createdBy) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12, 1, @p13)",
+                    "profilePhoto, countryID, cityID, isSeller, createdBy, description) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12, 1, @p13, @p14)",
                     p.username, p.email, p.password, p.firstName, p.lastName, p.titleID, p.genderID, p.maritalStatusID, dob?.ToString("yyyy-MM-dd HH:mm:ss"),
-                    p.phoneNumber, p.profilePhoto, p.countryID, p.cityID, seller.modifiedBy);
+                    p.phoneNumber, p.profilePhoto, countryID, cityID, seller.modifiedBy, p.description);
                 Db.Execute("INSERT INTO UserRole (profileID, roleID) VALUES (@p0, 3)", seller.profileID);
             }
             else
                 Db.Execute("UPDATE Profile SET username = COALESCE(@p1, username), email = COALESCE(@p2, email), firstName = COALESCE(@p3, firstName), " +
                     "lastName = COALESCE(@p4, lastName), titleID = COALESCE(@p5, titleID), genderID = COALESCE(@p6, genderID), maritalStatusID = COALESCE(@p7, maritalStatusID), " +
                     "DOB = COALESCE(@p8, DOB), phoneNumber = COALESCE(@p9, phoneNumber), profilePhoto = COALESCE(@p10, profilePhoto), countryID = COALESCE(@p11, countryID), " +
-                    "cityID = COALESCE(@p12, cityID), isSeller = 1, modifiedBy = @p13, dateModified = CURRENT_TIMESTAMP WHERE profileID = @p0",
+                    "cityID = COALESCE(@p12, cityID), description = COALESCE(@p14, description), isSeller = 1, modifiedBy = @p13, dateModified = CURRENT_TIMESTAMP WHERE profileID = @p0",
                     seller.profileID, p.username, p.email, p.firstName, p.lastName, p.titleID, p.genderID, p.maritalStatusID, dob?.ToString("yyyy-MM-dd HH:mm:ss"),
-                    p.phoneNumber, p.profilePhoto, p.countryID, p.cityID, seller.modifiedBy);
+                    p.phoneNumber, p.profilePhoto, countryID, cityID, seller.modifiedBy, p.description);
 
             int oldStatus = Db.Scalar<int>("SELECT registrationStatusID FROM Seller WHERE profileID = @p0", seller.profileID);
             int status = seller.registrationStatusID > 0 ? seller.registrationStatusID : oldStatus > 0 ? oldStatus : 2;
             Db.Execute("INSERT INTO Seller (profileID, displayTitle, description, FolderID, logo, banner, registrationStatusID, deliveryRange, offerDelivery, deliveryTime, " +
-                "FoodCategory, modifiedBy) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11) ON CONFLICT(profileID) DO UPDATE SET " +
+                "FoodCategory, modifiedBy, bankName, accountTitle, accountNumber) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12, @p13, @p14) ON CONFLICT(profileID) DO UPDATE SET " +
                 "displayTitle = COALESCE(excluded.displayTitle, displayTitle), description = COALESCE(excluded.description, description), " +
                 "FolderID = COALESCE(FolderID, excluded.FolderID), logo = COALESCE(excluded.logo, logo), banner = COALESCE(excluded.banner, banner), " +
                 "registrationStatusID = excluded.registrationStatusID, deliveryRange = COALESCE(excluded.deliveryRange, deliveryRange), " +
                 "offerDelivery = excluded.offerDelivery OR COALESCE(excluded.deliveryRange, deliveryRange, '') <> '', " +
-                "deliveryTime = COALESCE(NULLIF(excluded.deliveryTime, 0), deliveryTime), FoodCategory = COALESCE(excluded.FoodCategory, FoodCategory), modifiedBy = excluded.modifiedBy",
+                "deliveryTime = COALESCE(NULLIF(excluded.deliveryTime, 0), deliveryTime), FoodCategory = COALESCE(excluded.FoodCategory, FoodCategory), modifiedBy = excluded.modifiedBy, " +
+                "bankName = COALESCE(excluded.bankName, bankName), accountTitle = COALESCE(excluded.accountTitle, accountTitle), accountNumber = COALESCE(excluded.accountNumber, accountNumber)",
                 seller.profileID, seller.displayTitle, seller.description, seller.FolderID ?? Guid.NewGuid().ToString(), seller.logo, seller.banner, status,
-                seller.deliveryRange, seller.offerDelivery || !string.IsNullOrEmpty(seller.deliveryRange), seller.deliveryTime, seller.FoodCategory, seller.modifiedBy);
+                seller.deliveryRange, seller.offerDelivery || !string.IsNullOrEmpty(seller.deliveryRange), seller.deliveryTime, seller.FoodCategory, seller.modifiedBy,
+                seller.bankName, seller.accountTitle, seller.accountNumber);
             seller.sellerID = Db.Scalar<int>("SELECT sellerID FROM Seller WHERE profileID = @p0", seller.profileID);
             if (status != oldStatus)
                 Db.Execute("INSERT INTO RegistrationHistory (profileID, sellerID, registrationStatusID, changedBy) VALUES (@p0, @p1, @p2, @p3)",
                     seller.profileID, seller.sellerID, status, seller.modifiedBy);
 
-            var a = seller.address;
             if (a != null && !string.IsNullOrEmpty(a.address))
                 Db.Execute("INSERT INTO UserAddress (profileID, addressTypeID, address, cityID, countryID) SELECT @p0, @p1, @p2, @p3, @p4 WHERE NOT EXISTS " +
                     "(SELECT 1 FROM UserAddress WHERE addressID = (SELECT MAX(addressID) FROM UserAddress WHERE profileID = @p0 AND isDeleted = 0) AND address = @p2 AND cityID IS @p3)",
@@ -144,9 +147,13 @@ namespace ServiceLink
                 "WHERE h.profileID = @p0 ORDER BY h.registrationHistoryID DESC", profileID));
         }
 
+        /// <summary>The Documents rows and the identity-card pictures of the registration, each named by its path under ~/Uploads (as DownloadSellerFile takes it).</summary>
         public static Task<List<Documents>> GetSellerDocuments(int profileID)
         {
-            return Task.FromResult(Db.List<Documents>("SELECT documentID, profileID, fileName, dateCreated FROM Documents WHERE profileID = @p0 ORDER BY documentID DESC", profileID));
+            return Task.FromResult(Db.List<Documents>("SELECT documentID, profileID, fileName, dateCreated FROM Documents WHERE profileID = @p0 " +
+                "UNION ALL SELECT 0, profileID, 'CNICFrontPic/' || cnicFront, dateCreated FROM Seller WHERE profileID = @p0 AND COALESCE(cnicFront, '') <> '' " +
+                "UNION ALL SELECT 0, profileID, 'CNICBackPic/' || cnicBack, dateCreated FROM Seller WHERE profileID = @p0 AND COALESCE(cnicBack, '') <> '' " +
+                "ORDER BY documentID DESC, fileName", profileID));
         }
 
         /// <summary>Sellers with an approved feature request whose dates cover currentDate.</summary>

@@ -287,7 +287,7 @@ namespace ValbeDex.Controllers.Admin
 
         public object DownloadSellerAllFiles(string id)
         {
-            var FolderName = "~\\Uploads\\" + id;
+            var FolderName = "~/Uploads/" + id;
             if (System.IO.Directory.Exists(Server.MapPath(FolderName)))
             {
                 var fileNames = new List<string>();
@@ -317,7 +317,7 @@ namespace ValbeDex.Controllers.Admin
 
         public object DownloadSellerFile(string url)
         {
-            var filepath = "~\\Uploads\\" + url;
+            var filepath = "~/Uploads/" + url;
 
             if ((System.IO.File.Exists(Server.MapPath(filepath))))
             {
