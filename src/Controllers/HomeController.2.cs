@@ -115,7 +115,7 @@ namespace ValbeDex.Controllers
         public ActionResult Login(string returnUrl)
         {
             return new ChallengeResult("Google",
-                              Url.Action("ExternalLoginCallback", "Account",
+                              Url.Action("ExternalLoginCallback", "Home",
                                   new { ReturnUrl = returnUrl }));
         }
 
