@@ -16,9 +16,13 @@ namespace ServiceLink
         internal const string From =
             "FROM Seller s JOIN Profile p ON p.profileID = s.profileID LEFT JOIN RegistrationStatus rs ON rs.registrationStatusID = s.registrationStatusID ";
 
+        /// <summary>The country of profile p: its own, else that of its newest address (sellers give it with their address).</summary>
+        internal const string CountryOf =
+            "COALESCE(p.countryID, (SELECT ua.countryID FROM UserAddress ua WHERE ua.profileID = p.profileID AND ua.isDeleted = 0 ORDER BY ua.addressID DESC LIMIT 1))";
+
         /// <summary>Public seller searches: @p0 country (0 any), @p1 category (0 any), @p2 seller text, @p3 address, @p4 meal title, @p5 delivery time ('' any).</summary>
         internal const string PublicFilter =
-            "s.isDeleted = 0 AND s.isActive = 1 AND p.isDeleted = 0 AND p.isActive = 1 AND (@p0 = 0 OR p.countryID = @p0) " +
+            "s.isDeleted = 0 AND s.isActive = 1 AND p.isDeleted = 0 AND p.isActive = 1 AND (@p0 = 0 OR IFNULL(" + CountryOf + ", @p0) = @p0) " +
             "AND (@p1 = 0 OR instr(',' || REPLACE(s.FoodCategory, ' ', '') || ',', ',' || @p1 || ',') > 0 OR EXISTS (SELECT 1 FROM Meal m WHERE m.profileID = s.profileID " +
             "AND m.isDeleted = 0 AND m.isActive = 1 AND instr(',' || REPLACE(m.category, ' ', '') || ',', ',' || @p1 || ',') > 0)) " +
             "AND (@p2 = '' OR s.displayTitle LIKE '%' || @p2 || '%' OR s.description LIKE '%' || @p2 || '%' OR p.firstName LIKE '%' || @p2 || '%' " +

@@ -11,11 +11,11 @@ namespace ServiceLink.Facade
         /// <summary>WHERE of the public meal/deal searches over table alias a and owner profile p; arguments from SearchArgs.</summary>
         internal static string PublicFilter(string a)
         {
-            return @" WHERE x.isActive = 1 AND x.isDeleted = 0 AND p.isActive = 1 AND p.isDeleted = 0
-                AND IFNULL(p.countryID, @p0) = @p0
+            return (@" WHERE x.isActive = 1 AND x.isDeleted = 0 AND p.isActive = 1 AND p.isDeleted = 0
+                AND IFNULL(" + ServiceLink.Seller.CountryOf + @", @p0) = @p0
                 AND (@p1 = '' OR x.title LIKE '%' || @p1 || '%' OR x.description LIKE '%' || @p1 || '%')
                 AND (@p2 IS NULL OR x.deliveryTime <= @p2) AND (@p3 IS NULL OR x.price >= @p3) AND (@p4 IS NULL OR x.price <= @p4)
-                AND (@p5 = 0 OR ',' || REPLACE(IFNULL(x.category, ''), ' ', '') || ',' LIKE '%,' || @p5 || ',%') ".Replace("x.", a + ".");
+                AND (@p5 = 0 OR ',' || REPLACE(IFNULL(x.category, ''), ' ', '') || ',' LIKE '%,' || @p5 || ',%') ").Replace("x.", a + ".");
         }
 
         internal static object[] SearchArgs(int countryID, string term, string deliveryTime, string startPrice, string endPrice, int categoryID, params object[] more)
