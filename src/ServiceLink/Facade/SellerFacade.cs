@@ -7,10 +7,13 @@ namespace ServiceLink.Facade
 {
     public class SellerFacade
     {
-        /// <summary>The seller row of a profile, or an empty Seller (sellerID 0).</summary>
+        /// <summary>The seller row of a profile with its profile (no password), or an empty Seller (sellerID 0).</summary>
         public Entity.Seller GetSellerByID(int profileID, string conn)
         {
-            return Db.One<Entity.Seller>("SELECT " + ServiceLink.Seller.Columns + ServiceLink.Seller.From + "WHERE s.profileID = @p0", profileID);
+            var seller = Db.One<Entity.Seller>("SELECT " + ServiceLink.Seller.Columns + ServiceLink.Seller.From + "WHERE s.profileID = @p0", profileID);
+            seller.profile = Db.One<Client>("SELECT profileID, username, firstName, lastName, email, phoneNumber, profilePhoto, description, DOB, " +
+                "titleID, genderID, maritalStatusID, countryID, cityID, isSeller, isActive FROM Profile WHERE profileID = @p0", profileID);
+            return seller;
         }
 
         /// <summary>New seller row (status 2 submitted when none is given, a new folder when none is given); writes sellerID back.</summary>

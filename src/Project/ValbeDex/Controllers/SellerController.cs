@@ -405,14 +405,14 @@ namespace ValbeDex.Controllers
                 seller.address = new AddressFacade().GetaddressByID(Id, Models.Utilities.getConnectionString());
                
 
-                curClient = sel.profile;
+                curClient = seller.profile;
                 curClient.profileID = Id;
                 curClient.isSeller = seller.User.isSeller;
                 if (seller.User.isSeller == true) ViewData["isSeller"] = true;
                 Session["ClientInfo"] = curClient;
 
 
-                if (sel.registrationStatusID == 6 || (sel.registrationStatusID == 0 && string.IsNullOrEmpty(seller.User.firstName)))
+                if (seller.registrationStatusID == 6 || string.IsNullOrEmpty(seller.User.firstName))
                 {
 
                     ViewData["RegistrationPage"] = true;
