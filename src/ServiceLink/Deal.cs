@@ -48,8 +48,8 @@ namespace ServiceLink
             return Task.FromResult(new Facade.MealFacade().ListMealBySellerID(sellerProfileID, null));
         }
 
-        /// <summary>Saves the deal and its meals (MealItemIds, else dealItemList; kept as they are when neither is given)
-        /// and notes it in the actor's timeline.</summary>
+        /// <summary>Saves the deal, its meals (MealItemIds, else dealItemList; kept as they are when neither is given)
+        /// and its picture (image, a new Gallery row), and notes it in the actor's timeline.</summary>
         public static Task<string> AddEditDeal(Entity.Deal deal, string actorName)
         {
             var facade = new Facade.DealFacade();
@@ -63,6 +63,8 @@ namespace ServiceLink
                 facade.InsertDeal(deal, null);
             foreach (int mealID in mealIDs.Distinct())
                 facade.InsertDealItem(new DealItem { dealID = deal.dealID, mealID = mealID }, null);
+            if (!string.IsNullOrEmpty(deal.image) && Db.Scalar<int>("SELECT COUNT(*) FROM Gallery WHERE dealID = @p0 AND filename = @p1 AND isDeleted = 0", deal.dealID, deal.image) == 0)
+                facade.InsertGallery(new Gallery { filename = deal.image, dealID = deal.dealID.Value, sellerID = deal.profileID }, null);
             if (deal.isDealOftheDay)
                 facade.ChangeAllDealoftheDay(deal.dealID.Value, null);
             Db.Execute("INSERT INTO LogTimeline (profileID, name, description) VALUES (NULLIF(@p0, 0), @p1, @p2)",

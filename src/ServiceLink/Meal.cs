@@ -56,7 +56,8 @@ namespace ServiceLink
         public static Task<string> AddEditMeal(Entity.Meal meal)
         {
             var facade = new Facade.MealFacade();
-            if (meal.mealID > 0)
+            bool isNew = !(meal.mealID > 0);
+            if (!isNew)
                 facade.UpdateMeal(meal, null);
             else
                 meal.mealID = facade.InsertMeal(meal, null);
@@ -65,7 +66,7 @@ namespace ServiceLink
             {
                 if (g.isDeleted && g.galleryID > 0)
                     facade.DeleteMealGalleryItem(g.galleryID, null);
-                else if (!g.isDeleted && g.galleryID == 0)
+                else if (!g.isDeleted && g.galleryID == 0 && !string.IsNullOrEmpty(g.filename))
                 {
                     g.mealID = meal.mealID.Value;
                     g.sellerID = g.sellerID > 0 ? g.sellerID : meal.profileID;
@@ -80,32 +81,34 @@ namespace ServiceLink
                     Db.Execute(@"INSERT INTO MealItemTypes (mealID, typeID) SELECT @p0, @p1
                         WHERE NOT EXISTS (SELECT 1 FROM MealItemTypes WHERE mealID = @p0 AND typeID = @p1 AND isDeleted = 0)", meal.mealID, t.typeID);
             }
+            Timeline.Log(meal.modifiedBy, isNew ? "Meal added" : "Meal edited", meal.title);
             return Task.FromResult("1");
         }
 
         public static Task<string> DeleteMeal(Entity.Meal meal)
         {
-            return Set("isDeleted = 1", meal, true);
+            return Set("isDeleted = 1", meal, true, "Meal deleted");
         }
 
         public static Task<string> MarkMealActive(Entity.Meal meal)
         {
-            return Set("isActive = @p2", meal, meal.isActive);
+            return Set("isActive = @p2", meal, meal.isActive, meal.isActive ? "Meal activated" : "Meal deactivated");
         }
 
         public static Task<string> MarkMealFeatured(Entity.Meal meal)
         {
-            return Set("isFeature = @p2", meal, meal.isFeature);
+            return Set("isFeature = @p2", meal, meal.isFeature, meal.isFeature ? "Meal featured" : "Meal no longer featured");
         }
 
         public static Task<string> MarkMealSpeciality(Entity.Meal meal)
         {
-            return Set("isSpeciality = @p2", meal, meal.isSpeciality);
+            return Set("isSpeciality = @p2", meal, meal.isSpeciality, meal.isSpeciality ? "Meal made a speciality" : "Meal no longer a speciality");
         }
 
-        static Task<string> Set(string assignment, Entity.Meal meal, bool value)
+        static Task<string> Set(string assignment, Entity.Meal meal, bool value, string action)
         {
             int n = Db.Execute("UPDATE Meal SET " + assignment + ", modifiedBy = @p1 WHERE mealID = @p0", meal.mealID, meal.modifiedBy, value ? 1 : 0);
+            if (n > 0) Timeline.Log(meal.modifiedBy, action, "Meal " + meal.mealID);
             return Task.FromResult(n > 0 ? "1" : "0");
         }
     }

@@ -66,17 +66,23 @@ namespace ServiceLink
         public static Task<string> AddEditNotification(Entity.Notification notification)
         {
             if (notification.notificationID == 0)
-                return Task.FromResult(Insert(notification, true) > 0 ? "1" : "0");
+            {
+                Insert(notification, true);
+                Timeline.Log(notification.modifiedBy, "Notice added", notification.title);
+                return Task.FromResult("1");
+            }
             int changed = Db.Execute(@"UPDATE Notification SET title = @p1, notice = @p2, notificationTypeID = @p3, groupID = @p4, countryID = @p5, cityID = @p6,
   noticeDate = IFNULL(@p7, noticeDate), modifiedBy = @p8 WHERE notificationID = @p0 AND isDeleted = 0",
                 notification.notificationID, notification.title, notification.notice, notification.notificationTypeID, notification.groupID, notification.countryID,
                 notification.cityID, notification.noticeDate == DateTime.MinValue ? null : Order.Date(notification.noticeDate), notification.modifiedBy);
+            if (changed > 0) Timeline.Log(notification.modifiedBy, "Notice edited", notification.title);
             return Task.FromResult(changed > 0 ? "1" : "0");
         }
 
         public static Task<string> DeleteAdminNotice(Entity.Notification notification)
         {
             int changed = Db.Execute("UPDATE Notification SET isDeleted = 1, modifiedBy = @p1 WHERE notificationID = @p0 AND isDeleted = 0", notification.notificationID, notification.modifiedBy);
+            if (changed > 0) Timeline.Log(notification.modifiedBy, "Notice deleted", "Notice " + notification.notificationID);
             return Task.FromResult(changed > 0 ? "1" : "0");
         }
 
@@ -84,6 +90,7 @@ namespace ServiceLink
         {
             int changed = Db.Execute("UPDATE Notification SET isActive = @p1, modifiedBy = @p2 WHERE notificationID = @p0 AND isDeleted = 0",
                 notification.notificationID, notification.isActive ? 1 : 0, notification.modifiedBy);
+            if (changed > 0) Timeline.Log(notification.modifiedBy, notification.isActive ? "Notice activated" : "Notice deactivated", "Notice " + notification.notificationID);
             return Task.FromResult(changed > 0 ? "1" : "0");
         }
 

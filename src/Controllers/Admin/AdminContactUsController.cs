@@ -143,7 +143,7 @@ namespace ValbeDex.Controllers.Admin
             try
             {
                 result = await ServiceLink.ContactUs.SaveReply(obj);
-                bool Sent = ValbeDex.Models.Email.AsyncSendEmail("order@shop.example", email[0], "Allano customer service : replied !", reply);
+                bool Sent = email.Count(e => ValbeDex.Models.Email.AsyncSendEmail(e, "order@shop.example", "Allano customer service : replied !", reply)) == email.Length;
             }
             catch (Exception ex)
             {
