@@ -422,7 +422,7 @@ namespace ValbeDex.Controllers
                 var data = new PackagesViewModel();
                 data.Packages = new PackageFacade().Packages(client.profileID, Models.Utilities.getConnectionString(), pageIndex, PageSize);
                 data.PackagesCount = new PackageFacade().PackagesCount(client.profileID, Models.Utilities.getConnectionString());
-                data.Pager = new Pager(data.PackagesCount, pageIndex, 10);
+                data.Pager = new Pager(data.PackagesCount, pageIndex, PageSize);
 
                 return View(data);
             }

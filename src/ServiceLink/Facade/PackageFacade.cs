@@ -53,12 +53,12 @@ namespace ServiceLink.Facade
             return Db.List<PackageDetail>("SELECT * FROM PackageDetail WHERE PackageID = @p0 AND Week = @p1 ORDER BY PackageDetailID", packageID, week);
         }
 
-        /// <summary>A new package is active (type 1 weekly unless given); its id is written back onto the package.</summary>
+        /// <summary>A new package (type 1 weekly unless given); its id is written back onto the package.</summary>
         public int? InsertPackage(Package package, string conn)
         {
-            package.PackageID = Db.Insert(@"INSERT INTO Package (SellerID, title, description, PackageType, price, image)
-                VALUES (@p0, @p1, @p2, IFNULL(NULLIF(@p3, 0), 1), @p4, @p5)",
-                package.SellerID, package.title, package.description, package.PackageType, (double)package.price, package.image);
+            package.PackageID = Db.Insert(@"INSERT INTO Package (SellerID, title, description, PackageType, price, image, isActive)
+                VALUES (@p0, @p1, @p2, IFNULL(NULLIF(@p3, 0), 1), @p4, @p5, @p6)",
+                package.SellerID, package.title, package.description, package.PackageType, (double)package.price, package.image, package.isActive ? 1 : 0);
             return package.PackageID;
         }
 
@@ -66,8 +66,8 @@ namespace ServiceLink.Facade
         public int UpdatePackage(Package package, string conn)
         {
             return Db.Execute(@"UPDATE Package SET title = @p1, description = @p2, PackageType = IFNULL(NULLIF(@p3, 0), PackageType),
-                price = @p4, image = IFNULL(NULLIF(@p5, ''), image) WHERE PackageID = @p0",
-                package.PackageID, package.title, package.description, package.PackageType, (double)package.price, package.image);
+                price = @p4, image = IFNULL(NULLIF(@p5, ''), image), isActive = @p6 WHERE PackageID = @p0",
+                package.PackageID, package.title, package.description, package.PackageType, (double)package.price, package.image, package.isActive ? 1 : 0);
         }
 
         public int InsertPackageDetail(PackageDetail detail, string conn)
