@@ -313,8 +313,8 @@ namespace ValbeDex.Controllers
                 Client client = (Client)Session["ClientInfo"];
                 string encrypted = Encryption.passwordDecrypt(Order);
                 string[] c = encrypted.Split(',');
-                int OrderID = Convert.ToInt32(c[0]);
-                int profileID = Convert.ToInt32(c[1]);
+                int OrderID = Convert.ToInt32(c[1]);
+                int profileID = Convert.ToInt32(c[0]);
                 string Type = c[2];
 
                 Session["RedirectPageFromEmail"] = Type;

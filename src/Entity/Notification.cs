@@ -22,5 +22,6 @@ namespace Entity
         public int countryID { get; set; }
         public int cityID { get; set; }
         public string senderName { get; set; }
+        public string displayTitle { get; set; }
     }
 }

@@ -9,7 +9,7 @@ namespace ServiceLink
     /// shown (while active) to its group (1 everyone, 2 sellers, 3 buyers) in its country and city (0 = all).</summary>
     public static class Notification
     {
-        internal const string Select = "SELECT noti.*, TRIM(IFNULL(p.firstName, '') || ' ' || IFNULL(p.lastName, '')) AS senderName";
+        internal const string Select = "SELECT noti.*, TRIM(IFNULL(p.firstName, '') || ' ' || IFNULL(p.lastName, '')) AS senderName, noti.title AS displayTitle";
 
         internal const string From = " FROM Notification noti LEFT JOIN Profile p ON p.profileID = noti.senderID";
 

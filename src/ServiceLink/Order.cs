@@ -99,6 +99,9 @@ namespace ServiceLink
                 " WHERE o.buyerProfileID = @p0 AND o.orderStatusID = 0 AND o.isDeleted = 0 ORDER BY o.orderID", buyerProfileID)));
         }
 
+        /// <summary>The meal's (@p0) or the deal's (@p1) own price, for an item posted without one.</summary>
+        const string ItemPrice = "SELECT IFNULL((SELECT price FROM Meal WHERE mealID = @p0), (SELECT price FROM Deal WHERE dealID = @p1))";
+
         /// <summary>Adds the posted items to the buyer's open order with that seller (a new one when there is none); writes the orderID back.</summary>
         public static Task<string> AddEditOrder(Entity.Order order)
         {
@@ -116,12 +119,13 @@ namespace ServiceLink
             foreach (var item in order.orderItems ?? new List<OrderItem>())
             {
                 int quantity = item.quantity > 0 ? item.quantity : 1;
+                decimal price = item.price > 0 ? item.price : Db.Scalar<decimal>(ItemPrice, item.mealID ?? 0, item.dealID ?? 0);
                 int changed = Db.Execute(@"UPDATE OrderItem SET quantity = quantity + @p3, price = @p4, totalPrice = @p4 * (quantity + @p3)
-  WHERE orderID = @p0 AND IFNULL(mealID, 0) = @p1 AND IFNULL(dealID, 0) = @p2", orderID, item.mealID ?? 0, item.dealID ?? 0, quantity, item.price);
+  WHERE orderID = @p0 AND IFNULL(mealID, 0) = @p1 AND IFNULL(dealID, 0) = @p2", orderID, item.mealID ?? 0, item.dealID ?? 0, quantity, price);
                 if (changed == 0)
                     Db.Execute(@"INSERT INTO OrderItem (orderID, mealID, dealID, title, quantity, price, totalPrice)
   VALUES (@p0, NULLIF(@p1, 0), NULLIF(@p2, 0), IFNULL(@p3, IFNULL((SELECT title FROM Meal WHERE mealID = @p1), (SELECT title FROM Deal WHERE dealID = @p2))), @p4, @p5, @p5 * @p4)",
-                        orderID, item.mealID ?? 0, item.dealID ?? 0, item.title, quantity, item.price);
+                        orderID, item.mealID ?? 0, item.dealID ?? 0, item.title, quantity, price);
             }
             if (order.orderItems != null && order.orderItems.Count > 0)
                 UpdatePrice(orderID);
@@ -129,10 +133,12 @@ namespace ServiceLink
             return Task.FromResult("1");
         }
 
+        /// <summary>Sets an item's quantity and prices; a price left blank keeps the item's price, a total left blank is price × quantity.</summary>
         public static Task<string> changeItemQuantity(int orderItemID, string price, string totalPrice, int quantity)
         {
             int orderID = Db.Scalar<int>("SELECT orderID FROM OrderItem WHERE orderItemID = @p0", orderItemID);
-            int changed = Db.Execute("UPDATE OrderItem SET price = @p1, totalPrice = @p2, quantity = @p3 WHERE orderItemID = @p0", orderItemID, price, totalPrice, quantity);
+            int changed = Db.Execute(@"UPDATE OrderItem SET price = IFNULL(NULLIF(@p1, ''), price), totalPrice = IFNULL(NULLIF(@p2, ''), IFNULL(NULLIF(@p1, ''), price) * @p3),
+  quantity = @p3 WHERE orderItemID = @p0", orderItemID, price, totalPrice, quantity);
             UpdatePrice(orderID);
             return Task.FromResult(changed > 0 ? "1" : "0");
         }

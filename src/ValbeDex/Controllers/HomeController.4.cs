@@ -191,6 +191,8 @@ namespace ValbeDex.Controllers
             try
             {
                 result = await ServiceLink.Order.AddEditOrder(obj);
+                if (Session["ClientInfo"] == null && result == "1")
+                    Session["CurrentOrderID"] = (string)Session["CurrentOrderID"] + obj.orderID + ",";
             }
             catch (Exception ex)
             {

@@ -55,7 +55,7 @@ namespace ValbeDex.Controllers
                     ViewData["profilePhoto"]= user.profilePhoto;
                 }
 
-                if (Session["CurrentOrderID"] != null)
+                if (Session["CurrentOrderID"] != null && profileID > 0)
                 {
                     string OrderID = (string)Session["CurrentOrderID"];
                     OrderID = OrderID.TrimEnd(',');
