@@ -36,9 +36,10 @@ namespace ServiceLink.Facade
             return changed;
         }
 
+        /// <summary>Appends a status row to an existing order (none, and 0, for an unknown order).</summary>
         public int InsertOrderStatus(int orderID, int orderStatusTypeID, int profileID, string conn)
         {
-            return Db.Insert("INSERT INTO OrderStatusHistory (orderID, orderStatusTypeID, profileID, statusDate) VALUES (@p0, @p1, @p2, @p3)",
+            return Db.Insert("INSERT INTO OrderStatusHistory (orderID, orderStatusTypeID, profileID, statusDate) SELECT @p0, @p1, @p2, @p3 WHERE EXISTS (SELECT 1 FROM Orders WHERE orderID = @p0)",
                 orderID, orderStatusTypeID, profileID, ServiceLink.Order.Date(DateTime.Now));
         }
 
