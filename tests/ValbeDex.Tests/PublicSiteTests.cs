@@ -42,7 +42,7 @@ namespace ValbeDex.Tests
 
         static string Package(Browser seller, string id, string title, int type, int price) =>
             seller.Ajax(type == 1 ? "/Seller/SaveWeeklyPackage" : "/Seller/SaveMonthlyPackage", ("SellerID", id), ("Package.PackageID", "0"), ("Package.SellerID", id),
-                ("Package.PackageType", type.ToString()), ("Package.title", title), ("Package.description", "Package " + title), ("Package.price", price.ToString())).Body;
+                ("Package.PackageType", type.ToString()), ("Package.title", title), ("Package.description", "Package " + title), ("Package.price", price.ToString()), ("Package.isActive", "true")).Body;
 
         /// <summary>The texts of the links of a result page that start with the prefix, in page order.</summary>
         static string[] Titles(string body, string prefix) =>
