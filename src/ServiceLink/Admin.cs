@@ -15,11 +15,6 @@ namespace ServiceLink
             { "username", "p.username" }, { "firstName", "p.firstName" }, { "lastName", "p.lastName" }, { "email", "p.email" }
         };
 
-        static void Log(int adminID, string name, string description)
-        {
-            Db.Execute("INSERT INTO LogTimeline (profileID, name, description) VALUES (@p0, @p1, @p2)", adminID, name, description);
-        }
-
         public static Task<List<Profile>> GetAllAdmin(AdminSearchModel search)
         {
             string column;
@@ -45,7 +40,7 @@ namespace ServiceLink
         {
             int rows = Db.Execute("UPDATE Profile SET isDeleted = 1, modifiedBy = @p1, dateModified = CURRENT_TIMESTAMP WHERE profileID = @p0 AND isDeleted = 0 AND " + IsAdmin, profileID, adminID);
             if (rows > 0)
-                Log(adminID, "Admin", "Deleted administrator #" + profileID);
+                Timeline.Log(adminID, "Admin", "Deleted administrator #" + profileID);
             return Task.FromResult(rows > 0 ? "1" : "0");
         }
 
@@ -53,7 +48,7 @@ namespace ServiceLink
         {
             int rows = Db.Execute("UPDATE Profile SET isActive = @p1, modifiedBy = @p2, dateModified = CURRENT_TIMESTAMP WHERE profileID = @p0 AND " + IsAdmin, profileID, isActive, adminID);
             if (rows > 0)
-                Log(adminID, "Admin", (isActive ? "Activated" : "Deactivated") + " administrator #" + profileID);
+                Timeline.Log(adminID, "Admin", (isActive ? "Activated" : "Deactivated") + " administrator #" + profileID);
             return Task.FromResult(rows > 0 ? "1" : "0");
         }
 
@@ -68,7 +63,7 @@ namespace ServiceLink
                     "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, 0, @p9, @p10, @p10)",
                     user.username, user.password, user.email, user.firstName, user.lastName, user.phoneNumber, user.profilePhoto, user.titleID, user.countryID, user.isActive, user.modifiedBy);
                 rows = Db.Execute("INSERT INTO UserRole (profileID, roleID) VALUES (@p0, 1)", user.profileID);
-                Log(user.modifiedBy, "Admin", adminName + " added administrator " + user.username);
+                Timeline.Log(user.modifiedBy, "Admin", adminName + " added administrator " + user.username);
             }
             else
             {
@@ -79,7 +74,7 @@ namespace ServiceLink
                     "modifiedBy = @p10, dateModified = CURRENT_TIMESTAMP WHERE profileID = @p0",
                     user.profileID, user.username, user.password, user.email, user.firstName, user.lastName, user.phoneNumber, user.profilePhoto, user.titleID, user.countryID, user.modifiedBy);
                 if (rows > 0)
-                    Log(user.modifiedBy, "Admin", adminName + " edited administrator " + (user.username ?? "#" + user.profileID));
+                    Timeline.Log(user.modifiedBy, "Admin", adminName + " edited administrator " + (user.username ?? "#" + user.profileID));
             }
             return Task.FromResult(rows > 0 ? "1" : "0");
         }
@@ -93,7 +88,7 @@ namespace ServiceLink
                 "phoneNumber = COALESCE(@p5, phoneNumber), profilePhoto = COALESCE(NULLIF(@p6, ''), profilePhoto), modifiedBy = @p7, dateModified = CURRENT_TIMESTAMP WHERE profileID = @p0",
                 profileID, user.username, user.email, user.firstName, user.lastName, user.phoneNumber, user.profilePhoto, user.modifiedBy);
             if (rows > 0)
-                Log(user.modifiedBy, "Profile", adminName + " updated the profile");
+                Timeline.Log(user.modifiedBy, "Profile", adminName + " updated the profile");
             return Task.FromResult(rows > 0 ? "1" : "0");
         }
     }

@@ -17,11 +17,6 @@ namespace ServiceLink
             { "name", "fullName" }, { "email", "email" }, { "firstName", "firstName" }, { "lastName", "lastName" }, { "username", "username" }
         };
 
-        static void Log(int adminID, string name, string description)
-        {
-            Db.Execute("INSERT INTO LogTimeline (profileID, name, description) VALUES (@p0, @p1, @p2)", adminID, name, description);
-        }
-
         public static Task<List<Profile>> GetAllBuyers(BuyerSearchModel search)
         {
             string column;
@@ -56,7 +51,7 @@ namespace ServiceLink
         {
             int rows = Db.Execute("UPDATE Profile SET isDeleted = 1, modifiedBy = @p1, dateModified = CURRENT_TIMESTAMP WHERE profileID = @p0 AND isDeleted = 0 AND " + IsBuyer, profileID, adminID);
             if (rows > 0)
-                Log(adminID, "Buyer", "Deleted buyer #" + profileID);
+                Timeline.Log(adminID, "Buyer", "Deleted buyer #" + profileID);
             return Task.FromResult(rows > 0 ? "1" : "0");
         }
 
@@ -64,7 +59,7 @@ namespace ServiceLink
         {
             int rows = Db.Execute("UPDATE Profile SET isActive = @p1, modifiedBy = @p2, dateModified = CURRENT_TIMESTAMP WHERE profileID = @p0 AND " + IsBuyer, profileID, isActive, adminID);
             if (rows > 0)
-                Log(adminID, "Buyer", (isActive ? "Activated" : "Deactivated") + " buyer #" + profileID);
+                Timeline.Log(adminID, "Buyer", (isActive ? "Activated" : "Deactivated") + " buyer #" + profileID);
             return Task.FromResult(rows > 0 ? "1" : "0");
         }
 
@@ -89,7 +84,7 @@ namespace ServiceLink
                     user.username, user.password, user.email, user.firstName, user.lastName, user.phoneNumber, user.profilePhoto, user.titleID, user.countryID, user.isActive, user.modifiedBy,
                     user.genderID, user.maritalStatusID, user.cityID);
                 rows = Db.Execute("INSERT INTO UserRole (profileID, roleID) VALUES (@p0, 4)", user.profileID);
-                Log(user.modifiedBy, "Buyer", adminName + " added buyer " + (user.username ?? user.email));
+                Timeline.Log(user.modifiedBy, "Buyer", adminName + " added buyer " + (user.username ?? user.email));
             }
             else
             {
@@ -101,7 +96,7 @@ namespace ServiceLink
                     user.profileID, user.username, user.email, user.firstName, user.lastName, user.phoneNumber, user.profilePhoto, user.titleID, user.countryID, user.modifiedBy,
                     user.genderID, user.maritalStatusID, user.cityID);
                 if (rows > 0)
-                    Log(user.modifiedBy, "Buyer", adminName + " edited buyer " + (user.username ?? "#" + user.profileID));
+                    Timeline.Log(user.modifiedBy, "Buyer", adminName + " edited buyer " + (user.username ?? "#" + user.profileID));
             }
             if (rows > 0 && !string.IsNullOrEmpty(user.address))
                 Db.Execute("INSERT INTO UserAddress (profileID, addressTypeID, address, cityID, countryID) SELECT @p0, @p1, @p2, @p3, @p4 WHERE NOT EXISTS " +

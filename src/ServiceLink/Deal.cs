@@ -67,8 +67,7 @@ namespace ServiceLink
                 facade.InsertGallery(new Gallery { filename = deal.image, dealID = deal.dealID.Value, sellerID = deal.profileID }, null);
             if (deal.isDealOftheDay)
                 facade.ChangeAllDealoftheDay(deal.dealID.Value, null);
-            Db.Execute("INSERT INTO LogTimeline (profileID, name, description) VALUES (NULLIF(@p0, 0), @p1, @p2)",
-                deal.modifiedBy, actorName, "Saved the deal \"" + deal.title + "\"");
+            Timeline.Log(deal.modifiedBy, actorName, "Saved the deal \"" + deal.title + "\"");
             return Task.FromResult("1");
         }
 
