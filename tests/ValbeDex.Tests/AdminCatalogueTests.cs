@@ -21,8 +21,7 @@ public class AdminCatalogueTests
 
     static string Unique() => Guid.NewGuid().ToString("N").Substring(0, 10);
 
-    int Join(string name, bool seller) => int.Parse(site.Browser().Ajax("/Home/JoinAllano", ("email", name + "@a7.test"), ("username", name),
-        ("password", "Pass@123"), ("isSeller", seller ? "true" : "false"), ("isFacebook", "false"), ("isGoogle", "false"), ("AppID", "")).Body);
+    int Join(string name, bool seller) => int.Parse(site.Browser().Join(name + "@a7.test", name, "Pass@123", seller).Body);
 
     Browser Admin()
     {

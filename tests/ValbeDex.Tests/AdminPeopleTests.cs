@@ -51,8 +51,6 @@ public class AdminPeopleTests
         return b;
     }
 
-    static Page ClientLogin(Browser b, string email, string password) => b.Ajax("/Home/ClientLogin", ("email", email), ("password", password), ("isFacebook", "false"), ("isGoogle", "false"));
-
     static string NewSeller(Browser admin, string name) =>
         admin.Ajax("/AdminSeller/Create", ("profileID", "0"), ("profile.username", name), ("profile.email", name + "@x.test"), ("profile.password", "Chef@123"),
             ("profile.firstName", "First" + name), ("profile.lastName", "Last"), ("profile.DOB", "1990-05-04"), ("address.address", "1 Road " + name),
@@ -161,7 +159,7 @@ public class AdminPeopleTests
         Assert.Equal("Bank" + name, Field(seller, "bankName"));
         Assert.Equal("2", Field(seller, "countryID"));
         Assert.Contains("value=\"1 Road " + name + "\"", admin.Get("/AdminSeller/Create/" + id).Body);
-        Assert.Equal(id, ClientLogin(site.Browser(), name + "@x.test", "Chef@123").Body);
+        Assert.Equal(id, site.Browser().ClientLogin(name + "@x.test", "Chef@123").Body);
     }
 
     [Fact]
@@ -188,7 +186,7 @@ public class AdminPeopleTests
         Is("obj", "1", admin.Ajax("/AdminSeller/DeleteSeller", ("id", id)).Body);
         Is("obj", "0", admin.Ajax("/AdminSeller/DeleteSeller", ("id", id)).Body);
         Assert.Contains("\"recordsFiltered\":0", Grid(admin, "/AdminSeller/GetAllSellers", name, filters: ("registrationID", "0")).Body);
-        Assert.Equal(400, ClientLogin(site.Browser(), name + "@x.test", "Chef@123").Status);
+        Assert.Equal(400, site.Browser().ClientLogin(name + "@x.test", "Chef@123").Status);
     }
 
     [Fact]
@@ -198,7 +196,7 @@ public class AdminPeopleTests
         string name = Unique("chef");
         NewSeller(admin, name);
         var seller = site.Browser();
-        string id = ClientLogin(seller, name + "@x.test", "Chef@123").Body;
+        string id = seller.ClientLogin(name + "@x.test", "Chef@123").Body;
         string card = seller.Upload("/Seller/UploadCNICFrontPic", "file", "card.png", Png).Body.Trim('"');
         seller.Ajax("/Seller/SaveSellerWorkInfo", ("profileID", id), ("isEditProfile", "false"), ("cnicFront", card));
 
@@ -245,7 +243,7 @@ public class AdminPeopleTests
 
         NewSeller(admin, sellerName);
         var browser = site.Browser();
-        Assert.Equal(id, ClientLogin(browser, name + "@x.test", "Buy@123").Body);
+        Assert.Equal(id, browser.ClientLogin(name + "@x.test", "Buy@123").Body);
         browser.Ajax("/Buyer/AddFavourites", ("sellerID", ProfileID(sellerName + "@x.test")), ("buyerID", id));
         Assert.Equal("Kitchen " + sellerName, Field(admin.Ajax("/AdminBuyer/GetBuyerFavourites", ("id", id)).Body, "displayTitle"));
     }
@@ -261,7 +259,7 @@ public class AdminPeopleTests
         string buyer = admin.Ajax("/AdminBuyer/GetBuyer", ("id", id)).Body;
         Assert.Equal(name, Field(buyer, "username"));
         Assert.Equal(new[] { "8 Other", "5 Block " + name }, Fields(buyer, "address"));
-        Assert.Equal(id, ClientLogin(site.Browser(), name + "@x.test", "Buy@123").Body);
+        Assert.Equal(id, site.Browser().ClientLogin(name + "@x.test", "Buy@123").Body);
 
         admin.Ajax("/AdminBuyer/MarkActiveBuyer", ("id", id), ("isActive", "false"));
         Assert.Contains("\"isActive\":false", Grid(admin, "/AdminBuyer/GetAllBuyers", name).Body);

@@ -99,9 +99,8 @@ namespace ValbeDex.Tests
             string email = Unique("buyer") + "@test.local";
             Assert.Contains("<a href=\"/Home/Index?Page=SignIn\">Sign in</a>", browser.Get("/Home/PrivacyPolicy").Body);
 
-            browser.Ajax("/Home/JoinAllano", ("email", email), ("username", email), ("password", "Secret1"), ("isSeller", "false"),
-                ("isFacebook", "false"), ("isGoogle", "false"));
-            var login = browser.Ajax("/Home/ClientLogin", ("email", email), ("password", "Secret1"), ("isFacebook", "false"), ("isGoogle", "false"));
+            browser.Join(email, email, "Secret1", false);
+            var login = browser.ClientLogin(email, "Secret1");
 
             Assert.Equal(200, login.Status);
             var body = browser.Get("/Home/PrivacyPolicy").Body;

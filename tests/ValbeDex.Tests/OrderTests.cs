@@ -27,8 +27,7 @@ public class OrderTests
     {
         var b = site.Browser();
         string unique = tag + Guid.NewGuid().ToString("N").Substring(0, 8), email = unique + "@orders.test";
-        string id = J(b, "/Home/JoinAllano", ("email", email), ("username", unique), ("password", "Secret1"),
-            ("isSeller", seller.ToString()), ("isFacebook", "false"), ("isGoogle", "false"));
+        string id = b.Join(email, unique, "Secret1", seller).Body;
         SignIn(b, email);
         if (seller)
             b.Ajax("/Seller/SaveSellerPersonalInfo", ("profileID", id), ("User.isSeller", "true"), ("User.firstName", "Chef"),
@@ -39,7 +38,7 @@ public class OrderTests
     }
 
     static void SignIn(Browser b, string email) =>
-        Assert.Equal(200, b.Ajax("/Home/ClientLogin", ("email", email), ("password", "Secret1"), ("isFacebook", "false"), ("isGoogle", "false")).Status);
+        Assert.Equal(200, b.ClientLogin(email, "Secret1").Status);
 
     static string Meal(Person seller, string title, string price) =>
         J(seller.B, "/Seller/CreateFoodItem", ("profileID", seller.Id), ("title", title), ("price", price), ("isActive", "true"));

@@ -22,9 +22,8 @@ namespace ValbeDex.Tests
         (Browser browser, string id) Seller(string name, int country = 2, int city = 3)
         {
             var b = site.Browser();
-            string id = b.Ajax("/Home/JoinAllano", ("email", name + "@ex.com"), ("username", name), ("password", "Pass@1"), ("isSeller", "true"),
-                ("isFacebook", "false"), ("isGoogle", "false"), ("AppID", "")).Body;
-            Assert.Equal(id, b.Ajax("/Home/ClientLogin", ("email", name + "@ex.com"), ("password", "Pass@1"), ("isFacebook", "false"), ("isGoogle", "false"), ("AppID", "")).Body);
+            string id = b.Join(name + "@ex.com", name, "Pass@1", true).Body;
+            Assert.Equal(id, b.ClientLogin(name + "@ex.com", "Pass@1").Body);
             Assert.Equal("true", b.Ajax("/Seller/SaveSellerPersonalInfo", ("profileID", id), ("isEditProfile", "false"), ("address.addressID", "0"),
                 ("User.isSeller", "true"), ("User.firstName", name), ("User.email", name + "@ex.com"), ("displayTitle", "Kitchen of " + name),
                 ("description", "Home food by " + name), ("FoodCategory", "1"), ("address.address", "1 " + name + " Street"), ("address.addressTypeID", "1"),

@@ -26,11 +26,8 @@ namespace ValbeDex.Tests
         {
             string email = "chef" + Unique() + "@catalogue.test";
             var browser = site.Browser();
-            var join = browser.Ajax("/Home/JoinAllano", ("email", email), ("username", "chef"), ("password", "Pass@123"),
-                ("isSeller", "true"), ("isFacebook", "false"), ("isGoogle", "false"), ("AppID", ""));
-            profileID = int.Parse(join.Body);
-            Assert.Equal(profileID.ToString(), browser.Ajax("/Home/ClientLogin", ("email", email), ("password", "Pass@123"),
-                ("isFacebook", "false"), ("isGoogle", "false"), ("AppID", "")).Body);
+            profileID = int.Parse(browser.Join(email, "chef", "Pass@123", true).Body);
+            Assert.Equal(profileID.ToString(), browser.ClientLogin(email, "Pass@123").Body);
             Assert.Equal(200, browser.Get("/Seller/Dashboard").Status);
             return browser;
         }

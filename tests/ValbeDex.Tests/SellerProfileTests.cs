@@ -29,10 +29,8 @@ namespace ValbeDex.Tests
         {
             var s = new Seller { Browser = site.Browser(), Tag = Tag() };
             s.Email = "chef" + s.Tag + "@sellers.example";
-            s.Id = int.Parse(s.Browser.Ajax("/Home/JoinAllano", ("email", s.Email), ("username", "chef" + s.Tag), ("password", "Pass@123"),
-                ("isSeller", "true"), ("isFacebook", "false"), ("isGoogle", "false"), ("AppID", "")).Body);
-            Assert.Equal(s.Id.ToString(), s.Browser.Ajax("/Home/ClientLogin", ("email", s.Email), ("password", "Pass@123"),
-                ("isFacebook", "false"), ("isGoogle", "false"), ("AppID", "")).Body);
+            s.Id = int.Parse(s.Browser.Join(s.Email, "chef" + s.Tag, "Pass@123", true).Body);
+            Assert.Equal(s.Id.ToString(), s.Browser.ClientLogin(s.Email, "Pass@123").Body);
             return s;
         }
 

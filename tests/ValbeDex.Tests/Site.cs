@@ -134,6 +134,15 @@ namespace ValbeDex.Tests
             return Send(new HttpRequestMessage(HttpMethod.Post, path) { Content = form });
         }
 
+        /// <summary>Signs up through the join form of the home page; the answer is the new profile id (or "Exist").</summary>
+        public Page Join(string email, string username, string password, bool isSeller) =>
+            Ajax("/Home/JoinAllano", ("email", email), ("username", username), ("password", password), ("isSeller", isSeller ? "true" : "false"),
+                ("isFacebook", "false"), ("isGoogle", "false"), ("AppID", ""));
+
+        /// <summary>Signs in through the sign-in form of the home page; the answer is the profile id.</summary>
+        public Page ClientLogin(string email, string password) =>
+            Ajax("/Home/ClientLogin", ("email", email), ("password", password), ("isFacebook", "false"), ("isGoogle", "false"), ("AppID", ""));
+
         /// <summary>Signs in as the seeded administrator through the form of /AdminLogin.</summary>
         public Page SignInAdmin(string userName = "admin", string password = "Admin@123")
         {
