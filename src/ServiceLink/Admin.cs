@@ -10,23 +10,15 @@ namespace ServiceLink
     {
         const string IsAdmin = "profileID IN (SELECT profileID FROM UserRole WHERE roleID = 1)";
 
-        static readonly Dictionary<string, string> SortColumns = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
-        {
-            { "username", "p.username" }, { "firstName", "p.firstName" }, { "lastName", "p.lastName" }, { "email", "p.email" }
-        };
-
         public static Task<List<Profile>> GetAllAdmin(AdminSearchModel search)
         {
-            string column;
-            if (!SortColumns.TryGetValue((search.SortColumn ?? "").Trim(), out column))
-                column = "p.username";
             string text = (search.SearchedFilterText ?? "").Trim();
             return Task.FromResult(Db.List<Profile>(
                 "SELECT p.profileID, p.username, p.email, p.firstName, p.lastName, TRIM(COALESCE(p.firstName, '') || ' ' || COALESCE(p.lastName, '')) AS fullName, " +
                 "p.phoneNumber, p.profilePhoto, p.isActive, COUNT(*) OVER () AS TotalRecords FROM Profile p " +
                 "WHERE p.isDeleted = 0 AND " + IsAdmin + " AND (@p0 = '' OR p.username LIKE @p1 OR p.firstName LIKE @p1 OR p.lastName LIKE @p1 OR p.email LIKE @p1) " +
-                "ORDER BY " + column + (search.SortDirection == 1 ? " DESC" : " ASC") + " LIMIT @p2 OFFSET @p3",
-                text, "%" + text + "%", search.PageSize, (search.PageNumber - 1) * search.PageSize));
+                SortPage.Tail(search, "username=p.username", "firstName=p.firstName", "lastName=p.lastName", "email=p.email"),
+                text, "%" + text + "%"));
         }
 
         /// <summary>The administrator with the stored (encrypted) password, for the edit dialog.</summary>

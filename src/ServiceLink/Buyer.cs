@@ -12,22 +12,14 @@ namespace ServiceLink
         const string Columns = "profileID, username, email, firstName, lastName, TRIM(COALESCE(firstName, '') || ' ' || COALESCE(lastName, '')) AS fullName, " +
             "DOB, phoneNumber, profilePhoto, description, titleID, genderID, maritalStatusID, countryID, cityID, isSeller, isActive";
 
-        static readonly Dictionary<string, string> SortColumns = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
-        {
-            { "name", "fullName" }, { "email", "email" }, { "firstName", "firstName" }, { "lastName", "lastName" }, { "username", "username" }
-        };
-
         public static Task<List<Profile>> GetAllBuyers(BuyerSearchModel search)
         {
-            string column;
-            if (!SortColumns.TryGetValue((search.SortColumn ?? "").Trim(), out column))
-                column = "fullName";
             string text = (search.SearchedFilterText ?? "").Trim();
             return Task.FromResult(Db.List<Profile>(
                 "SELECT " + Columns + ", COUNT(*) OVER () AS TotalRecords FROM Profile " +
                 "WHERE isDeleted = 0 AND " + IsBuyer + " AND (@p0 = '' OR username LIKE @p1 OR firstName LIKE @p1 OR lastName LIKE @p1 OR email LIKE @p1 OR phoneNumber LIKE @p1) " +
-                "ORDER BY " + column + (search.SortDirection == 1 ? " DESC" : " ASC") + " LIMIT @p2 OFFSET @p3",
-                text, "%" + text + "%", search.PageSize, (search.PageNumber - 1) * search.PageSize));
+                SortPage.Tail(search, "name=fullName", "email", "firstName", "lastName", "username"),
+                text, "%" + text + "%"));
         }
 
         /// <summary>The profile (without its password) and its addresses, newest first.</summary>
