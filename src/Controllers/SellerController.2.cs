@@ -355,7 +355,7 @@ namespace ValbeDex.Controllers
                 var data = new NotificationsViewModel();
                 data.Notifications = new NotificationFacade().Notifications(client.profileID, Models.Utilities.getConnectionString(), pageIndex, PageSize);
                 data.NotificationsCount = new NotificationFacade().NotificationsCount(client.profileID, Models.Utilities.getConnectionString());
-                data.Pager = new Pager(data.NotificationsCount, pageIndex, 10);
+                data.Pager = new Pager(data.NotificationsCount, pageIndex, PageSize);
 
                 return View(data);
             }

@@ -85,6 +85,23 @@ namespace ValbeDex.Tests
             string main = b.Get("/Home/MainSearchResults?term=" + tag + " Bir").Body;
             Assert.Contains("Foods (1)", main);
             Assert.Equal(new[] { tag + " Biryani" }, Titles(main, tag));
+
+            var admin = SellerSwitchedOff(id);
+            results = b.Get("/Home/DiscoverFoodsResults?term=" + tag).Body;
+            Assert.Contains("Foods (0)", results);
+            Assert.Contains("Deals (0)", results);
+            Assert.Contains("Foods (0)", b.Get("/Home/MainSearchResults?term=" + tag + " Bir").Body);
+            admin.Ajax("/AdminSeller/MarkActiveSeller", ("id", id), ("isActive", "true"));
+            Assert.Contains("Deals (1)", b.Get("/Home/DiscoverFoodsResults?term=" + tag).Body);
+        }
+
+        /// <summary>The administrator switches the seller off through the admin sellers page; the signed-in administrator's browser.</summary>
+        Browser SellerSwitchedOff(string id)
+        {
+            var admin = site.Browser();
+            Assert.Contains("SUCCESS", admin.SignInAdmin().Body);
+            Assert.Contains("\"obj\":\"1\"", admin.Ajax("/AdminSeller/MarkActiveSeller", ("id", id), ("isActive", "false")).Body);
+            return admin;
         }
 
         [Fact]
@@ -252,6 +269,11 @@ namespace ValbeDex.Tests
             Assert.Contains("Packages (1)", weekly);
             Assert.Contains("<strong>" + tag + " Lunch Week</strong> by <a href=\"/Home/ChefDetail/" + id + "\" target=\"_top\">Kitchen of " + tag + "</a>", weekly);
             Assert.Contains("<strong>" + tag + " Dinner Month</strong>", b.Get("/Home/PackageResult?PackageType=2&term=" + tag).Body);
+
+            var admin = SellerSwitchedOff(id);
+            Assert.Contains("Packages (0)", b.Get("/Home/PackageResult?PackageType=1&term=" + tag).Body);
+            admin.Ajax("/AdminSeller/MarkActiveSeller", ("id", id), ("isActive", "true"));
+            Assert.Contains("Packages (1)", b.Get("/Home/PackageResult?PackageType=1&term=" + tag).Body);
         }
 
         [Fact]

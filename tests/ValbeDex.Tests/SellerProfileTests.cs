@@ -318,26 +318,28 @@ namespace ValbeDex.Tests
         public void NotificationsArePagedListedAndMarkedRead()
         {
             var s = Registered();
-            for (int i = 1; i <= 17; i++)
+            for (int i = 1; i <= 25; i++)
                 Notice(s, "N" + i.ToString("00") + " " + s.Tag, i);
 
             var first = s.Browser.Get("/Seller/Notifications");
             Assert.Equal(200, first.Status);
             Assert.Equal(15, Regex.Matches(first.Body, "<td>N\\d\\d " + s.Tag + "</td>").Count);
-            Assert.Contains("<td>N17 " + s.Tag + "</td>", first.Body);
+            Assert.Contains("<td>N25 " + s.Tag + "</td>", first.Body);
             Assert.Contains("?pageIndex=2", first.Body);
+            Assert.DoesNotContain("?pageIndex=3", first.Body);
             var second = s.Browser.Get("/Seller/Notifications?pageIndex=2");
-            Assert.Contains("<td>N02 " + s.Tag + "</td>", second.Body);
+            Assert.Equal(10, Regex.Matches(second.Body, "<td>N\\d\\d " + s.Tag + "</td>").Count);
+            Assert.Contains("<td>N10 " + s.Tag + "</td>", second.Body);
             Assert.Contains("<td>N01 " + s.Tag + "</td>", second.Body);
-            Assert.DoesNotContain("<td>N03 " + s.Tag + "</td>", second.Body);
+            Assert.DoesNotContain("<td>N11 " + s.Tag + "</td>", second.Body);
 
             var top = s.Browser.Get("/Seller/GetTopNotifications").Body;
-            Assert.Equal(new[] { 17, 16, 15, 14, 13 }.Select(i => "N" + i + " " + s.Tag), Values(top, "title"));
+            Assert.Equal(new[] { 25, 24, 23, 22, 21 }.Select(i => "N" + i + " " + s.Tag), Values(top, "title"));
 
             string ids = Regex.Match(second.Body, "name=\"NotificationsIDs\" value=\"([^\"]*)\"").Groups[1].Value;
             Assert.Equal("true", s.Browser.Ajax("/Seller/UpdateNotificationsStatus", ("NotificationsIDs", ids)).Body);
-            Assert.Equal("1|1", site.Sql("select min(isRead), count(*) = 2 from Notification where receiverID = " + s.Id + " and title in ('N01 " + s.Tag + "', 'N02 " + s.Tag + "')"));
-            Assert.Equal("0", site.Sql("select max(isRead) from Notification where receiverID = " + s.Id + " and title = 'N03 " + s.Tag + "'"));
+            Assert.Equal("1|1", site.Sql("select min(isRead), count(*) = 10 from Notification where receiverID = " + s.Id + " and title between 'N01 " + s.Tag + "' and 'N10 " + s.Tag + "'"));
+            Assert.Equal("0", site.Sql("select max(isRead) from Notification where receiverID = " + s.Id + " and title = 'N11 " + s.Tag + "'"));
             Assert.Contains("data-url=\"/Seller/GetNotifications\"", s.Browser.Get("/Seller/Notification").Body);
         }
 
