@@ -21,13 +21,15 @@ namespace ValbeDex.Tests
 
         static string Unique() => Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        /// <summary>A new seller, signed up and in, who has opened the dashboard (which keeps the folder in the session).</summary>
+        /// <summary>A new seller, signed up and in, registered (which makes the seller active), who has opened the dashboard (which keeps the folder in the session).</summary>
         Browser Seller(out int profileID)
         {
             string email = "chef" + Unique() + "@catalogue.test";
             var browser = site.Browser();
             profileID = int.Parse(browser.Join(email, "chef", "Pass@123", true).Body);
             Assert.Equal(profileID.ToString(), browser.ClientLogin(email, "Pass@123").Body);
+            Assert.Equal("true", browser.Ajax("/Seller/SaveSellerPersonalInfo", ("profileID", profileID.ToString()), ("isEditProfile", "false"), ("address.addressID", "0"),
+                ("User.isSeller", "true"), ("User.email", email), ("address.address", "1 Chef Street"), ("address.countryID", "2"), ("address.cityID", "3")).Body);
             Assert.Equal(200, browser.Get("/Seller/Dashboard").Status);
             return browser;
         }
