@@ -35,9 +35,9 @@ namespace ValbeDex.Tests
             seller.Ajax("/Seller/CreateFoodItem", ("mealID", "0"), ("profileID", id), ("title", title), ("description", "Tasty " + title),
                 ("price", price.ToString()), ("deliveryTime", deliveryTime.ToString()), ("mealTypeID", "1"), ("category", category.ToString())).Body;
 
-        static string Deal(Browser seller, string id, string title, int price, string mealIDs) =>
+        static string Deal(Browser seller, string id, string title, int price, string mealIDs, bool ofTheDay = false) =>
             seller.Ajax("/Seller/CreateFoodDeal", ("dealID", "0"), ("profileID", id), ("title", title), ("description", "Deal " + title), ("price", price.ToString()),
-                ("deliveryTime", "45"), ("category", "1"), ("MealItemIds", mealIDs), ("isDealOftheDay", "false")).Body;
+                ("deliveryTime", "45"), ("category", "1"), ("MealItemIds", mealIDs), ("isDealOftheDay", ofTheDay ? "true" : "false")).Body;
 
         static string Package(Browser seller, string id, string title, int type, int price) =>
             seller.Ajax(type == 1 ? "/Seller/SaveWeeklyPackage" : "/Seller/SaveMonthlyPackage", ("SellerID", id), ("Package.PackageID", "0"), ("Package.SellerID", id),
@@ -68,8 +68,9 @@ namespace ValbeDex.Tests
             var (s, id) = Seller(tag);
             string biryani = Meal(s, id, tag + " Biryani", 25);
             Meal(s, id, tag + " Hummus", 4321);
-            Deal(s, id, tag + " Feast", 33, biryani);
+            Deal(s, id, tag + " Feast", 33, biryani, ofTheDay: true);
             var b = site.Browser();
+            Assert.Contains("<strong>" + tag + " Feast</strong>", b.Get("/").Body);
 
             string page = b.Get("/Home/DiscoverFoods?term=" + tag).Body;
             Assert.Contains("value=\"" + tag + "\"", page);
@@ -91,8 +92,10 @@ namespace ValbeDex.Tests
             Assert.Contains("Foods (0)", results);
             Assert.Contains("Deals (0)", results);
             Assert.Contains("Foods (0)", b.Get("/Home/MainSearchResults?term=" + tag + " Bir").Body);
+            Assert.DoesNotContain(tag + " Feast", b.Get("/").Body);
             admin.Ajax("/AdminSeller/MarkActiveSeller", ("id", id), ("isActive", "true"));
             Assert.Contains("Deals (1)", b.Get("/Home/DiscoverFoodsResults?term=" + tag).Body);
+            Assert.Contains("<strong>" + tag + " Feast</strong>", b.Get("/").Body);
         }
 
         /// <summary>The administrator switches the seller off through the admin sellers page; the signed-in administrator's browser.</summary>
