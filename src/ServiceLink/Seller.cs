@@ -20,6 +20,9 @@ namespace ServiceLink
         internal const string CountryOf =
             "COALESCE(p.countryID, (SELECT ua.countryID FROM UserAddress ua WHERE ua.profileID = p.profileID AND ua.isDeleted = 0 ORDER BY ua.addressID DESC LIMIT 1))";
 
+        /// <summary>The profile ids of the sellers the administrator has not switched off; the public meal, deal and package lists keep to them.</summary>
+        internal const string ActiveProfileIDs = "(SELECT profileID FROM Seller WHERE isActive = 1 AND isDeleted = 0)";
+
         /// <summary>Public seller searches: @p0 country (0 any), @p1 category (0 any), @p2 seller text, @p3 address, @p4 meal title, @p5 delivery time ('' any).</summary>
         internal const string PublicFilter =
             "s.isDeleted = 0 AND s.isActive = 1 AND p.isDeleted = 0 AND p.isActive = 1 AND (@p0 = 0 OR IFNULL(" + CountryOf + ", @p0) = @p0) " +

@@ -28,8 +28,7 @@ namespace ServiceLink.Facade
         /// <summary>The deal of the day, else the newest active deal; an empty deal when there is none.</summary>
         public Entity.Deal GetTopDeal(string conn)
         {
-            return Db.One<Entity.Deal>("SELECT" + Deal.Columns + @"WHERE d.isActive = 1 AND d.isDeleted = 0
-                AND d.profileID IN (SELECT profileID FROM Seller WHERE isActive = 1 AND isDeleted = 0) ORDER BY d.isDealOftheDay DESC, d.dealID DESC LIMIT 1");
+            return Db.One<Entity.Deal>("SELECT" + Deal.Columns + "WHERE d.isActive = 1 AND d.isDeleted = 0 AND d.profileID IN " + ServiceLink.Seller.ActiveProfileIDs + " ORDER BY d.isDealOftheDay DESC, d.dealID DESC LIMIT 1");
         }
 
         /// <summary>One deal with its items; an empty deal when there is none.</summary>

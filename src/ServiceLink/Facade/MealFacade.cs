@@ -12,7 +12,7 @@ namespace ServiceLink.Facade
         internal static string PublicFilter(string a)
         {
             return (@" WHERE x.isActive = 1 AND x.isDeleted = 0 AND p.isActive = 1 AND p.isDeleted = 0
-                AND p.profileID IN (SELECT profileID FROM Seller WHERE isActive = 1 AND isDeleted = 0)
+                AND p.profileID IN " + ServiceLink.Seller.ActiveProfileIDs + @"
                 AND IFNULL(" + ServiceLink.Seller.CountryOf + @", @p0) = @p0
                 AND (@p1 = '' OR x.title LIKE '%' || @p1 || '%' OR x.description LIKE '%' || @p1 || '%')
                 AND (@p2 IS NULL OR x.deliveryTime <= @p2) AND (@p3 IS NULL OR x.price >= @p3) AND (@p4 IS NULL OR x.price <= @p4)

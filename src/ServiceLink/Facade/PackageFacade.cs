@@ -12,7 +12,7 @@ namespace ServiceLink.Facade
 
         /// <summary>WHERE of the public package search: @p0 term, @p1 lowest price, @p2 highest price, @p3 package type.</summary>
         const string PublicFilter = @"WHERE k.isActive = 1 AND k.PackageType = @p3
-            AND k.SellerID IN (SELECT profileID FROM Seller WHERE isActive = 1 AND isDeleted = 0)
+            AND k.SellerID IN " + ServiceLink.Seller.ActiveProfileIDs + @"
             AND (@p0 = '' OR k.title LIKE '%' || @p0 || '%' OR k.description LIKE '%' || @p0 || '%')
             AND (@p1 IS NULL OR k.price >= @p1) AND (@p2 IS NULL OR k.price <= @p2) ";
 
