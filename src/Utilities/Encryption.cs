@@ -6,12 +6,12 @@ namespace Utilities
 {
     /// <summary>
     /// Reversible encryption of passwords and of the ids that travel in links:
-    /// AES with the site's fixed key, written as hexadecimal so that it survives a query string.
+    /// AES with the key of the setting EncryptionKey (Web.config), written as hexadecimal so that it survives a query string.
     /// The same text always gives the same cipher text, so stored passwords can be compared.
     /// </summary>
     public static class Encryption
     {
-        static readonly byte[] Key = Encoding.ASCII.GetBytes("ValbeDex-Allano-HomeFood-Market!");
+        static readonly byte[] Key = Encoding.ASCII.GetBytes(System.Configuration.ConfigurationManager.AppSettings["EncryptionKey"]);
         static readonly byte[] IV = Encoding.ASCII.GetBytes("Allano-ValbeDex!");
 
         public static string GetEncryptedStringOld(string plainText, bool isUpperCase = false)
