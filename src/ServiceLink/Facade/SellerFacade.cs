@@ -33,8 +33,8 @@ namespace ServiceLink.Facade
         /// <summary>Updates the seller row of seller.profileID from a form: fields the form left empty keep their value.</summary>
         public int UpdateSeller(Entity.Seller seller, string conn)
         {
-            return Db.Execute("UPDATE Seller SET displayTitle = COALESCE(@p1, displayTitle), description = COALESCE(@p2, description), logo = COALESCE(@p3, logo), " +
-                "banner = COALESCE(@p4, banner), registrationStatusID = COALESCE(NULLIF(@p5, 0), registrationStatusID), deliveryRange = COALESCE(@p6, deliveryRange), " +
+            return Db.Execute("UPDATE Seller SET displayTitle = COALESCE(NULLIF(@p1, ''), displayTitle), description = COALESCE(NULLIF(@p2, ''), description), logo = COALESCE(NULLIF(@p3, ''), logo), " +
+                "banner = COALESCE(NULLIF(@p4, ''), banner), registrationStatusID = COALESCE(NULLIF(@p5, 0), registrationStatusID), deliveryRange = COALESCE(@p6, deliveryRange), " +
                 "offerDelivery = @p7 OR COALESCE(@p6, deliveryRange, '') <> '', deliveryTime = COALESCE(NULLIF(@p8, 0), deliveryTime), " +
                 "FoodCategory = COALESCE(@p9, FoodCategory), isActive = @p10, modifiedBy = COALESCE(NULLIF(@p11, 0), modifiedBy) WHERE profileID = @p0",
                 seller.profileID, seller.displayTitle, seller.description, seller.logo, seller.banner, seller.registrationStatusID, seller.deliveryRange,
