@@ -29,7 +29,7 @@ namespace ServiceLink
             if (!SortColumns.TryGetValue((search.SortColumn ?? "").Trim(), out sort))
                 sort = "noti.noticeDate";
             int i = args.Length;
-            var all = new List<object>(args) { "%" + (search.SearchedFilterText ?? "").Trim() + "%", search.PageSize, (search.PageNumber - 1) * search.PageSize };
+            var all = new List<object>(args) { "%" + (search.SearchedFilterText ?? "").Trim() + "%", search.PageSize > 0 ? search.PageSize : -1, search.PageSize > 0 ? (search.PageNumber - 1) * search.PageSize : 0 };
             string sql = Select + ", COUNT(*) OVER () AS TotalRecords" + From + where + " AND (IFNULL(noti.title, '') LIKE @p" + i + " OR IFNULL(noti.notice, '') LIKE @p" + i +
                 ") ORDER BY " + sort + (search.SortDirection == 1 ? " DESC" : " ASC") + ", noti.noticeDate DESC, noti.notificationID DESC LIMIT @p" + (i + 1) + " OFFSET @p" + (i + 2);
             return Db.List<Entity.Notification>(sql, all.ToArray());
