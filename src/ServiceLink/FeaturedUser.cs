@@ -46,7 +46,8 @@ namespace ServiceLink
         public static Task<string> AddFeatureRequest(int profileID, DateTime startDate, DateTime endDate, string note, string amount)
         {
             decimal value;
-            decimal.TryParse(amount, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out value);
+            if (!decimal.TryParse(amount, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out value) && !string.IsNullOrWhiteSpace(amount))
+                return Task.FromResult("0");
             Db.Insert("INSERT INTO FeatureRequest (profileID, startDate, endDate, note, amount) VALUES (@p0, @p1, @p2, @p3, @p4)",
                 profileID, startDate.ToString("yyyy-MM-dd HH:mm:ss"), endDate.ToString("yyyy-MM-dd HH:mm:ss"), note, value);
             return Task.FromResult("1");
