@@ -210,6 +210,8 @@ public class AdminPeopleTests
         Assert.Contains(card, all.Body);
         Assert.Equal("", admin.Get("/AdminSeller/DownloadSellerFile?url=CNICFrontPic/missing-" + card).Body);
         Assert.Equal("", admin.Get("/AdminSeller/DownloadSellerAllFiles?id=" + Unique("nofolder")).Body);
+        Assert.Equal("", admin.Get("/AdminSeller/DownloadSellerFile?url=../Web.config").Body);
+        Assert.Equal("", admin.Get("/AdminSeller/DownloadSellerAllFiles?id=..").Body);
     }
 
     [Fact]

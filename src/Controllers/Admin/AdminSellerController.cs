@@ -288,7 +288,7 @@ namespace ValbeDex.Controllers.Admin
         public object DownloadSellerAllFiles(string id)
         {
             var FolderName = "~/Uploads/" + id;
-            if (System.IO.Directory.Exists(Server.MapPath(FolderName)))
+            if (System.IO.Directory.Exists(Server.MapPath(FolderName)) && System.IO.Path.GetFullPath(Server.MapPath(FolderName)).StartsWith(Server.MapPath("~/Uploads/")))
             {
                 var fileNames = new List<string>();
                 var files = Server.MapPath(FolderName);
@@ -319,7 +319,7 @@ namespace ValbeDex.Controllers.Admin
         {
             var filepath = "~/Uploads/" + url;
 
-            if ((System.IO.File.Exists(Server.MapPath(filepath))))
+            if ((System.IO.File.Exists(Server.MapPath(filepath))) && System.IO.Path.GetFullPath(Server.MapPath(filepath)).StartsWith(Server.MapPath("~/Uploads/")))
             {
                 var filenBytes = System.IO.File.ReadAllBytes(Server.MapPath(filepath));
                 var fileName = System.IO.Path.GetFileName(Server.MapPath(filepath));
