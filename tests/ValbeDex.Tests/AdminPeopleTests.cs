@@ -180,6 +180,7 @@ public class AdminPeopleTests
         Assert.Equal(2, history.Count);
         Assert.StartsWith("9 New Street", history[0]);
         Assert.Equal("Kitchen " + name, Field(admin.Ajax("/AdminSeller/GetSeller", ("id", id)).Body, "displayTitle"));
+        Assert.Contains("ERROR", admin.Ajax("/AdminSeller/AddNewEditSeller", ("profileID", Missing), ("displayTitle", "Kitchen " + name)).Body);
 
         admin.Ajax("/AdminSeller/MarkActiveSeller", ("id", id), ("isActive", "false"));
         Assert.Contains("\"isActive\":false,\"deliveryRange\"", Grid(admin, "/AdminSeller/GetAllSellers", name, filters: ("registrationID", "0")).Body);

@@ -144,7 +144,7 @@ namespace ValbeDex.Controllers.Admin
             {
                 result = await ServiceLink.Seller.AddEditSeller(obj, adminName);
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { return Json(JObject.FromObject(new { ERROR = ex.Message }).ToString(), JsonRequestBehavior.AllowGet); }
 
             var JSONObj = Json(new { obj = result });
             JSONObj.MaxJsonLength = Int32.MaxValue;
