@@ -201,6 +201,7 @@ public class AdminCatalogueTests
         Assert.Equal(3, Filtered(OrderGrid(admin, s)));
         Assert.Equal(new[] { tag + "A", tag + "B" }, Values(OrderGrid(admin, s, ("buyerID", who.buyer1.ToString())), "orderNumber").OrderBy(n => n));
         Assert.Equal(new[] { tag + "B" }, Values(OrderGrid(admin, s, ("statusID", "7")), "orderNumber"));
+        Assert.Equal(3, Filtered(OrderGrid(admin, s, ("order[1][column]", "1"), ("order[1][dir]", "desc"))));
         Assert.Equal(new[] { tag + "C" }, Values(OrderGrid(admin, s, ("ratingID", "5")), "orderNumber"));
         Assert.Equal(new[] { tag + "B", tag + "C" }, Values(OrderGrid(admin, s, ("orderDate", "2032-02-02")), "orderNumber").OrderBy(n => n));
         Assert.Contains("\"orderID\":null", admin.Ajax("/AdminOrder/GetOrderDetails", ("id", "-1")).Body);
@@ -253,6 +254,7 @@ public class AdminCatalogueTests
         Answers("1", admin.Ajax("/AdminNotification/DeleteNotice", ("id", all)));
         Answers("0", admin.Ajax("/AdminNotification/DeleteNotice", ("id", all)));
         Assert.Equal(2, Filtered(Notices(admin, tag)));
+        Assert.Equal(2, Filtered(Notices(admin, tag, ("order[1][column]", "0"), ("order[1][dir]", "desc"))));
         Answers("0", admin.Ajax("/AdminNotification/AddNewNotice", ("notificationID", all), ("title", "again")));
     }
 
@@ -289,6 +291,7 @@ public class AdminCatalogueTests
         Assert.Contains("<h1>My timeline</h1>", admin.Get("/AdminTimeline").Body);
         var grid = admin.Ajax("/AdminTimeline/GetAdminUserTimeline", Grid(0, 10, tag, 0, "asc", "name"));
         Assert.Equal(new[] { "Notice added" }, Values(grid, "name"));
+        Assert.Equal(new[] { "Notice added" }, Values(admin.Ajax("/AdminTimeline/GetAdminUserTimeline", Grid(0, 10, tag, 0, "asc", "name,description", ("order[1][column]", "1"), ("order[1][dir]", "desc"))), "name"));
         var signIns = admin.Ajax("/AdminTimeline/GetAdminUserTimeline", Grid(0, 1, "Signed in", 0, "asc", "name"));
         Assert.Contains("\"ipAddress\":\"127.0.0.1\"", signIns.Body);
         Assert.Contains("\"machineSignature\":\"MachineSignature-Desktop\"", signIns.Body);

@@ -266,6 +266,7 @@ public class AdminPeopleTests
 
         admin.Ajax("/AdminBuyer/MarkActiveBuyer", ("id", id), ("isActive", "false"));
         Assert.Contains("\"isActive\":false", Grid(admin, "/AdminBuyer/GetAllBuyers", name).Body);
+        Assert.Contains("\"recordsFiltered\":1", Grid(admin, "/AdminBuyer/GetAllBuyers", name, 0, 10, "email", "asc", ("columns[1][data]", "lastName"), ("order[1][column]", "1"), ("order[1][dir]", "asc")).Body);
         string adminID = ProfileID("admin@valbedex.local");
         Is("data", "0", admin.Ajax("/AdminBuyer/DeleteBuyer", ("id", adminID)).Body);
         Is("data", "1", admin.Ajax("/AdminBuyer/DeleteBuyer", ("id", id)).Body);

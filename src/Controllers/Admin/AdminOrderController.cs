@@ -103,7 +103,7 @@ namespace ValbeDex.Controllers.Admin
                                    {
                                        Direction = (x.Sort.Direction == SortDirection.Ascending) ? 0 : 1,
                                        Column = x.Field
-                                   }).SingleOrDefault();
+                                   }).FirstOrDefault();
 
                 if (sortDetails != null)
                 {

@@ -65,7 +65,7 @@ namespace ValbeDex.Controllers.Admin
                     {
                         Direction = y.Sort.Direction == SortDirection.Ascending ? 0 : 1,
                         Column = y.Field
-                    }).SingleOrDefault();
+                    }).FirstOrDefault();
 
                 if (sortDetails != null)
                 {

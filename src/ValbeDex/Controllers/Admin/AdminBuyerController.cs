@@ -79,7 +79,7 @@ namespace ValbeDex.Controllers.Admin
                     //SortDirection.Ascending === 0 SortDirection.Descending === 1
                     Direction = y.Sort.Direction == 0 ? Entity.SortDirection.Ascending : Entity.SortDirection.Descending,
                     Column = y.Field
-                }).SingleOrDefault();
+                }).FirstOrDefault();
                 if (sortDetails != null)
                 {
                     switch (sortDetails.Column)

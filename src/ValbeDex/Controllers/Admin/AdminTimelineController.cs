@@ -61,7 +61,7 @@ namespace ValbeDex.Controllers.Admin
                 {
                     Direction = y.Sort.Direction == SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Descending,
                     Column = y.Field
-                }).SingleOrDefault();
+                }).FirstOrDefault();
 
                 if (sortDetails != null)
                 {

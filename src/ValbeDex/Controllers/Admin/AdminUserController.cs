@@ -52,7 +52,7 @@ namespace ValbeDex.Controllers.Admin
                 Search.SortColumn = "username";
                 Search.SearchedFilterText = request.Search.Value;
 
-                var sortDetails = request.Columns.Where(x => x.Sort != null).Select(y => new DataTableSorting { Direction = y.Sort.Direction == SortDirection.Ascending ? (int)SortDirection.Ascending : (int)SortDirection.Descending, Column = y.Field }).SingleOrDefault();
+                var sortDetails = request.Columns.Where(x => x.Sort != null).Select(y => new DataTableSorting { Direction = y.Sort.Direction == SortDirection.Ascending ? (int)SortDirection.Ascending : (int)SortDirection.Descending, Column = y.Field }).FirstOrDefault();
 
                 if (sortDetails != null)
                 {
