@@ -180,6 +180,7 @@ public class AdminPeopleTests
         Assert.Equal(2, history.Count);
         Assert.StartsWith("9 New Street", history[0]);
         Assert.Equal("Kitchen " + name, Field(admin.Ajax("/AdminSeller/GetSeller", ("id", id)).Body, "displayTitle"));
+        Assert.Contains("ERROR", admin.Ajax("/AdminSeller/AddNewEditSeller", ("profileID", Missing), ("displayTitle", "Kitchen " + name)).Body);
 
         admin.Ajax("/AdminSeller/MarkActiveSeller", ("id", id), ("isActive", "false"));
         Assert.Contains("\"isActive\":false,\"deliveryRange\"", Grid(admin, "/AdminSeller/GetAllSellers", name, filters: ("registrationID", "0")).Body);
@@ -210,6 +211,8 @@ public class AdminPeopleTests
         Assert.Contains(card, all.Body);
         Assert.Equal("", admin.Get("/AdminSeller/DownloadSellerFile?url=CNICFrontPic/missing-" + card).Body);
         Assert.Equal("", admin.Get("/AdminSeller/DownloadSellerAllFiles?id=" + Unique("nofolder")).Body);
+        Assert.Equal("", admin.Get("/AdminSeller/DownloadSellerFile?url=../Web.config").Body);
+        Assert.Equal("", admin.Get("/AdminSeller/DownloadSellerAllFiles?id=..").Body);
     }
 
     [Fact]
@@ -263,6 +266,7 @@ public class AdminPeopleTests
 
         admin.Ajax("/AdminBuyer/MarkActiveBuyer", ("id", id), ("isActive", "false"));
         Assert.Contains("\"isActive\":false", Grid(admin, "/AdminBuyer/GetAllBuyers", name).Body);
+        Assert.Contains("\"recordsFiltered\":1", Grid(admin, "/AdminBuyer/GetAllBuyers", name, 0, 10, "email", "asc", ("columns[1][data]", "lastName"), ("order[1][column]", "1"), ("order[1][dir]", "asc")).Body);
         string adminID = ProfileID("admin@valbedex.local");
         Is("data", "0", admin.Ajax("/AdminBuyer/DeleteBuyer", ("id", adminID)).Body);
         Is("data", "1", admin.Ajax("/AdminBuyer/DeleteBuyer", ("id", id)).Body);

@@ -65,7 +65,7 @@ namespace ValbeDex.Controllers.Admin
                     {
                         Direction = y.Sort.Direction == SortDirection.Ascending ? 0 : 1,
                         Column = y.Field
-                    }).SingleOrDefault();
+                    }).FirstOrDefault();
 
                 if (sortDetails != null)
                 {
@@ -144,7 +144,7 @@ namespace ValbeDex.Controllers.Admin
             {
                 result = await ServiceLink.Seller.AddEditSeller(obj, adminName);
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { return Json(JObject.FromObject(new { ERROR = ex.Message }).ToString(), JsonRequestBehavior.AllowGet); }
 
             var JSONObj = Json(new { obj = result });
             JSONObj.MaxJsonLength = Int32.MaxValue;
@@ -288,7 +288,7 @@ namespace ValbeDex.Controllers.Admin
         public object DownloadSellerAllFiles(string id)
         {
             var FolderName = "~/Uploads/" + id;
-            if (System.IO.Directory.Exists(Server.MapPath(FolderName)))
+            if (System.IO.Directory.Exists(Server.MapPath(FolderName)) && System.IO.Path.GetFullPath(Server.MapPath(FolderName)).StartsWith(Server.MapPath("~/Uploads/")))
             {
                 var fileNames = new List<string>();
                 var files = Server.MapPath(FolderName);
@@ -319,7 +319,7 @@ namespace ValbeDex.Controllers.Admin
         {
             var filepath = "~/Uploads/" + url;
 
-            if ((System.IO.File.Exists(Server.MapPath(filepath))))
+            if ((System.IO.File.Exists(Server.MapPath(filepath))) && System.IO.Path.GetFullPath(Server.MapPath(filepath)).StartsWith(Server.MapPath("~/Uploads/")))
             {
                 var filenBytes = System.IO.File.ReadAllBytes(Server.MapPath(filepath));
                 var fileName = System.IO.Path.GetFileName(Server.MapPath(filepath));
