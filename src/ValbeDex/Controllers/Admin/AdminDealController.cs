@@ -413,6 +413,7 @@ namespace ValbeDex.Controllers.Admin
         public ActionResult UploadPic(string FolderID)
         {
             string fileName = string.Empty;
+            FolderID = Path.GetFileName(Path.GetFullPath("/" + FolderID));
             if (Request.Files.Count > 0)
             {
                 var file = Request.Files;

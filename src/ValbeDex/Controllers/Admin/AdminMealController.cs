@@ -549,6 +549,7 @@ namespace ValbeDex.Controllers.Admin
         public string SaveMealPhoto(HttpPostedFileBase fileData, string FolderID)
         {
             string fileName = string.Empty;
+            FolderID = Path.GetFileName(Path.GetFullPath("/" + FolderID));
             if (fileData != null)
             {
                 if (fileData.ContentLength > 0)
@@ -631,6 +632,7 @@ namespace ValbeDex.Controllers.Admin
         public ActionResult UploadGallery(string FolderID)
         {
             string fileName = string.Empty;
+            FolderID = Path.GetFileName(Path.GetFullPath("/" + FolderID));
             if (Request.Files.Count > 0)
             {
                 
