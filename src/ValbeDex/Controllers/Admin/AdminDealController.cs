@@ -317,7 +317,7 @@ namespace ValbeDex.Controllers.Admin
             string FolderID = string.Empty;
             List<Entity.Seller> objListSeller = new List<Entity.Seller>();
             Entity.Seller obj = new Entity.Seller();
-            if (Session["ListSellerInfo"] == null)
+            if (Session["ListSellerInfo"] == null || !((List<Entity.Seller>)Session["ListSellerInfo"]).Exists(x => x.profileID == profileID))
             {
                 objListSeller = await Lookup.GetAllSellers();
                 Session["ListSellerInfo"] = objListSeller;
@@ -327,7 +327,7 @@ namespace ValbeDex.Controllers.Admin
                 objListSeller = (List<Entity.Seller>)Session["ListSellerInfo"];
             }
             obj = objListSeller.Find(x => x.profileID == profileID);
-            FolderID = obj.FolderID;
+            FolderID = obj?.FolderID;
             return FolderID;
         }
         #endregion
@@ -339,7 +339,7 @@ namespace ValbeDex.Controllers.Admin
             string diplayName = string.Empty;
             List<Entity.Seller> objListSeller = new List<Entity.Seller>();
             Entity.Seller obj = new Entity.Seller();
-            if (Session["ListSellerInfo"] == null)
+            if (Session["ListSellerInfo"] == null || !((List<Entity.Seller>)Session["ListSellerInfo"]).Exists(x => x.profileID == profileID))
             {
                 objListSeller = await Lookup.GetAllSellers();
                 Session["ListSellerInfo"] = objListSeller;
@@ -349,7 +349,7 @@ namespace ValbeDex.Controllers.Admin
                 objListSeller = (List<Entity.Seller>)Session["ListSellerInfo"];
             }
             obj = objListSeller.Find(x => x.profileID == profileID);
-            diplayName = obj.displayTitle;
+            diplayName = obj?.displayTitle;
             return diplayName;
         }
         #endregion

@@ -593,7 +593,7 @@ namespace ValbeDex.Controllers.Admin
             string FolderID = string.Empty;
             List<Seller> objListSeller = new List<Seller>();
             Seller obj = new Seller();
-            if (Session["ListSellerInfo"] == null)
+            if (Session["ListSellerInfo"] == null || !((List<Seller>)Session["ListSellerInfo"]).Exists(x => x.profileID == profileID))
             {
                 objListSeller = await Lookup.GetAllSellers();
                 Session["ListSellerInfo"] = objListSeller;
@@ -604,7 +604,7 @@ namespace ValbeDex.Controllers.Admin
             }
 
             obj = objListSeller.Find(x => x.profileID == profileID);
-            FolderID = obj.FolderID;
+            FolderID = obj?.FolderID;
             return FolderID;
         }
 
@@ -613,7 +613,7 @@ namespace ValbeDex.Controllers.Admin
             string diplayName = string.Empty;
             List<Seller> objListSeller = new List<Seller>();
             Seller obj = new Seller();
-            if (Session["ListSellerInfo"] == null)
+            if (Session["ListSellerInfo"] == null || !((List<Seller>)Session["ListSellerInfo"]).Exists(x => x.profileID == profileID))
             {
                 objListSeller = await Lookup.GetAllSellers();
                 Session["ListSellerInfo"] = objListSeller;
@@ -624,7 +624,7 @@ namespace ValbeDex.Controllers.Admin
             }
 
             obj = objListSeller.Find(x => x.profileID == profileID);
-            diplayName = obj.displayTitle;
+            diplayName = obj?.displayTitle;
             return diplayName;
         }
 
