@@ -155,7 +155,8 @@ namespace ValbeDex.Controllers.Admin
             }
             catch (Exception ex)
             {
-
+                Utilities.ExceptionHandler.ExceptionLog.SaveLog(ex);
+                return Json(JObject.FromObject(new { ERROR = ex.Message }).ToString());
             }
             var jsonResult = Json(new
             {
@@ -540,10 +541,10 @@ namespace ValbeDex.Controllers.Admin
             }
             catch (Exception ex)
             {
-                return RedirectToAction("Index");
+                Utilities.ExceptionHandler.ExceptionLog.SaveLog(ex);
             }
 
-            return RedirectToAction("Index");
+            return new HttpStatusCodeResult(System.Net.HttpStatusCode.BadRequest, "The meal was not saved");
         }
 
         public string SaveMealPhoto(HttpPostedFileBase fileData, string FolderID)
