@@ -68,6 +68,13 @@ public class AdminCatalogueTests
         Assert.EndsWith("mydish.png", photo);
         foreach (string dir in new[] { "", "thumb-60/", "thumb-200/" })
             Assert.True(File.Exists(Path.Combine(site.SitePath, "uploads/Product/" + folder + "/" + dir + photo)), dir + photo);
+        // a seller who joined after the list was kept in the session; a folder stays inside uploads/Product; a failed save is no success
+        int late = Join("late" + tag, true);
+        Assert.Contains("New meal of late" + tag, admin.Get("/AdminMeal/Create?TypeId=" + late).Body);
+        foreach (var (action, field) in new[] { ("UploadGallery", "file"), ("SaveMealPhoto", "fileData") })
+            Assert.True(File.Exists(Path.Combine(site.SitePath, "uploads/Product/" + action + tag + "/" +
+                admin.Upload("/AdminMeal/" + action, field, "b.png", Png, ("FolderID", "../" + action + tag)).Body.Trim('"'))), action);
+        Assert.Equal(400, admin.Post("/AdminMeal/Create", ("profileID", "0"), ("title", "Nobody " + tag)).Status);
 
         var saved = admin.Post("/AdminMeal/Create", ("profileID", seller.ToString()), ("title", "Karahi " + tag), ("description", "spicy"), ("price", "12.5"),
             ("deliveryTime", "30"), ("category", "1"), ("subCategoryID", "1"), ("mealTypeID", "2"), ("galleryItemList[0].filename", photo));
@@ -127,6 +134,10 @@ public class AdminCatalogueTests
         Assert.Contains(mealID + ": Biryani " + tag, admin.Get("/AdminDeal/Create?id=" + seller).Body);
         string photo = admin.Upload("/AdminDeal/SaveDealPhoto", "fileData", "deal.png", Png, ("FolderID", folder)).Body;
         Assert.True(File.Exists(Path.Combine(site.SitePath, "uploads/Deal/" + folder + "/thumb-200/" + photo)));
+        string other = admin.Upload("/AdminDeal/UploadPic", "file", "b.png", Png, ("FolderID", "../u" + tag)).Body.Trim('"');
+        Assert.True(File.Exists(Path.Combine(site.SitePath, "uploads/Deal/u" + tag + "/" + other)));
+        int late = Join("late" + tag, true);
+        Assert.Contains("New deal of late" + tag, admin.Get("/AdminDeal/Create?id=" + late).Body);
 
         Assert.Equal("1", admin.Ajax("/AdminDeal/Create", ("profileID", seller.ToString()), ("title", "Family " + tag), ("description", "for four"),
             ("price", "40"), ("deliveryTime", "45"), ("MealItemIds", mealID), ("image", photo)).Body);
