@@ -155,7 +155,8 @@ namespace ValbeDex.Controllers.Admin
             }
             catch (Exception ex)
             {
-
+                Utilities.ExceptionHandler.ExceptionLog.SaveLog(ex);
+                return Json(JObject.FromObject(new { ERROR = ex.Message }).ToString());
             }
             var jsonResult = Json(new
             {
@@ -540,15 +541,16 @@ namespace ValbeDex.Controllers.Admin
             }
             catch (Exception ex)
             {
-                return RedirectToAction("Index");
+                Utilities.ExceptionHandler.ExceptionLog.SaveLog(ex);
             }
 
-            return RedirectToAction("Index");
+            return new HttpStatusCodeResult(System.Net.HttpStatusCode.BadRequest, "The meal was not saved");
         }
 
         public string SaveMealPhoto(HttpPostedFileBase fileData, string FolderID)
         {
             string fileName = string.Empty;
+            FolderID = Path.GetFileName(Path.GetFullPath("/" + FolderID));
             if (fileData != null)
             {
                 if (fileData.ContentLength > 0)
@@ -592,7 +594,7 @@ namespace ValbeDex.Controllers.Admin
             string FolderID = string.Empty;
             List<Seller> objListSeller = new List<Seller>();
             Seller obj = new Seller();
-            if (Session["ListSellerInfo"] == null)
+            if (Session["ListSellerInfo"] == null || !((List<Seller>)Session["ListSellerInfo"]).Exists(x => x.profileID == profileID))
             {
                 objListSeller = await Lookup.GetAllSellers();
                 Session["ListSellerInfo"] = objListSeller;
@@ -603,7 +605,7 @@ namespace ValbeDex.Controllers.Admin
             }
 
             obj = objListSeller.Find(x => x.profileID == profileID);
-            FolderID = obj.FolderID;
+            FolderID = obj?.FolderID;
             return FolderID;
         }
 
@@ -612,7 +614,7 @@ namespace ValbeDex.Controllers.Admin
             string diplayName = string.Empty;
             List<Seller> objListSeller = new List<Seller>();
             Seller obj = new Seller();
-            if (Session["ListSellerInfo"] == null)
+            if (Session["ListSellerInfo"] == null || !((List<Seller>)Session["ListSellerInfo"]).Exists(x => x.profileID == profileID))
             {
                 objListSeller = await Lookup.GetAllSellers();
                 Session["ListSellerInfo"] = objListSeller;
@@ -623,7 +625,7 @@ namespace ValbeDex.Controllers.Admin
             }
 
             obj = objListSeller.Find(x => x.profileID == profileID);
-            diplayName = obj.displayTitle;
+            diplayName = obj?.displayTitle;
             return diplayName;
         }
 
@@ -631,6 +633,7 @@ namespace ValbeDex.Controllers.Admin
         public ActionResult UploadGallery(string FolderID)
         {
             string fileName = string.Empty;
+            FolderID = Path.GetFileName(Path.GetFullPath("/" + FolderID));
             if (Request.Files.Count > 0)
             {
                 
