@@ -77,7 +77,6 @@ namespace ValbeDex.Controllers
             var loginUrl = fb.GetLoginUrl(new
             {
                 client_id = ConfigurationManager.AppSettings["FacebookAppID"],
-                client_secret = ConfigurationManager.AppSettings["FacebookAppSecret"],
                 redirect_uri = RedirectUri.AbsoluteUri,
                 response_type = "code",
                 scope = "email" // Add other permissions as needed
@@ -129,7 +128,7 @@ namespace ValbeDex.Controllers
         public ActionResult ExternalLoginCallback(string returnUrl)
         {
 
-            return new RedirectResult(returnUrl);
+            return new RedirectResult(Url.IsLocalUrl(returnUrl) ? returnUrl : "/");
         }
 
 
@@ -251,6 +250,7 @@ namespace ValbeDex.Controllers
             int isExists = 0;
             try
             {
+                UserID = Convert.ToInt32(Session["RecoverUserID"]);
                 Password = Utilities.Encryption.GetEncryptedStringOld(Password, false);
                 isExists = await ServiceLink.Login.RecoverPassword(UserID, Password);
 
@@ -302,6 +302,7 @@ namespace ValbeDex.Controllers
                         user.isFacebook = true;
                     }
                     new UserFacade().UpdateUser(user, Models.Utilities.getConnectionString());
+                    return Json(user.profileID);
                 }
                 user = new User();
                 user.username = username;
@@ -312,6 +313,7 @@ namespace ValbeDex.Controllers
                 user.token = AppID;
                 user.isSeller = isSeller;
                 new UserFacade().InsertUser(user, Models.Utilities.getConnectionString());
+                Session["JoinedProfileID"] = user.profileID;
                 if (isSeller)
                 {
                     Seller seller = new Seller();
@@ -366,7 +368,7 @@ namespace ValbeDex.Controllers
                     user = new UserFacade().CheckCustomLogin(email, passwordE, Models.Utilities.getConnectionString());
                 }
 
-                if (user.profileID == 0)
+                if (user.profileID == 0 || ((isFacebook || isGoogle) && (string.IsNullOrEmpty(AppID) || user.token != AppID)))
                 {
                     throw new Exception("Email does not exist.");
                 }
@@ -437,7 +439,7 @@ namespace ValbeDex.Controllers
             }
         }
 
-        public bool SendForgotPasswordEmail(string email, string name, string link)
+        private bool SendForgotPasswordEmail(string email, string name, string link)
         {
             bool emailStatus = false;
             String FilePath = "";

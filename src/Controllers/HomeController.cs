@@ -70,9 +70,7 @@ namespace ValbeDex.Controllers
                 }
 
                 string FbAppID = System.Configuration.ConfigurationManager.AppSettings["FacebookAppID"];
-                string FbAppKey = System.Configuration.ConfigurationManager.AppSettings["FacebookAppSecret"];
                 string gglAppID = System.Configuration.ConfigurationManager.AppSettings["ClientID"];
-                string gglAppKey = System.Configuration.ConfigurationManager.AppSettings["ClientSecret"];
 
                 ViewBag.CountryID = countryID;
                 ViewBag.Currency = currency;
@@ -84,9 +82,7 @@ namespace ValbeDex.Controllers
                 ViewBag.username = username;
                 ViewBag.isSeller = isSeller;
                 ViewBag.fbAppID = FbAppID;
-                ViewBag.fbAppKey = FbAppKey;
                 ViewBag.gglAppID = gglAppID;
-                ViewBag.gglAppKey = gglAppKey;
                 ViewBag.ListCountries = objCountry;
 
                 ViewBag.Categories = new LookupFacade().ListCategories(Models.Utilities.getConnectionString());
@@ -141,7 +137,7 @@ namespace ValbeDex.Controllers
                 if (vm.DealsCount > vm.FoodsCount)
                     DTotalPages = vm.DealsCount;
 
-                vm.Pager = new Models.Pager(DTotalPages, pageIndex, 10);
+                vm.Pager = new Models.Pager(DTotalPages, pageIndex, PageSize);
 
                 return View(vm);
             }
@@ -230,6 +226,7 @@ namespace ValbeDex.Controllers
         public ActionResult RecoverPassword(string id)
         {
             id = Utilities.Encryption.passwordDecrypt(id);
+            Session["RecoverUserID"] = id;
             ViewBag.UserID = id;
             return View();
         }
@@ -266,7 +263,7 @@ namespace ValbeDex.Controllers
 
                 vm.Packages = new PackageFacade().PackageList(term, StartPrice, EndPrice, PackageType, pageIndex, PageSize, Models.Utilities.getConnectionString(),ProfileID);
                 vm.PackagesCount = new PackageFacade().PackageListCount(term, StartPrice, EndPrice, PackageType, Models.Utilities.getConnectionString());
-                vm.Pager = new Models.Pager(vm.PackagesCount, pageIndex, 10);
+                vm.Pager = new Models.Pager(vm.PackagesCount, pageIndex, PageSize);
 
                 return View("PackageResults", vm);
             }

@@ -35,8 +35,8 @@ namespace ValbeDex.Tests
             return int.Parse(page.Body);
         }
 
-        static Page SignIn(Browser b, string email, string password, bool isFacebook = false, bool isGoogle = false) =>
-            b.Ajax("/Home/ClientLogin", ("email", email), ("password", password), ("isFacebook", isFacebook.ToString()), ("isGoogle", isGoogle.ToString()), ("AppID", ""));
+        static Page SignIn(Browser b, string email, string password, bool isFacebook = false, bool isGoogle = false, string appID = "app-1") =>
+            b.Ajax("/Home/ClientLogin", ("email", email), ("password", password), ("isFacebook", isFacebook.ToString()), ("isGoogle", isGoogle.ToString()), ("AppID", isFacebook || isGoogle ? appID : ""));
 
         static Page CheckEmail(Browser b, string email, bool isFacebook = false, bool isGoogle = false) =>
             b.Ajax("/Home/CheckEmail", ("email", email), ("isFacebook", isFacebook.ToString()), ("isGoogle", isGoogle.ToString()));
@@ -79,6 +79,9 @@ namespace ValbeDex.Tests
             JoinId(b, email, "Pass-1");
             Assert.Equal("\"Exist\"", Join(b, email, "Pass-1").Body);
             Assert.Equal("1", site.Sql($"select count(*) from Profile where email = '{email}'"));
+            Assert.Equal(200, Join(b, email, "", isGoogle: true).Status);
+            Assert.Equal("1", site.Sql($"select count(*) from Profile where email = '{email}'"));
+            Assert.Equal(400, SignIn(site.Browser(), email, "", isGoogle: true).Status);
 
             string fb = NewEmail("fb");
             int fbID = int.Parse(Join(b, fb, "", isFacebook: true).Body);
@@ -87,6 +90,7 @@ namespace ValbeDex.Tests
             Assert.Equal("\"Exist\"", CheckEmail(b, fb, isFacebook: true).Body);
             Assert.Equal("true", CheckEmail(b, fb, isGoogle: true).Body);
             Assert.Equal(fbID.ToString(), SignIn(b, fb, "", isFacebook: true).Body);
+            Assert.Equal(400, SignIn(site.Browser(), fb, "", isFacebook: true, appID: "").Status);
             Assert.Equal(400, SignIn(site.Browser(), fb, "", isGoogle: true).Status);
             // a social account has no password: an empty one must not sign it in
             Assert.Equal(400, SignIn(site.Browser(), fb, "").Status);
@@ -143,11 +147,13 @@ namespace ValbeDex.Tests
             string link = Regex.Match(mail, "href=\"([^\"]*/Home/RecoverPassword/\\?id=[^\"]+)\"").Groups[1].Value;
             Assert.Matches("\\?id=[0-9a-f]{32}$", link);
 
-            var recover = site.Browser().Get(new Uri(link).PathAndQuery);
+            var r = site.Browser();
+            var recover = r.Get(new Uri(link).PathAndQuery);
             Assert.Equal(200, recover.Status);
             Assert.Contains($"name=\"UserID\" value=\"{id}\"", recover.Body);
 
-            Assert.Equal("{\"isExists\":1}", b.Ajax("/Home/RecoverPassword", ("UserID", id.ToString()), ("Password", "New-Pass")).Body);
+            Assert.Equal("{\"isExists\":0}", b.Ajax("/Home/RecoverPassword", ("UserID", id.ToString()), ("Password", "Not-Mine")).Body);
+            Assert.Equal("{\"isExists\":1}", r.Ajax("/Home/RecoverPassword", ("UserID", id.ToString()), ("Password", "New-Pass")).Body);
             Assert.Equal(id.ToString(), SignIn(site.Browser(), email, "New-Pass").Body);
             Assert.Equal(400, SignIn(site.Browser(), email, "Old-Pass").Status);
         }
@@ -193,6 +199,7 @@ namespace ValbeDex.Tests
             var back = b.Get(google.Location);
             Assert.Equal(302, back.Status);
             Assert.EndsWith("/Home/AboutUs", back.Location);
+            Assert.DoesNotContain("evil", b.Get("/Home/ExternalLoginCallback?returnUrl=" + Uri.EscapeDataString("http://evil.example/")).Location);
 
             var signIn = b.Get("/Home/SignIn");
             Assert.Equal(302, signIn.Status);
@@ -258,6 +265,11 @@ namespace ValbeDex.Tests
             Assert.Contains("\"DOBTicks\":" + new DateTime(1990, 4, 5).Ticks, info);
             Assert.Contains("\"address\":\"12 Palm Road\"", info);
             Assert.DoesNotContain("\"password\":\"", info);
+
+            var stranger = site.Browser();
+            Assert.DoesNotContain("Dina", stranger.Ajax("/Buyer/GetProfileInformation", ("id", id.ToString())).Body);
+            Assert.DoesNotContain("\"1\"", SaveBuyer(stranger, id, "Eve").Body);
+            Assert.Equal("Dina", site.Sql($"select firstName from Profile where profileID = {id}"));
         }
 
         [Fact]
@@ -277,6 +289,9 @@ namespace ValbeDex.Tests
             Assert.DoesNotContain("\"1\"", SaveBuyer(b, missing, "Nobody").Body);
             Assert.Equal("0", site.Sql($"select count(*) from UserAddress where profileID = {missing}"));
             Assert.Equal(302, b.Get("/Buyer/Dashboard").Status);
+            foreach (string path in new[] { "/Buyer/SendBuyerRegistrationEmail", "/Home/SendBuyerRegistrationEmail", "/Home/SendForgotPasswordEmail?link=x&" })
+                Assert.Equal(404, b.Get(path + (path.EndsWith("&") ? "" : "?") + "email=spam@example.com").Status);
+            Assert.Empty(site.MailsTo("spam@example.com"));
 
             string folder = Path.Combine(site.SitePath, "uploads", "ProfilePictures");
             Func<int> texts = () => Directory.Exists(folder) ? Directory.GetFiles(folder, "*notes.txt").Length : 0;

@@ -158,6 +158,9 @@ public class OrderTests
         Assert.Contains("\"result\":[]", OpenOrder(other, seller));
         Assert.Contains(No, J(other.B, "/Home/DeleteMealItem", ("buyerID", other.Id), ("orderItemID", First(open, "orderItemID"))));
         Assert.Contains(No, J(other.B, "/Home/DeleteMeal", ("buyerID", other.Id), ("orderID", openID)));
+        Assert.Contains(No, J(other.B, "/Home/DeleteMeal", ("buyerID", buyer.Id), ("orderID", openID)));
+        Assert.Contains(No, J(other.B, "/Home/DeleteMealItem", ("buyerID", buyer.Id), ("orderItemID", First(open, "orderItemID"))));
+        Assert.Contains("\"result\":[]", J(other.B, "/Home/GetBuyerOrderBySeller", ("sellerID", seller.Id), ("buyerID", buyer.Id), ("dateTimeTick", Now)));
         Assert.Contains(No, J(buyer.B, "/Home/DeleteMeal", ("buyerID", buyer.Id), ("orderID", placed)));
         Assert.Contains(No, Place(buyer, "987654"));
         Assert.Contains(No, J(buyer.B, "/Home/ChangeItemQuantity", ("id", "987654"), ("quantity", "2"), ("price", "1"), ("totalPrice", "2")));
@@ -357,6 +360,9 @@ public class OrderTests
 
         var other = Join("bso", false);
         Assert.Contains(No, J(other.B, "/Buyer/AddOrderRating", ("orderID", a), ("buyerID", other.Id), ("rating", "1")));
+        Assert.Contains(No, J(other.B, "/Buyer/AddOrderRating", ("orderID", a), ("buyerID", buyer.Id), ("rating", "1")));
+        Assert.Contains("\"recordsFiltered\":0", Grid(other.B, BuyerGrid, owner));
+        Assert.DoesNotContain("\"orderID\"", Grid(site.Browser(), BuyerGrid, owner));
         Assert.Contains("\"orderResult\":[]", J(other.B, "/Buyer/GetBuyerDashboardOrders"));
         Assert.Equal("", site.Sql("select rating from Orders where orderID = " + a));
         Assert.Equal("/", site.Browser().Get("/Buyer/BuyerOrders").Location);
@@ -385,6 +391,7 @@ public class OrderTests
         Assert.Contains("\"sellerID\":" + second.Id, page);
         Assert.DoesNotContain("\"sellerID\":" + first.Id, page);
         Assert.Contains("\"favouritesResult\":[]", J(site.Browser(), "/Buyer/GetBuyerFavourites"));
+        Assert.Contains("\"recordsFiltered\":0", Grid(site.Browser(), FavouriteGrid, owner));
     }
 
     [Fact]
@@ -406,6 +413,7 @@ public class OrderTests
         Assert.Contains("Ready soon", Grid(b, BuyerNotices, owner, number, length: 1, sort: "displayTitle", dir: "desc"));
         Assert.Contains("changed to Preparing", Grid(b, BuyerNotices, owner, number, length: 1, sort: "displayTitle", dir: "asc"));
         Assert.Contains("\"noticeResult\":[]", J(site.Browser(), "/Buyer/GetBuyerDashboardNotice"));
+        Assert.Contains("\"recordsFiltered\":0", Grid(site.Browser(), BuyerNotices, owner, "is in the oven"));
         Assert.Equal("/", site.Browser().Get("/Buyer/Notification").Location);
     }
 }

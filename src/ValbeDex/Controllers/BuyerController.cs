@@ -128,6 +128,8 @@ namespace ValbeDex.Controllers
         {
             string result = string.Empty;
             Client buyerObject = new Client();
+            Client userSessionObject = (Client)Session["ClientInfo"];
+            objUser.profileID = userSessionObject != null ? userSessionObject.profileID : Convert.ToInt32(Session["JoinedProfileID"]);
             objUser.isActive = true;
             try
             {
@@ -268,7 +270,11 @@ namespace ValbeDex.Controllers
         public async Task<JsonResult> GetProfileInformation(string id)
         {
             int ID = 0;
-            ID = Int32.Parse(id);
+            Client userSessionObject = (Client)Session["ClientInfo"];
+            if (userSessionObject != null)
+            {
+                ID = userSessionObject.profileID;
+            }
             Profile profile = new Profile();
             try
             {
@@ -292,6 +298,8 @@ namespace ValbeDex.Controllers
         public async Task<JsonResult> AddOrderRating(int orderID, int buyerID, int rating)
         {
             string result = string.Empty;
+            Client userSessionObject = (Client)Session["ClientInfo"];
+            buyerID = userSessionObject != null ? userSessionObject.profileID : 0;
             try
             {
                 result = await ServiceLink.Order.AddOrderRating(orderID, buyerID, rating);
@@ -333,6 +341,8 @@ namespace ValbeDex.Controllers
         public async Task<JsonResult> AddFavourites(int sellerID, int buyerID)
         {
             string result = string.Empty;
+            Client userSessionObject = (Client)Session["ClientInfo"];
+            buyerID = userSessionObject != null ? userSessionObject.profileID : 0;
             try
             {
                 result = await ServiceLink.UserFavourites.AddFavourites(sellerID, buyerID);
@@ -379,6 +389,11 @@ namespace ValbeDex.Controllers
             DataTablesResponse response = DataTablesResponse.Create(request, "");
             try
             {
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                if (userSessionObject == null)
+                {
+                    return RedirectToAction("index", "Home");
+                }
                 OrderSearchModel orderSearch = new OrderSearchModel();
                 orderSearch.PageNumber = (request.Start / request.Length) + 1;//<< calculating the current page
                 orderSearch.PageSize = request.Length;
@@ -387,7 +402,7 @@ namespace ValbeDex.Controllers
                 // made requesting 20 records.
                 orderSearch.SortColumn = "displayTitle";
                 orderSearch.SearchedFilterText = request.Search.Value;
-                orderSearch.buyerID = (string.IsNullOrEmpty(buyerID) ? 0 : Int32.Parse(buyerID));
+                orderSearch.buyerID = userSessionObject.profileID;
                 orderSearch.sellerID = (string.IsNullOrEmpty(sellerID) ? 0 : Int32.Parse(sellerID));
                 orderSearch.ratingID = (string.IsNullOrEmpty(ratingID) ? 0 : Int32.Parse(ratingID));
                 orderSearch.OrderStatusID = (string.IsNullOrEmpty(statusID) ? 0 : Int32.Parse(statusID));
@@ -608,7 +623,8 @@ namespace ValbeDex.Controllers
                 // made requesting 20 records.
                 orderSearch.SortColumn = "userfavouriteID";
                 orderSearch.SearchedFilterText = request.Search.Value;
-                orderSearch.buyerID = (string.IsNullOrEmpty(buyerID) ? 0 : Int32.Parse(buyerID));
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                orderSearch.buyerID = userSessionObject != null ? userSessionObject.profileID : 0;
                 var sortDetails = request.Columns.Where(x => x.Sort != null)
                     .Select(y => new DataTableSorting()
                     {
@@ -712,7 +728,8 @@ namespace ValbeDex.Controllers
                 // made requesting 20 records.
                 orderSearch.SortColumn = "displayTitle";
                 orderSearch.SearchedFilterText = request.Search.Value;
-                int ID = (string.IsNullOrEmpty(profileID) ? 0 : Int32.Parse(profileID));
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                int ID = userSessionObject != null ? userSessionObject.profileID : 0;
                 var sortDetails = request.Columns.Where(x => x.Sort != null)
                     .Select(y => new DataTableSorting()
                     {
@@ -769,7 +786,7 @@ namespace ValbeDex.Controllers
 
 
 
-        public bool SendBuyerRegistrationEmail(String phone, String name, String email)
+        private bool SendBuyerRegistrationEmail(String phone, String name, String email)
         {
             Boolean result = false;
             string operationText = "";

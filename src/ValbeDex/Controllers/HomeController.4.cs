@@ -60,14 +60,10 @@ namespace ValbeDex.Controllers
             ViewBag.isSeller = isSeller;
 
             string FbAppID = ConfigurationManager.AppSettings["FacebookAppID"];
-            string FbAppKey = ConfigurationManager.AppSettings["FacebookAppSecret"];
             ViewBag.fbAppID = FbAppID;
-            ViewBag.fbAppKey = FbAppKey;
 
             string gglAppID = ConfigurationManager.AppSettings["ClientID"];
-            string gglAppKey = ConfigurationManager.AppSettings["ClientSecret"];
             ViewBag.gglAppID = gglAppID;
-            ViewBag.gglAppKey = gglAppKey;
 
             #endregion
 
@@ -120,14 +116,10 @@ namespace ValbeDex.Controllers
             ViewBag.isSeller = isSeller;
 
             string FbAppID = ConfigurationManager.AppSettings["FacebookAppID"];
-            string FbAppKey = ConfigurationManager.AppSettings["FacebookAppSecret"];
             ViewBag.fbAppID = FbAppID;
-            ViewBag.fbAppKey = FbAppKey;
 
             string gglAppID = ConfigurationManager.AppSettings["ClientID"];
-            string gglAppKey = ConfigurationManager.AppSettings["ClientSecret"];
             ViewBag.gglAppID = gglAppID;
-            ViewBag.gglAppKey = gglAppKey;
 
             #endregion
 
@@ -141,7 +133,8 @@ namespace ValbeDex.Controllers
             int bID = 0;
             DateTime currDate = new DateTime(Int64.Parse(dateTimeTick));
             sID = int.Parse(sellerID);
-            bID = int.Parse(buyerID);
+            Client userSessionObject = (Client)Session["ClientInfo"];
+            bID = userSessionObject != null ? userSessionObject.profileID : 0;
             List<Entity.Order> obj = new List<Entity.Order>();
             try
             {
@@ -208,6 +201,8 @@ namespace ValbeDex.Controllers
         public async Task<JsonResult> DeleteMeal(int buyerID, int orderID)
         {
             string result = string.Empty;
+            Client userSessionObject = (Client)Session["ClientInfo"];
+            buyerID = userSessionObject != null ? userSessionObject.profileID : 0;
             try
             {
                 result = await ServiceLink.Order.DeleteMeal(buyerID, orderID);
@@ -226,6 +221,8 @@ namespace ValbeDex.Controllers
         public async Task<JsonResult> DeleteMealItem(int buyerID, int orderItemID)
         {
             string result = string.Empty;
+            Client userSessionObject = (Client)Session["ClientInfo"];
+            buyerID = userSessionObject != null ? userSessionObject.profileID : 0;
             try
             {
                 result = await ServiceLink.Order.DeleteOrderItem(buyerID, orderItemID);
@@ -262,6 +259,8 @@ namespace ValbeDex.Controllers
         public async Task<JsonResult> AddBuyerDeliveryAddress(UserAddress addrs)
         {
             string result = string.Empty;
+            Client userSessionObject = (Client)Session["ClientInfo"];
+            addrs.profileID = userSessionObject != null ? userSessionObject.profileID : 0;
             try
             {
                 result = await ServiceLink.Order.AddBuyerDeliveryAddress(addrs);
@@ -314,6 +313,8 @@ namespace ValbeDex.Controllers
         {
             List<Entity.Order> result = new List<Entity.Order>();
             DateTime currDate = new DateTime(Int64.Parse(dateTimeTick));
+            Client userSessionObject = (Client)Session["ClientInfo"];
+            buyerID = userSessionObject != null ? userSessionObject.profileID : 0;
             try
             {
                 result = await ServiceLink.Order.GetBuyerCheckOutOrders(buyerID, currDate);
@@ -333,6 +334,8 @@ namespace ValbeDex.Controllers
         {
             List<UserAddress> result = new List<UserAddress>();
             DateTime currDate = new DateTime(Int64.Parse(dateTimeTick));
+            Client userSessionObject = (Client)Session["ClientInfo"];
+            buyerID = userSessionObject != null ? userSessionObject.profileID : 0;
             try
             {
                 result = await ServiceLink.Order.GetBuyerAddress(buyerID);
