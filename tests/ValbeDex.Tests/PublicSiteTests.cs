@@ -136,6 +136,7 @@ namespace ValbeDex.Tests
             Assert.Equal(new[] { tag + " Quick" }, Titles(second, tag));
             Assert.Contains("<strong>2</strong>", second);
 
+            Assert.DoesNotContain("pageIndex=2", b.Get("/Home/MainSearchResults?term=" + tag).Body);
             s.Ajax("/Seller/MarkActiveMeal", ("id", sweet), ("isActive", "false"));
             Assert.Contains("Foods (10)", results(""));
             Assert.DoesNotContain(tag + " Sweet", b.Get("/Home/MainSearchResults?term=" + tag).Body);

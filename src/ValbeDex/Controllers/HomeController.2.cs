@@ -81,10 +81,8 @@ namespace ValbeDex.Controllers
                 }
 
                 String FbAppID = ConfigurationManager.AppSettings["FacebookAppID"];
-                String FbAppKey = ConfigurationManager.AppSettings["FacebookAppSecret"];
 
                 string gglAppID = ConfigurationManager.AppSettings["ClientID"];
-                string gglAppKey = ConfigurationManager.AppSettings["ClientSecret"];
 
                 ViewBag.CountryID = countryID;
                 ViewBag.Currency = currency;
@@ -96,10 +94,8 @@ namespace ValbeDex.Controllers
                 ViewBag.username = username;
                 ViewBag.isSeller = isSeller;
                 ViewBag.fbAppID = FbAppID;
-                ViewBag.fbAppKey = FbAppKey;
 
                 ViewBag.gglAppID = gglAppID;
-                ViewBag.gglAppKey = gglAppKey;
                 ViewBag.ListCountries = objCountry;
 
 
@@ -126,7 +122,7 @@ namespace ValbeDex.Controllers
                 discoveredChefsViewModel.PopularSellers = new SellerFacade().GetPopularSeller(2, term, Models.Utilities.getConnectionString());
                 discoveredChefsViewModel.AllSellers = new SellerFacade().GetAllSellers(2, term, pageIndex, PageSize, DeliveryTime, CategoryID, Models.Utilities.getConnectionString());
                 discoveredChefsViewModel.SellersCount = new SellerFacade().GetAllSellersCount(2, term, DeliveryTime, CategoryID, Models.Utilities.getConnectionString());
-                discoveredChefsViewModel.Pager = new Pager(discoveredChefsViewModel.SellersCount, pageIndex, 10);
+                discoveredChefsViewModel.Pager = new Pager(discoveredChefsViewModel.SellersCount, pageIndex, PageSize);
                 return View(discoveredChefsViewModel);
             }
             catch (Exception e)

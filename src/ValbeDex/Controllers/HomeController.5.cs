@@ -76,7 +76,7 @@ namespace ValbeDex.Controllers
                 return new HttpStatusCodeResult(400, ex.Message);
             }
         }
-        public bool SendSellerRegistrationEmail(string phone, string name, string email)
+        private bool SendSellerRegistrationEmail(string phone, string name, string email)
         {
             bool isSent = false;
             string bodyEmail = string.Empty;
@@ -97,7 +97,7 @@ namespace ValbeDex.Controllers
 
             return isSent;
         }
-        public bool SendBuyerRegistrationEmail(string phone, string name, string email)
+        private bool SendBuyerRegistrationEmail(string phone, string name, string email)
         {
             bool isSent = false;
             string bodyEmail = string.Empty;
@@ -209,7 +209,7 @@ namespace ValbeDex.Controllers
                 vd.FoodsCount = new MealFacade().GetAllFoodsCount(vd.CountryID, term, "", "", "", 0,
                    Models.Utilities.getConnectionString());
 
-                vd.Pager = new Pager(vd.FoodsCount, pageIndex, PageSize: 10);
+                vd.Pager = new Pager(vd.FoodsCount, pageIndex, PageSize: PageSize);
 
                 return View(vd);
             }
