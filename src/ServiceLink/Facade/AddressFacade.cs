@@ -27,8 +27,8 @@ namespace ServiceLink.Facade
 
         public int Updateaddress(UserAddress address, string conn)
         {
-            return Db.Execute("UPDATE UserAddress SET addressTypeID = COALESCE(@p1, addressTypeID), address = COALESCE(@p2, address), cityID = COALESCE(@p3, cityID), countryID = COALESCE(@p4, countryID) WHERE addressID = @p0",
-                address.addressID, address.addressTypeID, address.address, address.cityID, address.countryID);
+            return Db.Execute("UPDATE UserAddress SET addressTypeID = COALESCE(@p1, addressTypeID), address = COALESCE(@p2, address), cityID = COALESCE(@p3, cityID), countryID = COALESCE(@p4, countryID) WHERE addressID = @p0 AND profileID = @p5",
+                address.addressID, address.addressTypeID, address.address, address.cityID, address.countryID, address.profileID);
         }
     }
 }

@@ -32,6 +32,12 @@ namespace ValbeDex.Controllers
             try
             {
 
+                Client objClient = (Client)Session["ClientInfo"];
+                if (objClient == null)
+                {
+                    return new HttpStatusCodeResult(401);
+                }
+
                 var filename = string.Empty;
 
                 string folderid = Request.Form["FolderID"];
@@ -43,6 +49,7 @@ namespace ValbeDex.Controllers
                     string[] parts = Request.Form["SellerID"].ToString().Split(',');
                     sellerID = Convert.ToInt32(parts[0]);
                 }
+                sellerID = objClient.profileID;
 
 
                 int dealID = 0;
@@ -254,7 +261,7 @@ namespace ValbeDex.Controllers
             try
             {
 
-                int profileID = Convert.ToInt32(id);
+                int profileID = Convert.ToInt32(id) > 0 && Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
 
                 List<Entity.Country> objCountry = new List<Entity.Country>();
                 List<Entity.City> objCity = new List<Entity.City>();
@@ -387,7 +394,12 @@ namespace ValbeDex.Controllers
 
             Seller objPersonalInfo = new Seller();
 
-            Client objClient = new Client();
+            Client objClient = (Client)Session["ClientInfo"];
+            if (objClient == null)
+            {
+                return new HttpStatusCodeResult(401);
+            }
+            objSeller.profileID = objClient.profileID;
 
             SellerFacade facade = new SellerFacade();
             objSeller.isActive = true;

@@ -147,7 +147,7 @@ namespace ValbeDex.Controllers{
         public async Task<JsonResult> GetSellerPersonalInfo(string id)
         {
             int SellerID = 0;
-            SellerID = int.Parse(id);
+            SellerID = Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
             Profile obj = new Profile();
             try
             {
@@ -168,7 +168,7 @@ namespace ValbeDex.Controllers{
         public async Task<JsonResult> GetSellerWorkInfo(string id)
         {
             int SellerID = 0;
-            SellerID = int.Parse(id);
+            SellerID = Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
             Entity.Seller obj = new Entity.Seller();
             try
             {
@@ -188,7 +188,7 @@ namespace ValbeDex.Controllers{
         public async Task<JsonResult> GetSellerAccInfo(string id)
         {
             int SellerID = 0;
-            SellerID = int.Parse(id);
+            SellerID = Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
             Entity.Seller obj = new Entity.Seller();
             try
             {

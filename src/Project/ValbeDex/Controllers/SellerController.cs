@@ -316,6 +316,7 @@ namespace ValbeDex.Controllers
             try
             {
 
+                objSeller.profileID = ((Client)Session["ClientInfo"]).profileID;
                 result = await ClientRegistration.AddEditSellerWorkInfo(objSeller);
                 if (!isEditProfile)
                 {
@@ -343,6 +344,7 @@ namespace ValbeDex.Controllers
             try
             {
 
+                objSeller.profileID = ((Client)Session["ClientInfo"]).profileID;
                 result = await ClientRegistration.AddEditSellerAccInfo(objSeller);
                 sel = await ServiceLink.Seller.GetSellerByID(objSeller.profileID);
                 if (isReg)
@@ -371,6 +373,7 @@ namespace ValbeDex.Controllers
             try
             {
 
+                objSeller.profileID = ((Client)Session["ClientInfo"]).profileID;
                 result = await ClientRegistration.AddEditSellerInfo(objSeller);
                 if (!isEditProfile)
                 {
@@ -388,7 +391,12 @@ namespace ValbeDex.Controllers
 
         public ActionResult Registration(string id)
         {
-            int Id = Convert.ToInt32(id);
+            Entity.Client userSessionObject = (Entity.Client)Session["ClientInfo"];
+            if (userSessionObject == null)
+            {
+                return RedirectToAction("Index", "Home");
+            }
+            int Id = userSessionObject.profileID;
             Entity.Seller sel = new Entity.Seller();
             Client curClient = new Client();
             ViewBag.profileID = Id;
