@@ -318,15 +318,21 @@ namespace ValbeDex.Controllers
         {
             try
             {
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                if (userSessionObject == null)
+                {
+                    return new HttpStatusCodeResult(System.Net.HttpStatusCode.Unauthorized);
+                }
                 string fileName = string.Empty;
 
-                string FolderID = Request.Form["FolderID"];
+                string FolderID = Path.GetFileName(Request.Form["FolderID"]);
                 int sellerID = 0;
                 if (Request.Form["SellerID"] != null)
                 {
                     string[] sellerid = Request.Form["SellerID"].ToString().Split(',');
                     sellerID = Convert.ToInt32(sellerid[0]);
                 }
+                sellerID = userSessionObject.profileID;
                 int mealID = 0;
                 if (Request.Form["MealID"] != null)
                 {

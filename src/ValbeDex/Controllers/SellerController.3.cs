@@ -63,6 +63,11 @@ namespace ValbeDex.Controllers
             string filename = string.Empty;
             try
             {
+                Client userInfo = (Client)Session["ClientInfo"];
+                if (userInfo == null)
+                {
+                    return RedirectToAction("index", "Home");
+                }
                 if (Request.Files.Count > 0)
                 {
                     var files = Request.Files;
@@ -100,7 +105,7 @@ namespace ValbeDex.Controllers
                                 fileData.SaveAs(tempPath);
 
 
-                                var result = await ServiceLink.Seller.UpdateLogo(int.Parse(profileID), filename);
+                                var result = await ServiceLink.Seller.UpdateLogo(userInfo.profileID, filename);
                                 Session["logo"] = filename;
                                 Utilities.Utilitie.CreateSquareThumb(Server.MapPath("~/Uploads/banners/") + filename, Server.MapPath("~/Uploads/banners/thumb-32/") + filename, 70);
 
@@ -116,7 +121,7 @@ namespace ValbeDex.Controllers
             }
             catch (Exception ex)
             {
-
+                return new HttpStatusCodeResult(400, ex.Message);
             }
             return Json(filename);
         }

@@ -73,6 +73,7 @@ namespace ValbeDex.Controllers
         public ActionResult UploadDealPic(string FolderID)
         {
             string fileName = string.Empty;
+            FolderID = Path.GetFileName(FolderID);
 
             if (Request.Files.Count > 0)
             {
