@@ -102,8 +102,8 @@ namespace ValbeDex.Controllers
                         file.SaveAs(path);
 
                         // Upload thumbnails
-                        Utilitie.CreateSquareThumb(Server.MapPath("~/Uploads/CNICFrontPic/") + fileName, Server.MapPath("~/Uploads/ProfilePictures/thumb-70/") + fileName, 70);
-                        Utilitie.CreateSquareThumb(Server.MapPath("~/Uploads/CNICFrontPic/") + fileName, Server.MapPath("~/Uploads/ProfilePictures/thumb-200/") + fileName, 200);
+                        Utilitie.CreateSquareThumb(Server.MapPath("~/Uploads/CNICFrontPic/") + fileName, Server.MapPath("~/Uploads/CNICFrontPic/thumb-70/") + fileName, 70);
+                        Utilitie.CreateSquareThumb(Server.MapPath("~/Uploads/CNICFrontPic/") + fileName, Server.MapPath("~/Uploads/CNICFrontPic/thumb-200/") + fileName, 200);
                     }
                     return Json(fileName);
                 }

@@ -112,6 +112,8 @@ namespace ValbeDex.Tests
             Assert.Contains("\"value\":\"error\"", guest.Ajax("/Seller/GetDashboardDeals").Body);
 
             var s = Registered();
+            Assert.Equal("/", guest.Get("/Seller/Registration/" + s.Id).Location);
+            Assert.Equal("/", guest.Get("/Seller").Location);
             var again = s.Browser.Get("/Seller/Registration/" + s.Id);
             Assert.Equal(302, again.Status);
             Assert.Equal("/Seller", again.Location);
@@ -169,6 +171,14 @@ namespace ValbeDex.Tests
             Assert.Contains("\"accountNumber\":\"PK" + s.Tag, s.Browser.Ajax("/Seller/GetSellerAccInfo", ("id", id)).Body);
             Assert.Contains("\"1\"", s.Browser.Post("/Seller/SaveSellerInfo", ("profileID", id), ("isEditProfile", "true"), ("profile.lastName", "Malik")).Body);
             Assert.Contains("\"fullName\":\"Amna Malik\"", s.Browser.Ajax("/Seller/GetSellerPersonalInfo", ("id", id)).Body);
+            var other = Join();
+            Assert.Equal("true", SavePersonalInfo(new Seller { Browser = other.Browser, Id = s.Id, Email = other.Email, Tag = other.Tag }, "Eve").Body);
+            Assert.Equal("true", other.Browser.Ajax("/Seller/SaveSellerPersonalInfo", ("isEditProfile", "true"), ("User.firstName", "Eve"),
+                ("address.addressID", site.Sql("select max(addressID) from UserAddress where profileID = " + id)), ("address.address", "Elsewhere")).Body);
+            Assert.Equal("Amna|12 Lane " + s.Tag, site.Sql("select firstName, address from Profile p join UserAddress a on a.profileID = p.profileID where p.profileID = " + id));
+            Assert.Contains("ChefDetail/" + other.Id, other.Browser.Get("/Seller").Body);
+            Assert.Contains("\"1\"", other.Browser.Ajax("/Seller/SaveSellerAccInfo", ("profileID", id), ("isReg", "true"), ("bankName", "Eve")).Body);
+            Assert.Equal("HBL|Eve", site.Sql("select group_concat(bankName, '|') from (select bankName from Seller where profileID in (" + id + ", " + other.Id + ") order by profileID)"));
 
             var edit = s.Browser.Get("/Seller/EditProfile");
             Assert.Equal(200, edit.Status);
@@ -195,6 +205,10 @@ namespace ValbeDex.Tests
             Assert.Equal(400, guest.Get("/Seller/PersonalInfoForRegistration/abc").Status);
             Assert.Contains("\"profileID\":0", guest.Ajax("/Seller/GetSellerPersonalInfo", ("id", "987654321")).Body);
             Assert.Contains("\"sellerID\":0", guest.Ajax("/Seller/GetSellerWorkInfo", ("id", "987654321")).Body);
+            var s = Join();
+            Assert.Equal("/", guest.Get("/Seller/PersonalInfoForRegistration/" + s.Id).Location);
+            foreach (var action in new[] { "GetSellerPersonalInfo", "GetSellerWorkInfo", "GetSellerAccInfo" })
+                Assert.DoesNotContain(s.Email, guest.Ajax("/Seller/" + action, ("id", s.Id.ToString())).Body);
         }
 
         [Fact]
@@ -205,7 +219,7 @@ namespace ValbeDex.Tests
             var uploads = new (string action, string dir, string[] thumbs)[]
             {
                 ("UploadProfilePic", "ProfilePictures", new[] { "thumb-70", "thumb-200" }),
-                ("UploadCNICFrontPic", "CNICFrontPic", new string[0]),
+                ("UploadCNICFrontPic", "CNICFrontPic", new[] { "thumb-70", "thumb-200" }),
                 ("UploadCNICBackPic", "CNICBackPic", new[] { "thumb-70", "thumb-200" }),
                 ("UploadLogoPic", "Logo", new[] { "thumb-70", "thumb-200" }),
                 ("UploadLogo", "banners", new[] { "thumb-32" }),
@@ -227,10 +241,15 @@ namespace ValbeDex.Tests
                     Assert.True(File.Exists(Path.Combine(dir, thumb, name)), u.action + " " + thumb);
                 if (u.action == "UploadProfilePic")
                     Assert.Equal(70, PngWidth(Path.Combine(dir, "thumb-70", name)));
-                if (u.action == "UploadCNICFrontPic")
-                    Assert.True(File.Exists(Path.Combine(site.SitePath, "uploads", "ProfilePictures", "thumb-70", name)));
                 if (u.action == "UploadLogo")
                     Assert.Equal(name, site.Sql("select logo from Seller where profileID = " + s.Id));
+            }
+            foreach (var (action, dir) in new[] { ("UploadMealGallery", "Product"), ("UploadDealPic", "Deal") })
+            {
+                Assert.Equal(200, s.Browser.Upload("/Seller/" + action, "files", "up.png", Png, ("FolderID", "../Up" + s.Tag)).Status);
+                Assert.False(Directory.Exists(Path.Combine(site.SitePath, "uploads", "Up" + s.Tag)), action);
+                Assert.True(Directory.Exists(Path.Combine(site.SitePath, "uploads", dir, "Up" + s.Tag)), action);
+                Assert.Equal(401, site.Browser().Upload("/Seller/" + action.Replace("DealPic", "DealGallery"), "files", "g.png", Png, ("SellerID", s.Id.ToString())).Status);
             }
         }
 
@@ -253,7 +272,9 @@ namespace ValbeDex.Tests
                 Assert.True(page.Body == "\"\"" || page.Body == "", action + ": " + page.Body);
                 Assert.Empty(Directory.GetFiles(Path.Combine(site.SitePath, "uploads"), "*" + file, SearchOption.AllDirectories));
             }
+            Join().Browser.Upload("/Seller/UploadLogo", "file", "b.png", Png, ("profileID", s.Id.ToString()));
             Assert.Equal("", site.Sql("select ifnull(logo, '') from Seller where profileID = " + s.Id));
+            Assert.Equal(400, s.Browser.Upload("/Seller/UploadLogo", "file", "broken.png", text).Status);
             // .jpeg is on the profile picture's list, not on the logo's.
             Assert.EndsWith("a.jpeg\"", s.Browser.Upload("/Seller/UploadProfilePic", "file", "a.jpeg", Png).Body);
             Assert.Equal("\"\"", s.Browser.Upload("/Seller/UploadLogo", "file", "a.jpeg", Png, ("profileID", s.Id.ToString())).Body);
