@@ -137,7 +137,7 @@ namespace ValbeDex.Controllers
                 orderSearch.SortColumn = "featureRequestID";
                 orderSearch.SearchedFilterText = request.Search.Value;
 
-                int ID = string.IsNullOrEmpty(profileID) ? 0 : int.Parse(profileID);
+                int ID = Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
 
                 DataTableSorting sortDetails = request.Columns
                                               .Where(x => x.Sort != null)
@@ -199,6 +199,7 @@ namespace ValbeDex.Controllers
 
             try
             {
+                profileID = ((Client)Session["ClientInfo"]).profileID;
                 result = await ServiceLink.FeaturedUser.AddFeatureRequest(profileID, sDate, eDate, note, amount);
             }
             catch (Exception ex)
