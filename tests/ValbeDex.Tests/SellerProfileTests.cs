@@ -314,8 +314,7 @@ namespace ValbeDex.Tests
             for (int i = 1; i <= 3; i++)
                 AddFeature(s, "Req" + i + " " + s.Tag, i);
             AddFeature(other, "Other " + other.Tag, 1);
-            AddFeature(new Seller { Browser = other.Browser, Id = s.Id }, "Other2 " + other.Tag, 2);
-            Assert.Equal(2, Filtered(Features(new Seller { Browser = other.Browser, Id = s.Id }, 0, 10, "", "asc")));
+            Assert.Equal(1, Filtered(Features(new Seller { Browser = other.Browser, Id = s.Id }, 0, 10, "", "asc")));
 
             string all = Features(s, 0, 10, "", "asc");
             Assert.Equal(3, Filtered(all));

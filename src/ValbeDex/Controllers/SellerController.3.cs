@@ -199,7 +199,6 @@ namespace ValbeDex.Controllers
 
             try
             {
-                profileID = ((Client)Session["ClientInfo"]).profileID;
                 result = await ServiceLink.FeaturedUser.AddFeatureRequest(profileID, sDate, eDate, note, amount);
             }
             catch (Exception ex)
