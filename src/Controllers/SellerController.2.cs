@@ -270,6 +270,10 @@ namespace ValbeDex.Controllers
                 }
 
                 var orderFacade = new OrderFacade();
+                if (orderFacade.GetOrderByID(orderStatus.orderID.Value, Models.Utilities.getConnectionString()).sellerProfileID != client.profileID)
+                {
+                    return new HttpStatusCodeResult(400);
+                }
                 orderFacade.InsertOrderStatus(orderStatus.orderID.Value, orderStatus.orderStatusTypeID.Value, client.profileID, Models.Utilities.getConnectionString());
                 orderFacade.UpdatExistingOrderStatus(orderStatus.orderID.Value, orderStatus.orderStatusTypeID.Value, Models.Utilities.getConnectionString());
 
@@ -472,13 +476,18 @@ namespace ValbeDex.Controllers
         {
             try
             {
-                if (Session["ClientInfo"] != null)
+                Client user = (Client)Session["ClientInfo"];
+                if (user == null)
                 {
-                    Client user = (Client)Session["ClientInfo"];
+                    return new HttpStatusCodeResult(401);
                 }
 
 
                 var facade = new PackageFacade();
+                if (obj.Package.SellerID != user.profileID || (obj.Package.PackageID > 0 && facade.GetPackageByID(obj.Package.PackageID, Models.Utilities.getConnectionString()).SellerID != user.profileID))
+                {
+                    return new HttpStatusCodeResult(400);
+                }
                 //if Update Existing record
                 if (obj.Package.PackageID > 0)
                 {

@@ -65,13 +65,18 @@ namespace ValbeDex.Controllers
             DataTablesResponse response = DataTablesResponse.Create(request, "");
             try
             {
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                if (userSessionObject == null)
+                {
+                    return RedirectToAction("index", "Home");
+                }
                 OrderSearchModel orderSearch = new OrderSearchModel();
                 orderSearch.PageNumber = (request.Start / request.Length) + 1;
                 orderSearch.PageSize = request.Length;
                 orderSearch.SortColumn = "displayTitle";
                 orderSearch.SearchedFilterText = request.Search.Value;
                 orderSearch.buyerID = string.IsNullOrEmpty(buyerID) ? 0 : Int32.Parse(buyerID);
-                orderSearch.sellerID = string.IsNullOrEmpty(sellerID) ? 0 : Int32.Parse(sellerID);
+                orderSearch.sellerID = userSessionObject.profileID;
                 orderSearch.ratingID = string.IsNullOrEmpty(ratingID) ? 0 : Int32.Parse(ratingID);
 
                 orderSearch.OrderStatusID = string.IsNullOrEmpty(statusID) ? 0 : Int32.Parse(statusID);
@@ -146,12 +151,17 @@ namespace ValbeDex.Controllers
             DataTablesResponse response = DataTablesResponse.Create(request, "");
             try
             {
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                if (userSessionObject == null)
+                {
+                    return RedirectToAction("index", "Home");
+                }
                 NoticeSearchModel orderSearch = new NoticeSearchModel();
                 orderSearch.PageNumber = (request.Start / request.Length) + 1;
                 orderSearch.PageSize = request.Length;
                 orderSearch.SortColumn = "displayTitle";
                 orderSearch.SearchedFilterText = request.Search.Value;
-                int ID = string.IsNullOrEmpty(profileID) ? 0 : Int32.Parse(profileID);
+                int ID = userSessionObject.profileID;
                 var sortDetails = request.Columns.Where(x => x.Sort != null).Select(y => new DataTableSorting
                 {
                     Direction = y.Sort.Direction == SortDirection.Ascending ? 0 : 1,

@@ -292,11 +292,13 @@ namespace ValbeDex.Controllers
         {
             try
             {
-                if (Session["ClientInfo"] != null)
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                if (userSessionObject == null || (obj.mealID > 0 && new MealFacade().GetMealByID(obj.mealID.Value, Utilities.getConnectionString()).profileID != userSessionObject.profileID))
                 {
-                    Client userSessionObject = (Client)Session["ClientInfo"];
-                    obj.modifiedBy = userSessionObject.profileID;
+                    return new HttpStatusCodeResult(System.Net.HttpStatusCode.Unauthorized);
                 }
+                obj.modifiedBy = userSessionObject.profileID;
+                obj.profileID = userSessionObject.profileID;
                 if (Request.Form["category"] != null)
                     obj.category = Request.Form["category"];
                 if (obj.mealID > 0)
@@ -413,7 +415,12 @@ namespace ValbeDex.Controllers
         {
             try
             {
-                var model = new MealFacade().DeleteMealGalleryItem(id, Utilities.getConnectionString());
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                if (userSessionObject == null)
+                {
+                    return new HttpStatusCodeResult(System.Net.HttpStatusCode.Unauthorized);
+                }
+                var model = new MealFacade().GetGalleryItemOwnerID(id, Utilities.getConnectionString()) == userSessionObject.profileID && new MealFacade().DeleteMealGalleryItem(id, Utilities.getConnectionString());
                 return Json(model);
             }
             catch (Exception ex)
@@ -487,11 +494,13 @@ namespace ValbeDex.Controllers
         {
             try
             {
-                if (Session["ClientInfo"] != null)
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                if (userSessionObject == null || (obj.dealID > 0 && new DealFacade().GetDealByID(obj.dealID.Value, Utilities.getConnectionString()).profileID != userSessionObject.profileID))
                 {
-                    Client userSessionObject = (Client)Session["ClientInfo"];
-                    obj.modifiedBy = userSessionObject.profileID;
+                    return new HttpStatusCodeResult(System.Net.HttpStatusCode.Unauthorized);
                 }
+                obj.modifiedBy = userSessionObject.profileID;
+                obj.profileID = userSessionObject.profileID;
 
                 DealFacade df = new DealFacade();
                 if (Request.Form["category"] != null)

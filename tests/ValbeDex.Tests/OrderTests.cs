@@ -242,6 +242,7 @@ public class OrderTests
         Assert.Contains(Ok, J(s, "/Home/MarkNoitceRead", ("id", First(grid, "notificationID")), ("isSeller", "true")));
         Assert.Contains("\"isRead\":true", Grid(s, SellerNotices, owner, note));
         Assert.Contains(No, J(s, "/Home/MarkNoitceRead", ("id", "987654"), ("isSeller", "true")));
+        Assert.DoesNotContain(note, Grid(buyer.B, SellerNotices, owner, note));
     }
 
     [Fact]
@@ -318,6 +319,8 @@ public class OrderTests
         var stranger = site.Browser();
         Assert.Equal(401, stranger.Get("/Seller/MyOrder").Status);
         Assert.Equal(401, Status(stranger, recent, "7").Status);
+        Assert.Equal(400, Status(other.B, recent, "7").Status);
+        Assert.Contains("\"recordsFiltered\":0", Grid(other.B, SellerGrid, owner));
         Assert.Equal(400, Status(s, "987654", "7").Status);
         Assert.Equal("1", site.Sql("select orderStatusID from Orders where orderID = " + recent));
         Assert.Equal("0", site.Sql("select count(*) from OrderStatusHistory where orderID = 987654"));

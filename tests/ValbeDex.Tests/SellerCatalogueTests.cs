@@ -142,6 +142,14 @@ namespace ValbeDex.Tests
             Assert.Contains("\"0\"", seller.Ajax("/Seller/MarkActiveMeal", ("id", "999999"), ("isActive", "true")).Body);
 
             string galleryID = site.Sql("select galleryID from Gallery where mealID = " + mealID);
+            var other = Seller(out int otherID);
+            Assert.Contains("\"0\"", other.Ajax("/Seller/AddNewMeal", ("mealID", mealID), ("profileID", otherID.ToString()), ("title", "Stolen")).Body);
+            Assert.Contains("\"0\"", other.Ajax("/Seller/MarkSpecialityMeal", ("id", mealID), ("isActive", "false")).Body);
+            Assert.Equal(401, other.Ajax("/Seller/CreateFoodItem", ("mealID", mealID), ("title", "Stolen")).Status);
+            Assert.Equal(401, site.Browser().Ajax("/Seller/CreateFoodItem", ("mealID", mealID), ("profileID", profileID.ToString()), ("title", "Stolen")).Status);
+            Assert.Equal("false", other.Ajax("/Seller/RemoveMealFileFromServer", ("id", galleryID)).Body);
+            Assert.Equal("false", other.Ajax("/Seller/DeleteMeal", ("id", mealID)).Body);
+            Assert.Equal("Nihari " + u + "|1|0|0", site.Sql("select title, isSpeciality, isDeleted, (select isDeleted from Gallery where galleryID = " + galleryID + ") from Meal where mealID = " + mealID));
             Assert.Equal("true", seller.Ajax("/Seller/RemoveMealFileFromServer", ("id", galleryID)).Body);
             Assert.Equal("[]", seller.Get("/Seller/GetMealGallery/" + mealID).Body);
             Assert.Equal("true", seller.Ajax("/Seller/DeleteMeal", ("id", mealID)).Body);
@@ -220,6 +228,13 @@ namespace ValbeDex.Tests
             Assert.Contains("\"0\"", seller.Ajax("/Seller/MarkActiveDeal", ("id", "999999"), ("isActive", "false")).Body);
             Assert.Equal("true", seller.Ajax("/Seller/DeleteDeal", ("id", gamma)).Body);
             Assert.Equal("false", seller.Ajax("/Seller/DeleteDeal", ("id", "999999")).Body);
+            var other = Seller(out int otherID);
+            foreach (string path in new[] { "/Seller/Create", "/Seller/CreateDeal" })
+                Assert.Equal("", other.Ajax(path, ("dealID", beta), ("profileID", otherID.ToString()), ("title", "Stolen")).Body);
+            Assert.Equal(401, site.Browser().Ajax("/Seller/CreateFoodDeal", ("dealID", beta), ("title", "Stolen"), ("MealItemIds", "")).Status);
+            Assert.Contains("\"0\"", other.Ajax("/Seller/MarkActiveDeal", ("id", beta), ("isActive", "true")).Body);
+            Assert.Equal("false", other.Ajax("/Seller/DeleteDeal", ("id", beta)).Body);
+            Assert.Equal("Beta " + u + "|0|0", site.Sql("select title, isActive, isDeleted from Deal where dealID = " + beta));
             string found = buyer.Get("/Home/DiscoverFoodsResults?term=" + u).Body;
             Assert.Contains("Alpha " + u, found);
             Assert.DoesNotContain("Beta " + u, found);
@@ -227,6 +242,7 @@ namespace ValbeDex.Tests
             Assert.Equal(new[] { "Beta " + u, "Alpha " + u }, Titles(seller.Ajax("/Seller/GetDealItems", Grid(0, 10, "", 1, "desc", fields))));
 
             seller.Upload("/Seller/UploadDealGallery", "files", "x.png", Png, ("SellerID", profileID.ToString()), ("DealID", beta));
+            Assert.Equal("false", other.Ajax("/Seller/RemoveDealFileFromServer", ("id", site.Sql("select galleryID from Gallery where dealID = " + beta))).Body);
             Assert.Equal("true", seller.Ajax("/Seller/RemoveDealFileFromServer", ("id", site.Sql("select galleryID from Gallery where dealID = " + beta))).Body);
             Assert.Equal("[]", seller.Get("/Seller/GetDealGallery/" + beta).Body);
         }
@@ -260,6 +276,14 @@ namespace ValbeDex.Tests
             Assert.Contains("name=\"packageDetails[6].MealTime5array\" value=\"13\"", page);
             Assert.Contains("/Seller/AddEditWeeklyPackage/" + packageID, seller.Get("/Seller/Packages").Body);
             Assert.Contains("Office week " + u, site.Browser().Get("/Home/PackageResult?PackageType=1&term=" + u).Body);
+
+            var other = Seller(out int otherID);
+            Assert.Equal(400, other.Ajax("/Seller/SaveMonthlyPackage", ("Package.PackageID", packageID), ("Package.SellerID", otherID.ToString()), ("Package.title", "Stolen")).Status);
+            Assert.Equal(401, site.Browser().Ajax("/Seller/SaveWeeklyPackage", ("Package.PackageID", packageID), ("Package.SellerID", profileID.ToString()), ("Package.title", "Stolen")).Status);
+            string mine = other.Ajax("/Seller/SaveWeeklyPackage", PackageForm(otherID, "1", "Other " + u, "packageDetails")).Body;
+            string day = site.Sql("select min(PackageDetailID) from PackageDetail where PackageID = " + packageID);
+            other.Ajax("/Seller/SaveWeeklyPackage", ("Package.PackageID", mine), ("Package.SellerID", otherID.ToString()), ("packageDetails[0].PackageDetailID", day), ("packageDetails[0].MealTime1array", "9"));
+            Assert.Equal("Office week " + u + "|11,12", site.Sql("select title, (select MealTime1 from PackageDetail where PackageDetailID = " + day + ") from Package where PackageID = " + packageID));
         }
 
         [Fact]

@@ -104,6 +104,13 @@ namespace ServiceLink.Facade
             return gallery.galleryID;
         }
 
+        /// <summary>The profile whose meal or deal the picture belongs to; 0 when there is none.</summary>
+        public int GetGalleryItemOwnerID(int galleryID, string conn)
+        {
+            return Db.Scalar<int>(@"SELECT IFNULL(m.profileID, d.profileID) FROM Gallery g LEFT JOIN Meal m ON m.mealID = g.mealID
+                LEFT JOIN Deal d ON d.dealID = g.dealID WHERE g.galleryID = @p0", galleryID);
+        }
+
         public bool DeleteMealGalleryItem(int galleryID, string conn)
         {
             return Db.Execute("UPDATE Gallery SET isDeleted = 1 WHERE galleryID = @p0", galleryID) > 0;

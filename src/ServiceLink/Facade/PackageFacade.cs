@@ -82,8 +82,8 @@ namespace ServiceLink.Facade
         public int UpdatePackageDetail(PackageDetail detail, string conn)
         {
             return Db.Execute(@"UPDATE PackageDetail SET Week = @p1, MealTime1 = @p2, MealTime2 = @p3, MealTime3 = @p4, MealTime4 = @p5, MealTime5 = @p6
-                WHERE PackageDetailID = @p0",
-                detail.PackageDetailID, detail.Week, detail.MealTime1, detail.MealTime2, detail.MealTime3, detail.MealTime4, detail.MealTime5);
+                WHERE PackageDetailID = @p0 AND PackageID = @p7",
+                detail.PackageDetailID, detail.Week, detail.MealTime1, detail.MealTime2, detail.MealTime3, detail.MealTime4, detail.MealTime5, detail.PackageID);
         }
 
         public int UpdatePackageSubscriptionProfileID(int subscriptionID, int profileID, string conn)

@@ -214,14 +214,15 @@ namespace ValbeDex.Controllers
             string adminName = string.Empty;
             string mealImage = string.Empty;
 
-            Client ClientInfo = new Client();
+            Client ClientInfo = (Client)Session["ClientInfo"];
 
-            if (Session["ClientInfo"] != null)
+            if (ClientInfo == null || (obj.dealID > 0 && (await ServiceLink.Deal.GetDealByID(obj.dealID.Value)).profileID != ClientInfo.profileID))
             {
-                ClientInfo = (Client)Session["ClientInfo"];
-                obj.modifiedBy = ClientInfo.profileID;
-                adminName = ClientInfo.username;
+                return result;
             }
+            obj.modifiedBy = ClientInfo.profileID;
+            obj.profileID = ClientInfo.profileID;
+            adminName = ClientInfo.username;
 
 
             try

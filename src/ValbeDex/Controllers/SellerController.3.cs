@@ -126,13 +126,18 @@ namespace ValbeDex.Controllers
             var response = DataTablesResponse.Create(request, "");
             try
             {
+                Client userInfo = (Client)Session["ClientInfo"];
+                if (userInfo == null)
+                {
+                    return RedirectToAction("index", "Home");
+                }
                 SellerSearchModel orderSearch = new SellerSearchModel();
                 orderSearch.PageNumber = (request.Start / request.Length) + 1;
                 orderSearch.PageSize = request.Length;
                 orderSearch.SortColumn = "featureRequestID";
                 orderSearch.SearchedFilterText = request.Search.Value;
 
-                int ID = string.IsNullOrEmpty(profileID) ? 0 : int.Parse(profileID);
+                int ID = userInfo.profileID;
 
                 DataTableSorting sortDetails = request.Columns
                                               .Where(x => x.Sort != null)
@@ -298,11 +303,13 @@ namespace ValbeDex.Controllers
         [HttpPost]
         public async Task<JsonResult> AddNewMeal(Entity.Meal obj, List<Gallery> gallery)
         {
-            if (Session["ClientInfo"] != null)
+            Client userInfo = (Client)Session["ClientInfo"];
+            if (userInfo == null || (obj.mealID > 0 && (await ServiceLink.Meal.GetMealByID(obj.mealID.Value)).profileID != userInfo.profileID))
             {
-                Client userInfo = (Client)Session["ClientInfo"];
-                obj.modifiedBy = userInfo.profileID;
+                return Json(new { data = "0" });
             }
+            obj.modifiedBy = userInfo.profileID;
+            obj.profileID = userInfo.profileID;
 
             #region Multiple Item Handling
             if (gallery != null)
@@ -464,7 +471,7 @@ namespace ValbeDex.Controllers
             obj.isActive = isActive;
             try
             {
-                result = await ServiceLink.Meal.MarkMealActive(obj);
+                result = (await ServiceLink.Meal.GetMealByID(MealID)).profileID == obj.modifiedBy ? await ServiceLink.Meal.MarkMealActive(obj) : "0";
             }
             catch (Exception ex)
             {
@@ -494,7 +501,7 @@ namespace ValbeDex.Controllers
             obj.isFeature = isActive;
             try
             {
-                result = await ServiceLink.Meal.MarkMealFeatured(obj);
+                result = (await ServiceLink.Meal.GetMealByID(MealID)).profileID == obj.modifiedBy ? await ServiceLink.Meal.MarkMealFeatured(obj) : "0";
             }
             catch (Exception ex)
             {
@@ -523,7 +530,7 @@ namespace ValbeDex.Controllers
             obj.isSpeciality = isActive;
             try
             {
-                result = await ServiceLink.Meal.MarkMealSpeciality(obj);
+                result = (await ServiceLink.Meal.GetMealByID(MealID)).profileID == obj.modifiedBy ? await ServiceLink.Meal.MarkMealSpeciality(obj) : "0";
             }
             catch (Exception ex)
             {
@@ -599,7 +606,7 @@ namespace ValbeDex.Controllers
             obj.isActive = isActive;
             try
             {
-                result = await ServiceLink.Deal.MarkDealActive(obj);
+                result = (await ServiceLink.Deal.GetDealByID(DealID)).profileID == ClientInfo.profileID ? await ServiceLink.Deal.MarkDealActive(obj) : "0";
             }
             catch (Exception ex)
             {

@@ -147,8 +147,13 @@ namespace ValbeDex.Controllers
         {
             try
             {
+                Client objClient = (Client)Session["ClientInfo"];
+                if (objClient == null)
+                {
+                    return new HttpStatusCodeResult(401);
+                }
 
-                bool delete = new MealFacade().DeleteMealGalleryItem(id, Models.Utilities.getConnectionString());
+                bool delete = new MealFacade().GetGalleryItemOwnerID(id, Models.Utilities.getConnectionString()) == objClient.profileID && new MealFacade().DeleteMealGalleryItem(id, Models.Utilities.getConnectionString());
                 return Json(delete);
             }
             catch (Exception ex)
@@ -162,7 +167,12 @@ namespace ValbeDex.Controllers
         {
             try
             {
-                var ok = new MealFacade().DeleteMeal(id, Models.Utilities.getConnectionString());
+                Client objClient = (Client)Session["ClientInfo"];
+                if (objClient == null)
+                {
+                    return new HttpStatusCodeResult(401);
+                }
+                var ok = new MealFacade().GetMealByID(id, Models.Utilities.getConnectionString()).profileID == objClient.profileID && new MealFacade().DeleteMeal(id, Models.Utilities.getConnectionString());
                 return Json(ok);
 
             }
@@ -177,8 +187,13 @@ namespace ValbeDex.Controllers
         {
             try
             {
+                Client objClient = (Client)Session["ClientInfo"];
+                if (objClient == null)
+                {
+                    return new HttpStatusCodeResult(401);
+                }
 
-                var ok = new DealFacade().DeleteDeal(id, Models.Utilities.getConnectionString());
+                var ok = new DealFacade().GetDealByID(id, Models.Utilities.getConnectionString()).profileID == objClient.profileID && new DealFacade().DeleteDeal(id, Models.Utilities.getConnectionString());
                 return Json(ok);
             }
             catch (Exception ex)

@@ -119,13 +119,14 @@ namespace ValbeDex.Controllers{
             string adminName = string.Empty;
             string mealImage = string.Empty;
             
-            if (Session["ClientInfo"] != null)
+            Client ClientInfo = (Client)Session["ClientInfo"];
+            if (ClientInfo == null || (obj.dealID > 0 && (await ServiceLink.Deal.GetDealByID(obj.dealID.Value)).profileID != ClientInfo.profileID))
             {
-
-                Client ClientInfo = (Client)Session["ClientInfo"];
-                obj.modifiedBy = ClientInfo.profileID;
-                 adminName = ClientInfo.firstName +" "+ClientInfo.lastName;
+                return result;
             }
+            obj.modifiedBy = ClientInfo.profileID;
+            obj.profileID = ClientInfo.profileID;
+            adminName = ClientInfo.firstName +" "+ClientInfo.lastName;
             try
             {
             result = await ServiceLink.Deal.AddEditDeal(obj,adminName);

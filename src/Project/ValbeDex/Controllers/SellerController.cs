@@ -31,9 +31,14 @@ namespace ValbeDex.Controllers
             {
                 
                 PackageFacade mobj = new PackageFacade();
-                if (Session["ClientInfo"] != null)
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                if (userSessionObject == null)
                 {
-                    Client userSessionObject = (Client)Session["ClientInfo"];                   
+                    return new HttpStatusCodeResult(401);
+                }
+                if (obj.Package.SellerID != userSessionObject.profileID || (obj.Package.PackageID > 0 && mobj.GetPackageByID(obj.Package.PackageID, Models.Utilities.getConnectionString()).SellerID != userSessionObject.profileID))
+                {
+                    return new HttpStatusCodeResult(400);
                 }
                
                 if (obj.Package.PackageID > 0)
