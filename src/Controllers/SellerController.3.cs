@@ -85,7 +85,7 @@ namespace ValbeDex.Controllers
                 {
                     Direction = y.Sort.Direction == SortDirection.Ascending ? 0 : 1,
                     Column = y.Field
-                }).SingleOrDefault();
+                }).FirstOrDefault();
 
                 if (sortDetails != null)
                 {
@@ -166,7 +166,7 @@ namespace ValbeDex.Controllers
                 {
                     Direction = y.Sort.Direction == SortDirection.Ascending ? 0 : 1,
                     Column = y.Field
-                }).SingleOrDefault();
+                }).FirstOrDefault();
 
                 if (sortDetails != null)
                 {

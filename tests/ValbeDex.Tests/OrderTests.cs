@@ -321,6 +321,7 @@ public class OrderTests
         Assert.Equal(401, Status(stranger, recent, "7").Status);
         Assert.Equal(400, Status(other.B, recent, "7").Status);
         Assert.Contains("\"recordsFiltered\":0", Grid(other.B, SellerGrid, owner));
+        Assert.Contains("\"recordsFiltered\":2", J(s, SellerGrid, ("draw", "1"), ("start", "0"), ("length", "9"), ("search[value]", ""), ("columns[0][data]", "a"), ("columns[1][data]", "b"), ("order[0][column]", "0"), ("order[1][column]", "1")));
         Assert.Equal(400, Status(s, "987654", "7").Status);
         Assert.Equal("1", site.Sql("select orderStatusID from Orders where orderID = " + recent));
         Assert.Equal("0", site.Sql("select count(*) from OrderStatusHistory where orderID = 987654"));

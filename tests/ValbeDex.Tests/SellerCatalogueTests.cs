@@ -235,6 +235,9 @@ namespace ValbeDex.Tests
             Assert.Contains("\"0\"", other.Ajax("/Seller/MarkActiveDeal", ("id", beta), ("isActive", "true")).Body);
             Assert.Equal("false", other.Ajax("/Seller/DeleteDeal", ("id", beta)).Body);
             Assert.Equal("Beta " + u + "|0|0", site.Sql("select title, isActive, isDeleted from Deal where dealID = " + beta));
+            var two = Grid(0, 10, "", 1, "desc", fields).Concat(new[] { ("order[1][column]", "2"), ("order[1][dir]", "asc") }).ToArray();
+            Assert.Equal(2, Filtered(seller.Ajax("/Seller/GetDealItems", two)));
+            Assert.Equal(1, Filtered(seller.Ajax("/Seller/GetMealItems", two)));
             string found = buyer.Get("/Home/DiscoverFoodsResults?term=" + u).Body;
             Assert.Contains("Alpha " + u, found);
             Assert.DoesNotContain("Beta " + u, found);

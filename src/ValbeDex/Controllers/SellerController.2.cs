@@ -46,7 +46,7 @@ namespace ValbeDex.Controllers
                 {
                     Direction = y.Sort.Direction == DataTables.AspNet.Core.SortDirection.Ascending ? 0 : 1,
                     Column = y.Field
-                }).SingleOrDefault();
+                }).FirstOrDefault();
 
 
                 if (sortDetails != null)

@@ -142,7 +142,7 @@ namespace ValbeDex.Controllers
                 DataTableSorting sortDetails = request.Columns
                                               .Where(x => x.Sort != null)
                                               .Select(y => new DataTableSorting { Direction = y.Sort.Direction == DataTables.AspNet.Core.SortDirection.Ascending ? Entity.SortDirection.Ascending : Entity.SortDirection.Descending, Column = y.Field })
-                                              .SingleOrDefault();
+                                              .FirstOrDefault();
 
                 if (sortDetails != null)
                 {

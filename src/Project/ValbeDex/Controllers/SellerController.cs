@@ -509,7 +509,7 @@ namespace ValbeDex.Controllers
                 MealSearch.SearchedFilterText = request.Search.Value;
                 DataTableSorting sortDetails = request.Columns.Where(x => x.Sort != null)
                .Select(y => new DataTableSorting { Direction = y.Sort.Direction == SortDirection.Ascending ? 0 : 1, Column = y.Field })
-                .SingleOrDefault();
+                .FirstOrDefault();
                 if (sortDetails != null)
                 {
                     switch (sortDetails.Column)
