@@ -150,6 +150,9 @@ namespace ValbeDex.Tests
             Assert.Equal("false", other.Ajax("/Seller/RemoveMealFileFromServer", ("id", galleryID)).Body);
             Assert.Equal("false", other.Ajax("/Seller/DeleteMeal", ("id", mealID)).Body);
             Assert.Equal("Nihari " + u + "|1|0|0", site.Sql("select title, isSpeciality, isDeleted, (select isDeleted from Gallery where galleryID = " + galleryID + ") from Meal where mealID = " + mealID));
+            site.Sql("create trigger refuse" + u + " before insert on Meal when new.title = 'Refused " + u + "' begin select raise(abort, 'meal refused'); end");
+            Assert.Contains("meal refused", seller.Ajax("/Seller/AddNewMeal", ("mealID", "0"), ("title", "Refused " + u)).Body);
+            site.Sql("drop trigger refuse" + u);
             Assert.Equal("true", seller.Ajax("/Seller/RemoveMealFileFromServer", ("id", galleryID)).Body);
             Assert.Equal("[]", seller.Get("/Seller/GetMealGallery/" + mealID).Body);
             Assert.Equal("true", seller.Ajax("/Seller/DeleteMeal", ("id", mealID)).Body);

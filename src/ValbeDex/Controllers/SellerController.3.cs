@@ -445,7 +445,7 @@ namespace ValbeDex.Controllers
             }
             catch (Exception ex)
             {
-
+                result = ex.Message;
             }
 
             var jsonResult = Json(new { data = result });
