@@ -131,18 +131,23 @@ namespace ValbeDex.Controllers
             var response = DataTablesResponse.Create(request, "");
             try
             {
+                Client userInfo = (Client)Session["ClientInfo"];
+                if (userInfo == null)
+                {
+                    return RedirectToAction("index", "Home");
+                }
                 SellerSearchModel orderSearch = new SellerSearchModel();
                 orderSearch.PageNumber = (request.Start / request.Length) + 1;
                 orderSearch.PageSize = request.Length;
                 orderSearch.SortColumn = "featureRequestID";
                 orderSearch.SearchedFilterText = request.Search.Value;
 
-                int ID = Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
+                int ID = userInfo.profileID;
 
                 DataTableSorting sortDetails = request.Columns
                                               .Where(x => x.Sort != null)
                                               .Select(y => new DataTableSorting { Direction = y.Sort.Direction == DataTables.AspNet.Core.SortDirection.Ascending ? Entity.SortDirection.Ascending : Entity.SortDirection.Descending, Column = y.Field })
-                                              .SingleOrDefault();
+                                              .FirstOrDefault();
 
                 if (sortDetails != null)
                 {
@@ -303,11 +308,13 @@ namespace ValbeDex.Controllers
         [HttpPost]
         public async Task<JsonResult> AddNewMeal(Entity.Meal obj, List<Gallery> gallery)
         {
-            if (Session["ClientInfo"] != null)
+            Client userInfo = (Client)Session["ClientInfo"];
+            if (userInfo == null || (obj.mealID > 0 && (await ServiceLink.Meal.GetMealByID(obj.mealID.Value)).profileID != userInfo.profileID))
             {
-                Client userInfo = (Client)Session["ClientInfo"];
-                obj.modifiedBy = userInfo.profileID;
+                return Json(new { data = "0" });
             }
+            obj.modifiedBy = userInfo.profileID;
+            obj.profileID = userInfo.profileID;
 
             #region Multiple Item Handling
             if (gallery != null)
@@ -443,7 +450,7 @@ namespace ValbeDex.Controllers
             }
             catch (Exception ex)
             {
-
+                result = ex.Message;
             }
 
             var jsonResult = Json(new { data = result });
@@ -469,7 +476,7 @@ namespace ValbeDex.Controllers
             obj.isActive = isActive;
             try
             {
-                result = await ServiceLink.Meal.MarkMealActive(obj);
+                result = (await ServiceLink.Meal.GetMealByID(MealID)).profileID == obj.modifiedBy ? await ServiceLink.Meal.MarkMealActive(obj) : "0";
             }
             catch (Exception ex)
             {
@@ -499,7 +506,7 @@ namespace ValbeDex.Controllers
             obj.isFeature = isActive;
             try
             {
-                result = await ServiceLink.Meal.MarkMealFeatured(obj);
+                result = (await ServiceLink.Meal.GetMealByID(MealID)).profileID == obj.modifiedBy ? await ServiceLink.Meal.MarkMealFeatured(obj) : "0";
             }
             catch (Exception ex)
             {
@@ -528,7 +535,7 @@ namespace ValbeDex.Controllers
             obj.isSpeciality = isActive;
             try
             {
-                result = await ServiceLink.Meal.MarkMealSpeciality(obj);
+                result = (await ServiceLink.Meal.GetMealByID(MealID)).profileID == obj.modifiedBy ? await ServiceLink.Meal.MarkMealSpeciality(obj) : "0";
             }
             catch (Exception ex)
             {
@@ -604,7 +611,7 @@ namespace ValbeDex.Controllers
             obj.isActive = isActive;
             try
             {
-                result = await ServiceLink.Deal.MarkDealActive(obj);
+                result = (await ServiceLink.Deal.GetDealByID(DealID)).profileID == ClientInfo.profileID ? await ServiceLink.Deal.MarkDealActive(obj) : "0";
             }
             catch (Exception ex)
             {
