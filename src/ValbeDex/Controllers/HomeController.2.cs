@@ -81,8 +81,10 @@ namespace ValbeDex.Controllers
                 }
 
                 String FbAppID = ConfigurationManager.AppSettings["FacebookAppID"];
+                String FbAppKey = ConfigurationManager.AppSettings["FacebookAppSecret"];
 
                 string gglAppID = ConfigurationManager.AppSettings["ClientID"];
+                string gglAppKey = ConfigurationManager.AppSettings["ClientSecret"];
 
                 ViewBag.CountryID = countryID;
                 ViewBag.Currency = currency;
@@ -94,8 +96,10 @@ namespace ValbeDex.Controllers
                 ViewBag.username = username;
                 ViewBag.isSeller = isSeller;
                 ViewBag.fbAppID = FbAppID;
+                ViewBag.fbAppKey = FbAppKey;
 
                 ViewBag.gglAppID = gglAppID;
+                ViewBag.gglAppKey = gglAppKey;
                 ViewBag.ListCountries = objCountry;
 
 

@@ -60,10 +60,14 @@ namespace ValbeDex.Controllers
             ViewBag.isSeller = isSeller;
 
             string FbAppID = ConfigurationManager.AppSettings["FacebookAppID"];
+            string FbAppKey = ConfigurationManager.AppSettings["FacebookAppSecret"];
             ViewBag.fbAppID = FbAppID;
+            ViewBag.fbAppKey = FbAppKey;
 
             string gglAppID = ConfigurationManager.AppSettings["ClientID"];
+            string gglAppKey = ConfigurationManager.AppSettings["ClientSecret"];
             ViewBag.gglAppID = gglAppID;
+            ViewBag.gglAppKey = gglAppKey;
 
             #endregion
 
@@ -116,10 +120,14 @@ namespace ValbeDex.Controllers
             ViewBag.isSeller = isSeller;
 
             string FbAppID = ConfigurationManager.AppSettings["FacebookAppID"];
+            string FbAppKey = ConfigurationManager.AppSettings["FacebookAppSecret"];
             ViewBag.fbAppID = FbAppID;
+            ViewBag.fbAppKey = FbAppKey;
 
             string gglAppID = ConfigurationManager.AppSettings["ClientID"];
+            string gglAppKey = ConfigurationManager.AppSettings["ClientSecret"];
             ViewBag.gglAppID = gglAppID;
+            ViewBag.gglAppKey = gglAppKey;
 
             #endregion
 

@@ -110,7 +110,9 @@ namespace ValbeDex.Controllers
                 }
 
                 string FbAppID = System.Configuration.ConfigurationManager.AppSettings["FacebookAppID"];
+                string FbAppKey = System.Configuration.ConfigurationManager.AppSettings["FacebookAppSecret"];
                 string gglAppID = System.Configuration.ConfigurationManager.AppSettings["ClientID"];
+                string gglAppKey = System.Configuration.ConfigurationManager.AppSettings["ClientSecret"];
 
                 ViewBag.CountryID = countryID;
                 ViewBag.Currency = currency;
@@ -123,7 +125,9 @@ namespace ValbeDex.Controllers
                 ViewBag.username = username;
                 ViewBag.isSeller = isSeller;
                 ViewBag.fbAppID = FbAppID;
+                ViewBag.fbAppKey = FbAppKey;
                 ViewBag.gglAppID = gglAppID;
+                ViewBag.gglAppKey = gglAppKey;
 
                 ViewBag.ListCountries = objCountry;
 
