@@ -327,7 +327,7 @@ namespace ValbeDex.Controllers
                 }
                 string fileName = string.Empty;
 
-                string FolderID = Path.GetFileName(Request.Form["FolderID"]);
+                string FolderID = Path.GetFileName(Path.GetFullPath("/" + Request.Form["FolderID"]));
                 int sellerID = 0;
                 if (Request.Form["SellerID"] != null)
                 {

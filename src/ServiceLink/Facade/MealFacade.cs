@@ -107,7 +107,7 @@ namespace ServiceLink.Facade
         /// <summary>The profile whose meal or deal the picture belongs to; 0 when there is none.</summary>
         public int GetGalleryItemOwnerID(int galleryID, string conn)
         {
-            return Db.Scalar<int>(@"SELECT IFNULL(m.profileID, d.profileID) FROM Gallery g LEFT JOIN Meal m ON m.mealID = g.mealID
+            return Db.Scalar<int>(@"SELECT COALESCE(m.profileID, d.profileID, g.sellerID) FROM Gallery g LEFT JOIN Meal m ON m.mealID = g.mealID
                 LEFT JOIN Deal d ON d.dealID = g.dealID WHERE g.galleryID = @p0", galleryID);
         }
 

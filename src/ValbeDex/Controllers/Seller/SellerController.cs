@@ -73,7 +73,7 @@ namespace ValbeDex.Controllers
         public ActionResult UploadDealPic(string FolderID)
         {
             string fileName = string.Empty;
-            FolderID = Path.GetFileName(FolderID);
+            FolderID = Path.GetFileName(Path.GetFullPath("/" + FolderID));
 
             if (Request.Files.Count > 0)
             {
