@@ -1,121 +1,389 @@
-using System;
-using System.Collections.Generic;
+using DataTables.AspNet.Core;
+using DataTables.AspNet.Mvc5;
 using Entity;
+using Entity.ViewModel;
+using Newtonsoft.Json;
 using ServiceLink;
 using ServiceLink.Facade;
+using ServiceLink.PayfortServiceReference;
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Web;
 using System.Web.Mvc;
-using System.Web.UI;
+using ValbeDex.CustomAttribute;
 using ValbeDex.Helpers.Filters;
 using ValbeDex.Models;
+using ValbeDex.RestClient;
 using ValbeDex.ViewModel;
-using Newtonsoft.Json;
-using System.Threading.Tasks;
-using System.Web.Configuration;
-using System.Web.Script.Serialization;
-using System.IO;
-using Entity.Helper;
-using System.Net.Http;
-using System.Net.Http.Headers;
-using Utilities;
-using System.Data.SqlClient;
-using DataTables.AspNet.Mvc5;
-using DataTables.AspNet.Core;
+using Meal = Entity.Meal;
 
 namespace ValbeDex.Controllers
 {
+    using Utilities = ValbeDex.Models.Utilities;
+
+    [ExcludeFilter(typeof(LoginFilterAttribute))]
     public partial class SellerController : BaseController
     {
-        public ActionResult UploadDealGallery()
+        // GET: Seller
+        public ActionResult Index(string Page = "")
+        {
+            Client userSessionObject = (Client)Session["ClientInfo"];
+            if (userSessionObject == null)
+            {
+                return RedirectToAction("Index", "Home");
+            }
+            int profileID = userSessionObject.profileID;
+            Seller sellerList = new SellerFacade().GetSellerByID(profileID, Utilities.getConnectionString());
+            int cartCount = 0;
+            if (sellerList != null)
+            {
+                sellerList.User = new UserFacade().GetUserByID(profileID, Utilities.getConnectionString());
+                if ((sellerList.isSeller == true && sellerList.registrationStatusID == 6) || (sellerList.registrationStatusID == 0 && string.IsNullOrEmpty(sellerList.User.firstName)))
+                {
+                    ViewData["RegistrationPage"] = true;
+                    return RedirectToAction("Registration", new { id = profileID });
+                }
+                else if (string.IsNullOrEmpty(sellerList.User.firstName))
+                {
+                    return RedirectToAction("Registration", new { id = profileID });
+                }
+                sellerList.profilePhoto = sellerList.User.profilePhoto;
+                bool? isSeller = sellerList.User.isSeller;
+                if (isSeller == true)
+                    ViewData["isSeller"] = true;
+                string folderID = sellerList.FolderID;
+                Session["FolderID"] = folderID;
+                Session["SellerID"] = sellerList.sellerID;
+                Session["logo"] = sellerList.logo;
+                Session["regID"] = sellerList.registrationStatusID;
+                ViewBag.profileID = profileID;
+            }
+
+            if (Session["CurrentOrderID"] != null)
+            {
+                string currentorderId = (string)Session["CurrentOrderID"];
+                currentorderId = currentorderId.TrimEnd(',');
+                string[] ArrOrderId = currentorderId.Split(',');
+
+                for (int i = 0; i < ArrOrderId.Length; i++)
+                {
+                    if (ArrOrderId[i] != "")
+                    {
+                        UserAddress objAdd = new AddressFacade().GetaddressByID(userSessionObject.profileID, Utilities.getConnectionString());
+                        new OrderFacade().UpdateDeliveryAddressInOrder(Convert.ToInt32(ArrOrderId[i]), objAdd.address, Utilities.getConnectionString());
+                        new OrderFacade().UpdateBuyerIDInOrder(Convert.ToInt32(ArrOrderId[i]), profileID, Utilities.getConnectionString());
+                        new OrderFacade().UpdateOrderStatusByOrderID(Convert.ToInt32(ArrOrderId[i]), 1, profileID, Utilities.getConnectionString());
+
+                        Order objOrder = new OrderFacade().GetOrderByID(Convert.ToInt32(ArrOrderId[i]), Utilities.getConnectionString());
+                        User buyer = new UserFacade().GetUserByID((int)objOrder.buyerProfileID, Utilities.getConnectionString());
+                        User seller = new UserFacade().GetUserByID((int)objOrder.sellerProfileID, Utilities.getConnectionString());
+                        NewOrderNotification(seller, buyer, objOrder);
+
+                        string PickUpDate = "";
+                        if (objOrder.PickUpDate != DateTime.MinValue)
+                        {
+                            PickUpDate = objOrder.PickUpDate.ToShortDateString() + " " + objOrder.PickUpTime;
+                        }
+                        //Send Nofitication Here...
+                        SendNewOrderEmail(objOrder.buyerProfileID.Value, buyer.firstName, buyer.email, objOrder.orderID.Value, objOrder.price, PickUpDate, "MyOrder");
+                        SendNewOrderEmail(objOrder.sellerProfileID.Value, seller.firstName, seller.email, objOrder.orderID.Value, objOrder.price, PickUpDate, "OrderReceived");
+                    }
+
+                }
+
+                Session["CurrentOrderID"] = null;
+            }
+
+            if (Session["CurrentSubscriptionID"] != null)
+            {
+
+                string currentId = (string)Session["CurrentSubscriptionID"];
+                currentId = currentId.TrimEnd(',');
+                string[] Arr = currentId.Split(',');
+
+                for (int j = 0; j < Arr.Length; j++)
+                {
+                    if (Arr[j] != "")
+                    {
+
+                        new PackageFacade().UpdatePackageSubscriptionProfileID(Convert.ToInt32(Arr[j]), profileID, Utilities.getConnectionString());
+
+                    }
+
+                }
+                Session["CurrentSubscriptionID"] = null;
+            }
+
+            if (Session["CartmealID"] != null)
+            {
+                ViewData["CartmealID"] = (string)Session["CartmealID"];
+                cartCount = ViewData["CartmealID"].ToString().Split(',').Count();
+            }
+            if (Session["CartdealID"] != null)
+            {
+                ViewData["CartdealID"] = (string)Session["CartdealID"];
+                cartCount = cartCount + ViewData["CartdealID"].ToString().Split(',').Count();
+            }
+            if (Session["RedirectPageFromEmail"] != null)
+            {
+                ViewData["RedirectPage"] = (string)Session["RedirectPageFromEmail"];
+                Session["RedirectPageFromEmail"] = null;
+            }
+            if (!string.IsNullOrEmpty(Page))
+            {
+                ViewData["RedirectPage"] = Page;
+            }
+            ViewData["profilePhoto"] = sellerList.profilePhoto;
+            if (!sellerList.isActive)
+                ViewData["IsAccountActive"] = false;
+            if (cartCount > 0)
+                ViewData["CartItemsCount"] = cartCount;
+
+            return View();
+        }
+
+        public async Task<ActionResult> Dashboard()
         {
             try
             {
-
-                Client objClient = (Client)Session["ClientInfo"];
-                if (objClient == null)
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                if (userSessionObject == null)
                 {
-                    return new HttpStatusCodeResult(401);
+                    return new HttpStatusCodeResult(System.Net.HttpStatusCode.Unauthorized);
                 }
+                int profileID = userSessionObject.profileID;
+                List<Country> objCountry = new List<Country>();
+                objCountry = await Lookup.GetCountries();
+                Seller sellerList = new SellerFacade().GetSellerByID(profileID, Utilities.getConnectionString());
+                string folderID = sellerList.FolderID;
+                Session["FolderID"] = folderID;
+                Session["SellerID"] = sellerList.sellerID;
+                Session["logo"] = sellerList.logo;
+                Session["regID"] = sellerList.registrationStatusID;
+                ViewBag.profileID = profileID;
+                return View();
+            }
+            catch (Exception ex)
+            {
+                return new HttpStatusCodeResult(System.Net.HttpStatusCode.BadRequest, ex.Message);
+            }
+        }
 
-                var filename = string.Empty;
+        public ActionResult Menu(int id = 0)
+        {
+            try
+            {
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                if (userSessionObject == null)
+                {
+                    return new HttpStatusCodeResult(System.Net.HttpStatusCode.Unauthorized);
+                }
+                int profileID = userSessionObject.profileID;
+                SellerMenuViewModel model = new SellerMenuViewModel();
+                model.SellerID = profileID;
+                model.FolderID = (string)Session["FolderID"];
+                model.Seller = new SellerFacade().GetSellerByID(profileID, Utilities.getConnectionString());
+                return View(model);
+            }
+            catch (Exception ex)
+            {
+                return new HttpStatusCodeResult(System.Net.HttpStatusCode.BadRequest, ex.Message);
+            }
 
-                string folderid = Request.Form["FolderID"];
-                folderid = (string)Session["FolderID"];
+        }
 
+        public async Task<ActionResult> CreateFoodItem()
+        {
+            int sellerID = 0;
+            List<Category> objCategory = new List<Category>();
+            List<SubCategory> objSubCategory = new List<SubCategory>();
+            List<MealType> objMealType = new List<MealType>();
+            string FolderID = string.Empty;
+            try
+            {
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                if (userSessionObject == null)
+                {
+                    return new HttpStatusCodeResult(System.Net.HttpStatusCode.Unauthorized);
+                }
+                if (Session["ListMealType"] == null)
+                {
+                    objMealType = await Lookup.GetAllMealTypes();
+                    Session["ListMealType"] = objMealType;
+                }
+                else
+                {
+                    objMealType = (List<MealType>)Session["ListMealType"];
+                }
+                int MealID = 0;
+                int profileID = userSessionObject.profileID;
+                sellerID = userSessionObject.profileID;
+                FolderID = (string)Session["FolderID"];
+                ViewBag.profileID = profileID;
+                Meal objMeal = new Entity.Meal();
+                objMeal.profileID = profileID;
+                ViewData["mealID"] = MealID;
+                ViewData["ListMealType"] = objMealType;
+                ViewData["folderID"] = FolderID;
+                ViewData["sellerID"] = sellerID;
+                objMeal.Categories = new LookupFacade().ListCategories(Utilities.getConnectionString());
+
+                return View(objMeal);
+            }
+            catch (Exception ex)
+            {
+                return new HttpStatusCodeResult(System.Net.HttpStatusCode.BadRequest, ex.Message);
+            }
+        }
+        public async Task<ActionResult> EditFoodItem(int id)
+        {
+            int sellerID = 0;
+            List<Category> objCategory = new List<Category>();
+            List<SubCategory> objSubCategory = new List<SubCategory>();
+            List<MealType> objMealType = new List<MealType>();
+            string FolderID = string.Empty;
+            try
+            {
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                if (userSessionObject == null)
+                {
+                    return new HttpStatusCodeResult(System.Net.HttpStatusCode.Unauthorized);
+                }
+                if (Session["ListMealType"] == null)
+                {
+                    objMealType = await Lookup.GetAllMealTypes();
+                    Session["ListMealType"] = objMealType;
+                }
+                else
+                {
+                    objMealType = (List<MealType>)Session["ListMealType"];
+                }
+                int MealID = 0;
+                int profileID = userSessionObject.profileID;
+                sellerID = userSessionObject.profileID;
+                FolderID = (string)Session["FolderID"];
+                ViewBag.profileID = profileID;
+                Meal objMeal = new Entity.Meal();
+                objMeal.profileID = profileID;
+                ViewData["mealID"] = MealID;
+                ViewData["ListMealType"] = objMealType;
+                ViewData["folderID"] = FolderID;
+                ViewData["sellerID"] = sellerID;
+
+                objMeal = new MealFacade().GetMealByID(id, Utilities.getConnectionString());
+                objMeal.galleryItemList = new MealFacade().GetGalleryByMealID(id, Utilities.getConnectionString());
+                objMeal.Categories = new LookupFacade().ListCategories(Utilities.getConnectionString());
+
+                return View( objMeal);
+            }
+
+            catch (Exception ex)
+            {
+                return new HttpStatusCodeResult(System.Net.HttpStatusCode.BadRequest, ex.Message);
+            } 
+        }
+
+
+        [System.Web.Mvc.HttpPost]
+        public ActionResult CreateFoodItem(Meal obj)
+        {
+            try
+            {
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                if (userSessionObject == null || (obj.mealID > 0 && new MealFacade().GetMealByID(obj.mealID.Value, Utilities.getConnectionString()).profileID != userSessionObject.profileID))
+                {
+                    return new HttpStatusCodeResult(System.Net.HttpStatusCode.Unauthorized);
+                }
+                obj.modifiedBy = userSessionObject.profileID;
+                obj.profileID = userSessionObject.profileID;
+                if (Request.Form["category"] != null)
+                    obj.category = Request.Form["category"];
+                if (obj.mealID > 0)
+                {
+                    new MealFacade().UpdateMeal(obj, Utilities.getConnectionString());
+                }
+                else
+                {
+                    obj.mealID = new MealFacade().InsertMeal(obj, Utilities.getConnectionString());
+                }
+                return Json(obj.mealID);
+            }
+            catch (Exception ex)
+            {
+                return new HttpStatusCodeResult(System.Net.HttpStatusCode.BadRequest, ex.Message);
+            }
+        }
+        public ActionResult UploadMealGallery()
+        {
+            try
+            {
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                if (userSessionObject == null)
+                {
+                    return new HttpStatusCodeResult(System.Net.HttpStatusCode.Unauthorized);
+                }
+                string fileName = string.Empty;
+
+                string FolderID = Path.GetFileName(Path.GetFullPath("/" + Request.Form["FolderID"]));
                 int sellerID = 0;
                 if (Request.Form["SellerID"] != null)
                 {
-                    string[] parts = Request.Form["SellerID"].ToString().Split(',');
-                    sellerID = Convert.ToInt32(parts[0]);
+                    string[] sellerid = Request.Form["SellerID"].ToString().Split(',');
+                    sellerID = Convert.ToInt32(sellerid[0]);
                 }
-                sellerID = objClient.profileID;
-
-
-                int dealID = 0;
-                if (Request.Form["DealID"] != null)
+                sellerID = userSessionObject.profileID;
+                int mealID = 0;
+                if (Request.Form["MealID"] != null)
                 {
-                    string[] parts = Request.Form["DealID"].ToString().Split(',');
-                    dealID = Convert.ToInt32(parts[0]);
+                    string[] mealid = Request.Form["MealID"].ToString().Split(',');
+                    mealID = Convert.ToInt32(mealid[0]);
                 }
-
-
                 for (int i = 0; i < Request.Files.Count; i++)
                 {
-                    HttpFileCollectionBase files = Request.Files;
-
-                    HttpPostedFileBase file = files[i];
-
-                    if (file != null)
+                    var file = Request.Files;
+                    var curFile = file[i];
+                    if (curFile != null)
                     {
-                        if (file.ContentLength > 0)
+                        if (curFile.ContentLength > 0)
                         {
-
-                            string extension = Path.GetExtension(file.FileName).ToLower();
-
-                            string[] extensions = new[] { ".jpg", ".gif", ".png", ".bmp", ".jpeg" };
-                            bool isAllowed = false;
-                            foreach (var ext in extensions)
+                            var fileExtension = Path.GetExtension(curFile.FileName).ToLower();
+                            var validImageFormat = new string[] { ".jpg", ".gif", ".png", ".bmp", ".jpeg" };
+                            bool isValideFile = false;
+                            foreach (string fileformat in validImageFormat)
                             {
-                                if (extension == ext)
-                                    isAllowed = true;
+                                if (fileExtension == fileformat) isValideFile = true;
                             }
 
-                            if (isAllowed)
+                            if (isValideFile)
                             {
-                                string actualFileName = DateTime.Now.ToString("yyyyMMddHHmmssfff");
-                                filename = actualFileName + Path.GetFileName(file.FileName);
-                                filename = filename.Replace(" ", string.Empty);
-
-                                var path = Path.Combine(Server.MapPath("~/uploads/Product/" + folderid + "/"), filename);
-                               
-                                if (!Directory.Exists(Server.MapPath("~/uploads/Product/" + folderid + "/" + "thumb-60/")))
+                                string currentDate = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                                string FileName = currentDate + Path.GetFileName(curFile.FileName);
+                                fileName = FileName.Replace(" ", string.Empty);
+                                string filePath = Path.Combine(Server.MapPath("~/uploads/Product/" + FolderID + "/"),
+                                                             fileName);
+                                if (!Directory.Exists(Server.MapPath("~/uploads/Product/" + FolderID + "/thumb-60/")))
                                 {
-                                    Directory.CreateDirectory(Server.MapPath("~/uploads/Product/" + folderid + "/" + "thumb-60/"));
+                                    Directory.CreateDirectory(Server.MapPath("~/uploads/Product/" + FolderID + "/thumb-60/"));
                                 }
-
-                                if (!Directory.Exists(Server.MapPath("~/uploads/Product/" + folderid + "/" + "thumb-200/")))
+                                if (!Directory.Exists(Server.MapPath("~/uploads/Product/" + FolderID + "/thumb-200/")))
                                 {
-                                    Directory.CreateDirectory(Server.MapPath("~/uploads/Product/" + folderid + "/" + "thumb-200/"));
+                                    Directory.CreateDirectory(Server.MapPath("~/uploads/Product/" + FolderID + "/thumb-200/"));
                                 }
+                                curFile.SaveAs(filePath);
+                                //Create Thumb Image
+                                global::Utilities.Utilitie.CreateSquareThumb(Server.MapPath("~/Uploads/Product/" + FolderID + "/") + fileName, Server.MapPath("~/Uploads/Product/" + FolderID + "/thumb-60/") + fileName, 80);
+                                global::Utilities.Utilitie.CreateSquareThumb(Server.MapPath("~/Uploads/Product/" + FolderID + "/") + fileName, Server.MapPath("~/Uploads/Product/" + FolderID + "/thumb-200/") + fileName, 200);
 
-                                file.SaveAs(path);
-
-                                Utilities.Utilitie.CreateSquareThumb(Server.MapPath("~/Uploads/Product/" + folderid + "/" + "") + filename,
-                                            Server.MapPath("~/Uploads/Product/" + folderid + "/" + "thumb-60/") + filename, 80);
-                                Utilities.Utilitie.CreateSquareThumb(Server.MapPath("~/Uploads/Product/" + folderid + "/" + "") + filename,
-                                            Server.MapPath("~/Uploads/Product/" + folderid + "/" + "thumb-200/") + filename, 200);
-
-                                Gallery objGallery = new Gallery();
-                                objGallery.galleryTypeID = 1;
-                                objGallery.filename = filename;
-                                objGallery.dealID = dealID;
-                                objGallery.sellerID = sellerID;
-                                objGallery.title = file.FileName;
-
-                                DealFacade facade = new DealFacade();
-                                facade.InsertGallery(objGallery, Models.Utilities.getConnectionString());
-
+                                Gallery gallery = new Gallery();
+                                gallery.galleryTypeID = 1;
+                                gallery.filename = fileName;
+                                gallery.mealID = mealID;
+                                gallery.sellerID = sellerID;
+                                gallery.title = curFile.FileName;
+                                new MealFacade().InsertGallery(gallery, Utilities.getConnectionString());
                             }
                         }
                     }
@@ -125,389 +393,156 @@ namespace ValbeDex.Controllers
             }
             catch (Exception ex)
             {
-                return new HttpStatusCodeResult(400, ex.Message);
+                return new HttpStatusCodeResult(System.Net.HttpStatusCode.BadRequest, ex.Message);
             }
         }
 
-        [HttpGet]
-        public ActionResult GetDealGallery(int id)
-        {
-            try
-            {
-                Client objClient = (Client)Session["ClientInfo"];
-                if (objClient == null)
-                {
-                    return new HttpStatusCodeResult(401);
-                }
 
-                List<Gallery> objLists = new DealFacade().ListGalleryByDealID(id, Models.Utilities.getConnectionString());
-                return Json(objLists, JsonRequestBehavior.AllowGet);
-            }
-            catch (Exception ex)
-            {
-                return new HttpStatusCodeResult(400, ex.Message);
-            }
-        }
-
-        [HttpPost]
-        public ActionResult RemoveDealFileFromServer(int id)
-        {
-            try
-            {
-                Client objClient = (Client)Session["ClientInfo"];
-                if (objClient == null)
-                {
-                    return new HttpStatusCodeResult(401);
-                }
-
-                bool delete = new MealFacade().GetGalleryItemOwnerID(id, Models.Utilities.getConnectionString()) == objClient.profileID && new MealFacade().DeleteMealGalleryItem(id, Models.Utilities.getConnectionString());
-                return Json(delete);
-            }
-            catch (Exception ex)
-            {
-                return new HttpStatusCodeResult(400, ex.Message);
-            }
-        }
-
-        [HttpPost]
-        public ActionResult DeleteMeal(int id)
-        {
-            try
-            {
-                Client objClient = (Client)Session["ClientInfo"];
-                if (objClient == null)
-                {
-                    return new HttpStatusCodeResult(401);
-                }
-                var ok = new MealFacade().GetMealByID(id, Models.Utilities.getConnectionString()).profileID == objClient.profileID && new MealFacade().DeleteMeal(id, Models.Utilities.getConnectionString());
-                return Json(ok);
-
-            }
-            catch (Exception ex)
-            {
-                return new HttpStatusCodeResult(400, ex.Message);
-            }
-        }
-
-        [HttpPost]
-        public ActionResult DeleteDeal(int id)
-        {
-            try
-            {
-                Client objClient = (Client)Session["ClientInfo"];
-                if (objClient == null)
-                {
-                    return new HttpStatusCodeResult(401);
-                }
-
-                var ok = new DealFacade().GetDealByID(id, Models.Utilities.getConnectionString()).profileID == objClient.profileID && new DealFacade().DeleteDeal(id, Models.Utilities.getConnectionString());
-                return Json(ok);
-            }
-            catch (Exception ex)
-            {
-                return new HttpStatusCodeResult(400, ex.Message);
-            }
-        }
-
-        public ActionResult MyOrder()
-        {
-            try
-            {
-                Client objClient = (Client)Session["ClientInfo"];
-
-                if (objClient == null)
-                {
-                    return new HttpStatusCodeResult(401);
-                }
-                ViewBag.MyOrders = new OrderFacade().BuyerOrders(objClient.profileID, Models.Utilities.getConnectionString());
-                return View();
-            }
-            catch (Exception ex)
-            {
-                return new HttpStatusCodeResult(400, ex.Message);
-            }
-        }
-
-        public ActionResult OrderReceived()
-        {
-            try
-            {
-                Client objClient = (Client)Session["ClientInfo"];
-
-                if (objClient == null)
-                {
-                    return new HttpStatusCodeResult(401);
-                }              
-                return View();
-            }
-            catch (Exception ex)
-            {
-                return new HttpStatusCodeResult(400, ex.Message);
-            }
-        }
-      
-        public ActionResult OrderReceivedResults(int pageIndex=1, int PageSize = 15, int DateFilter = 1,int CountryID = 0)
-        {
-            try
-            {
-                Client objClient = (Client)Session["ClientInfo"];
-
-                if (objClient == null)
-                {
-                    return new HttpStatusCodeResult(401);
-                }
-
-                SellerOrdersViewModel objModel = new SellerOrdersViewModel();
-                objModel.Orders = new OrderFacade().SellerOrders(objClient.profileID, CountryID, Models.Utilities.getConnectionString(), pageIndex, PageSize, DateFilter);
-                objModel.OrdersCount = new OrderFacade().SellerOrdersCount(objClient.profileID, CountryID, Models.Utilities.getConnectionString(), DateFilter);
-                objModel.Pager = new Pager(objModel.OrdersCount, pageIndex, 10);
-                objModel.Statuses = new LookupFacade().OrderStatuses(Models.Utilities.getConnectionString());
-                return View(objModel);
-            }
-            catch (Exception ex)
-            {
-                return new HttpStatusCodeResult(400, ex.Message);
-            }
-        }
-       
-
-        public async Task<ActionResult> PersonalInfoForRegistration(string id)
-        {
-            try
-            {
-
-                int profileID = Convert.ToInt32(id) > 0 && Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
-
-                List<Entity.Country> objCountry = new List<Entity.Country>();
-                List<Entity.City> objCity = new List<Entity.City>();
-                List<Entity.Title> objTitle = new List<Entity.Title>();
-
-                int countryID = 0;
-                if (Session["countryID"] != null)
-                {
-                    countryID = (int)Session["countryID"];
-                }
-
-
-                if (profileID > 0)
-                {
-
-                    objCountry = await ServiceLink.Lookup.GetCountries();
-                    objCity = await ServiceLink.Lookup.GetCities();
-                    objTitle = await ServiceLink.Lookup.GetProfileTitles();
-
-                    ViewBag.CountryID = countryID;
-                    ViewBag.profileID = profileID;
-                    ViewBag.ListCountries = objCountry;
-                    ViewBag.addressTypes = new AddressFacade().GetaddressTypes(Models.Utilities.getConnectionString());
-                    ViewBag.ListCities = objCity;
-                    ViewBag.ListTitles = objTitle;
-
-                    Seller objSeller = new SellerFacade().GetSellerByID(profileID, Models.Utilities.getConnectionString());
-                    if (objSeller == null)
-                    { objSeller = new Seller(); }
-
-                    objSeller.User = new UserFacade().GetUserByID(profileID, Models.Utilities.getConnectionString());
-                    if (objSeller.User == null)
-                        objSeller.User = new User();
-
-                    objSeller.address = new AddressFacade().GetaddressByID(profileID, Models.Utilities.getConnectionString());
-                    if (objSeller.address == null)
-                        objSeller.address = new UserAddress();
-
-                    objSeller.categories = new LookupFacade().ListCategories(Models.Utilities.getConnectionString());
-
-                    objSeller.profileID = profileID;
-                    objSeller.isEditProfile = false;
-                    return View("_PersonalInfo", objSeller);
-                }
-                return RedirectToAction("Index", "Home");
-
-
-            }
-            catch (Exception ex)
-            {
-                return new HttpStatusCodeResult(400, ex.Message);
-            }
-        }
-
-        public async Task<ActionResult> EditProfile(string id)
+        [System.Web.Mvc.HttpGet]
+        public ActionResult GetMealGallery(int id)
         {
             try
             {
                 Client userSessionObject = (Client)Session["ClientInfo"];
                 if (userSessionObject == null)
                 {
-                    return new HttpStatusCodeResult(401);
+                    return new HttpStatusCodeResult(System.Net.HttpStatusCode.Unauthorized);
                 }
-
-                int profileID = userSessionObject.profileID;
-
-
-                List<Entity.Country> objCountry = new List<Entity.Country>();
-                List<Entity.City> objCity = new List<Entity.City>();
-                List<Entity.Title> objTitle = new List<Entity.Title>();
-
-                int countryID = 0;
-                if (Session["countryID"] != null)
-                {
-                    countryID = (int)Session["countryID"];
-                }
-
-
-
-                objCountry = await ServiceLink.Lookup.GetCountries();
-                objCity = await ServiceLink.Lookup.GetCities();
-                objTitle = await ServiceLink.Lookup.GetProfileTitles();
-
-                ViewBag.CountryID = countryID;
-                ViewBag.profileID = profileID;
-                ViewBag.ListCountries = objCountry;
-                ViewBag.addressTypes = new AddressFacade().GetaddressTypes(Models.Utilities.getConnectionString());
-                ViewBag.ListCities = objCity;
-                ViewBag.ListTitles = objTitle;
-
-                Seller objSeller = new SellerFacade().GetSellerByID(profileID, Models.Utilities.getConnectionString());
-                if (objSeller == null)
-                { objSeller = new Seller(); }
-
-                objSeller.User = new UserFacade().GetUserByID(profileID, Models.Utilities.getConnectionString());
-                if (objSeller.User == null)
-                    objSeller.User = new User();
-
-
-                objSeller.address = new AddressFacade().GetaddressByID(profileID, Models.Utilities.getConnectionString());
-                if (objSeller.address == null)
-                    objSeller.address = new UserAddress();
-
-
-                objSeller.profilePhoto = objSeller.User.profilePhoto;
-
-                objSeller.profileID = profileID;
-
-
-                objSeller.categories = new LookupFacade().ListCategories(Models.Utilities.getConnectionString());
-
-                objSeller.isEditProfile = true;
-                return View("_EditPersonalInfo", objSeller);
-
+                var models = new MealFacade().GetGalleryByMealID(id, Utilities.getConnectionString());
+                return Json(models, JsonRequestBehavior.AllowGet);
             }
             catch (Exception ex)
             {
-                return new HttpStatusCodeResult(400, ex.Message);
+                return new HttpStatusCodeResult(System.Net.HttpStatusCode.BadRequest, ex.Message);
             }
         }
-
-
-        [HttpPost]
-        [ValidateInput(false)]
-        public ActionResult SaveSellerPersonalInfo(Seller objSeller, bool isEditProfile = false)
+        [System.Web.Mvc.HttpPost]
+        public ActionResult RemoveMealFileFromServer(int id)
         {
-
-            string filename = string.Empty;
-            ClientObject objClientObject = new ClientObject();
-
-            Seller objPersonalInfo = new Seller();
-
-            Client objClient = (Client)Session["ClientInfo"];
-            if (objClient == null)
-            {
-                return new HttpStatusCodeResult(401);
-            }
-            objSeller.profileID = objClient.profileID;
-
-            SellerFacade facade = new SellerFacade();
-            objSeller.isActive = true;
-            if (Request.Form["FoodCategory"] != null)
-                objSeller.FoodCategory = Request.Form["FoodCategory"];
-
             try
             {
-                if (facade.GetSellerByID(objSeller.profileID, Models.Utilities.getConnectionString()).sellerID > 0)
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                if (userSessionObject == null)
                 {
-                    facade.UpdateSeller(objSeller, Models.Utilities.getConnectionString());
+                    return new HttpStatusCodeResult(System.Net.HttpStatusCode.Unauthorized);
                 }
-                else
-                {
-                    if (objSeller.User.isSeller == true)
-                    {
-                        facade.InsertSeller(objSeller, Models.Utilities.getConnectionString());
-                    }
-                }
-
-                objSeller.registrationStatusID = 2;
-
-                objSeller.User.profileID = objSeller.profileID;
-
-                User objuser = new UserFacade().GetUserByID(objSeller.profileID, Models.Utilities.getConnectionString());
-                objuser.email = objSeller.User.email;
-                objuser.firstName = objSeller.User.firstName;
-                objuser.phoneNumber = objSeller.User.phoneNumber;
-                objuser.profileID = objSeller.User.profileID;
-                objuser.titleID = objSeller.User.titleID;
-                objuser.isSeller = objSeller.User.isSeller;
-
-                new UserFacade().UpdateUser(objSeller.User, Models.Utilities.getConnectionString());
-
-                if (!String.IsNullOrEmpty(objSeller.profilePhoto))
-                    new UserFacade().UpdateProfilePic(objSeller.profileID, objSeller.profilePhoto, Models.Utilities.getConnectionString());
-
-                objSeller.address.profileID = objSeller.profileID;
-
-                if (objSeller.address.addressID > 0)
-                {
-                    new AddressFacade().Updateaddress(objSeller.address, Models.Utilities.getConnectionString());
-                }
-                else
-                {
-                    new AddressFacade().Insert(objSeller.address, Models.Utilities.getConnectionString());
-                }
-
-                if (!objSeller.isEditProfile)
-                {
-                    Session["SellerInfo"] = null;
-                    Session["SellerInfo"] = objSeller;
-
-                    objClient = objSeller.profile;
-                    objClient.profileID = objSeller.profileID;
-                    objClient = objSeller.profile;
-                    objClient.isSeller = objSeller.User.isSeller;
-                    Session["ClientInfo"] = objClient;
-                }
-                else
-                {
-                    objClient = (Client)Session["ClientInfo"];
-                    objClient.isSeller = objSeller.User.isSeller;
-                    if (!string.IsNullOrEmpty(objSeller.profilePhoto))
-                        objClient.profilePhoto = objSeller.profilePhoto;
-                    if (!string.IsNullOrEmpty(objSeller.username))
-                        objClient.username = objSeller.username;
-                    objClient.isSeller = objSeller.User.isSeller;
-                    Session["ClientInfo"] = objClient;
-                }
-
-                if (!objSeller.isEditProfile)
-                {                   
-                    if (objSeller.User.isSeller == true)
-                    {
-                        //Email notification for seller registration
-                        var SendSMS = SendSellerRegistrationEmail(objSeller.User.phoneNumber, objSeller.User.firstName, objSeller.User.email);
-                    }
-                    else {
-                        //Email notification for buyer modifying to seller
-                        var SendSMS = SendBuyerRegistrationEmail(objSeller.User.phoneNumber, objSeller.User.firstName, objSeller.User.email);
-
-                    }
-                }
-
-              
-                return Json(true);
-
+                var model = new MealFacade().GetGalleryItemOwnerID(id, Utilities.getConnectionString()) == userSessionObject.profileID && new MealFacade().DeleteMealGalleryItem(id, Utilities.getConnectionString());
+                return Json(model);
             }
             catch (Exception ex)
             {
-                return new HttpStatusCodeResult(400, ex.Message);
+                return new HttpStatusCodeResult(System.Net.HttpStatusCode.BadRequest, ex.Message);
             }
         }
+
+
+        public async Task<ActionResult> AddEditDeal(int id = 0)
+        {
+            int sellerID = 0;
+            List<Meal> objMeal = new List<Meal>();
+            List<MealType> objMealType = new List<MealType>();
+            string FolderID = string.Empty;
+            try
+            {
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                if (userSessionObject == null)
+                {
+                    return new HttpStatusCodeResult(System.Net.HttpStatusCode.Unauthorized);
+                }
+                if (Session["ListMealType"] == null)
+                {
+                    objMealType = await Lookup.GetAllMealTypes();
+                    Session["ListMealType"] = objMealType;
+                }
+                else
+                {
+                    objMealType = (List<MealType>)Session["ListMealType"];
+                }
+                int DealID = 0;
+                int profileID = userSessionObject.profileID;
+                sellerID = userSessionObject.profileID;
+                objMeal = new MealFacade().ListMealBySellerID(profileID, Utilities.getConnectionString());
+                foreach (var objm in objMeal)
+                {
+                    objm.gallery = new MealFacade().GetGalleryByMealID(objm.mealID.Value, Utilities.getConnectionString()).FirstOrDefault();
+                    if (objm.gallery == null)
+                        objm.gallery = new Gallery();
+                }
+                FolderID = (string)Session["FolderID"];
+                ViewBag.profileID = profileID;
+                Deal objDeal = new Deal();
+                if (id > 0)
+                {
+                    objDeal = new DealFacade().GetDealByID(id, Utilities.getConnectionString());
+                    objDeal.dealItemList = new DealFacade().ListDealItemsByDealID(id, Utilities.getConnectionString());
+                    objDeal.MealItemIds = "";
+                    foreach (DealItem deal in objDeal.dealItemList)
+                    {
+                        objDeal.MealItemIds += deal.mealID.ToString() + ",";
+                    }
+                }
+                objDeal.profileID = profileID;
+                ViewData["sellerMealItems"] = objMeal;
+                ViewData["dealID"] = DealID;
+                ViewData["ListMealType"] = objMealType;
+                ViewData["folderID"] = FolderID;
+                ViewData["sellerID"] = sellerID;
+                objDeal.Categories = new LookupFacade().ListCategories(Utilities.getConnectionString());
+                return View("CreateNewDeal", objDeal);
+            }
+            catch (Exception ex)
+            {
+                return new HttpStatusCodeResult(System.Net.HttpStatusCode.BadRequest, ex.Message);
+            }
+        }
+        [System.Web.Mvc.HttpPost]
+        public ActionResult CreateFoodDeal(Deal obj)
+        {
+            try
+            {
+                Client userSessionObject = (Client)Session["ClientInfo"];
+                if (userSessionObject == null || (obj.dealID > 0 && new DealFacade().GetDealByID(obj.dealID.Value, Utilities.getConnectionString()).profileID != userSessionObject.profileID))
+                {
+                    return new HttpStatusCodeResult(System.Net.HttpStatusCode.Unauthorized);
+                }
+                obj.modifiedBy = userSessionObject.profileID;
+                obj.profileID = userSessionObject.profileID;
+
+                DealFacade df = new DealFacade();
+                if (Request.Form["category"] != null)
+                    obj.category = Request.Form["category"];
+                if (obj.dealID > 0)
+                {
+                    df.UpdateDeal(obj, Utilities.getConnectionString());
+                }
+                else
+                {
+                    obj.dealID = df.InsertDeal(obj, Utilities.getConnectionString());
+                }
+                DealItem objItem = new Entity.DealItem();
+                string[] itemID = obj.MealItemIds.Split(',');
+                for (int i = 0; i < itemID.Length; i++)
+                {
+                    if (itemID[i] != "")
+                    {
+                        objItem = new DealItem();
+                        objItem.mealID = Convert.ToInt32(itemID[i]);
+                        objItem.dealID = obj.dealID;
+                        objItem.itemID = df.InsertDealItem(objItem, Utilities.getConnectionString());
+                    }
+                }
+                if (obj.isDealOftheDay)
+                {
+                    df.ChangeAllDealoftheDay(Convert.ToInt32(obj.dealID), Utilities.getConnectionString());
+                }
+                return Json(obj.dealID);
+            }
+            catch (Exception ex)
+            {
+                return new HttpStatusCodeResult(System.Net.HttpStatusCode.BadRequest, ex.Message);
+            }
+        }
+
+
     }
 }
