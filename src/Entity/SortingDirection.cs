@@ -4,6 +4,5 @@ namespace Entity
     {
         public const int Ascending = 0;
         public const int Descending = 1;
-        public const int Decending = 1;
     }
 }

@@ -22,7 +22,7 @@ namespace ServiceLink
             column = columns.FirstOrDefault(c => c.Equals(column, StringComparison.OrdinalIgnoreCase)) ?? fallback;
             int size = search.PageSize > 0 ? search.PageSize : -1;
             int offset = search.PageSize > 0 ? (Math.Max(search.PageNumber, 1) - 1) * search.PageSize : 0;
-            return " ORDER BY " + alias + "." + column + (search.SortDirection == 1 ? " DESC" : " ASC") + " LIMIT " + size + " OFFSET " + offset;
+            return " ORDER BY " + alias + "." + column + (search.SortDirection == SortingDirection.Descending ? " DESC" : " ASC") + " LIMIT " + size + " OFFSET " + offset;
         }
 
         public static Task<List<Entity.Meal>> GetAllMeals(MealSearchModel search)

@@ -31,7 +31,7 @@ namespace ServiceLink
             int i = args.Length;
             var all = new List<object>(args) { "%" + (search.SearchedFilterText ?? "").Trim() + "%", search.PageSize > 0 ? search.PageSize : -1, search.PageSize > 0 ? (search.PageNumber - 1) * search.PageSize : 0 };
             string sql = Select + ", COUNT(*) OVER () AS TotalRecords" + From + where + " AND (IFNULL(noti.title, '') LIKE @p" + i + " OR IFNULL(noti.notice, '') LIKE @p" + i +
-                ") ORDER BY " + sort + (search.SortDirection == 1 ? " DESC" : " ASC") + ", noti.noticeDate DESC, noti.notificationID DESC LIMIT @p" + (i + 1) + " OFFSET @p" + (i + 2);
+                ") ORDER BY " + sort + (search.SortDirection == SortingDirection.Descending ? " DESC" : " ASC") + ", noti.noticeDate DESC, noti.notificationID DESC LIMIT @p" + (i + 1) + " OFFSET @p" + (i + 2);
             return Db.List<Entity.Notification>(sql, all.ToArray());
         }
 

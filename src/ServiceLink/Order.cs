@@ -54,7 +54,7 @@ namespace ServiceLink
   AND (@p2 = 0 OR o.rating = @p2) AND (@p3 = 0 OR o.orderStatusID = @p3) AND (@p4 IS NULL OR date(o.orderDate) = date(@p4))
   AND (IFNULL(o.orderNumber, '') LIKE @p5 OR IFNULL(s.displayTitle, '') LIKE @p5 OR IFNULL(st.statusName, '') LIKE @p5
     OR IFNULL(b.firstName, '') || ' ' || IFNULL(b.lastName, '') LIKE @p5)
-  ORDER BY " + sort + (search.SortDirection == 1 ? " DESC" : " ASC") + ", o.orderID DESC LIMIT @p6 OFFSET @p7";
+  ORDER BY " + sort + (search.SortDirection == SortingDirection.Descending ? " DESC" : " ASC") + ", o.orderID DESC LIMIT @p6 OFFSET @p7";
             return Task.FromResult(Db.List<Entity.Order>(sql, search.buyerID, search.sellerID, search.ratingID, search.OrderStatusID,
                 search.OrderDate.HasValue ? Date(search.OrderDate.Value) : null, text, search.PageSize, (search.PageNumber - 1) * search.PageSize));
         }

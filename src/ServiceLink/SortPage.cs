@@ -20,7 +20,7 @@ namespace ServiceLink
                 column = allowed[columns[0].Split('=')[0]];
             int size = search.PageSize > 0 ? search.PageSize : -1;
             int offset = search.PageNumber > 1 && size > 0 ? (search.PageNumber - 1) * size : 0;
-            return " ORDER BY " + column + (search.SortDirection == 1 ? " DESC" : " ASC") + " LIMIT " + size + " OFFSET " + offset;
+            return " ORDER BY " + column + (search.SortDirection == SortingDirection.Descending ? " DESC" : " ASC") + " LIMIT " + size + " OFFSET " + offset;
         }
     }
 }

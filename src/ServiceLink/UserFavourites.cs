@@ -37,7 +37,7 @@ WHERE f.buyerID = @p0 AND f.isDeleted = 0 AND s.isDeleted = 0 ORDER BY f.dateCre
             return Task.FromResult(Db.List<Entity.UserFavourites>(@"SELECT f.userFavouriteID, f.buyerID, f.sellerID, f.dateCreated, s.displayTitle, COUNT(*) OVER () AS TotalRecords
 FROM UserFavourites f JOIN Seller s ON s.profileID = f.sellerID
 WHERE f.buyerID = @p0 AND f.isDeleted = 0 AND s.isDeleted = 0 AND IFNULL(s.displayTitle, '') LIKE @p1
-ORDER BY " + sort + (search.SortDirection == 1 ? " DESC" : " ASC") + ", f.userFavouriteID DESC LIMIT @p2 OFFSET @p3",
+ORDER BY " + sort + (search.SortDirection == SortingDirection.Descending ? " DESC" : " ASC") + ", f.userFavouriteID DESC LIMIT @p2 OFFSET @p3",
                 search.buyerID, "%" + (search.SearchedFilterText ?? "").Trim() + "%", search.PageSize, (search.PageNumber - 1) * search.PageSize));
         }
     }

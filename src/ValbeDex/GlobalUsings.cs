@@ -6,4 +6,3 @@ global using Notification = Entity.Notification;
 global using Order = Entity.Order;
 global using Seller = Entity.Seller;
 global using SubCategory = Entity.SubCategory;
-global using SortDirection = DataTables.AspNet.Core.SortDirection;

@@ -410,7 +410,7 @@ namespace ValbeDex.Controllers
                 var sortDetails = request.Columns.Where(x => x.Sort != null)
                     .Select(y => new DataTableSorting()
                     {
-                        Direction = y.Sort.Direction == SortDirection.Ascending ? 0 : 1,
+                        Direction = y.Sort.Direction == SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Descending,
                         Column = y.Field
                     }).SingleOrDefault();
 
@@ -628,7 +628,7 @@ namespace ValbeDex.Controllers
                 var sortDetails = request.Columns.Where(x => x.Sort != null)
                     .Select(y => new DataTableSorting()
                     {
-                        Direction = y.Sort.Direction == SortDirection.Ascending ? 0 : 1,
+                        Direction = y.Sort.Direction == SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Descending,
                         Column = y.Field
                     }).SingleOrDefault();
 
@@ -733,7 +733,7 @@ namespace ValbeDex.Controllers
                 var sortDetails = request.Columns.Where(x => x.Sort != null)
                     .Select(y => new DataTableSorting()
                     {
-                        Direction = y.Sort.Direction == SortDirection.Ascending ? 0 : 1,
+                        Direction = y.Sort.Direction == SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Descending,
                         Column = y.Field
                     }).SingleOrDefault();
 

@@ -44,7 +44,7 @@ namespace ValbeDex.Controllers
                 var sortDetails = request.Columns.Where(x => x.Sort != null)
                 .Select(y => new DataTableSorting()
                 {
-                    Direction = y.Sort.Direction == DataTables.AspNet.Core.SortDirection.Ascending ? 0 : 1,
+                    Direction = y.Sort.Direction == DataTables.AspNet.Core.SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Descending,
                     Column = y.Field
                 }).FirstOrDefault();
 

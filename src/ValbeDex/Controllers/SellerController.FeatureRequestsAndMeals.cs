@@ -146,7 +146,7 @@ namespace ValbeDex.Controllers
 
                 DataTableSorting sortDetails = request.Columns
                                               .Where(x => x.Sort != null)
-                                              .Select(y => new DataTableSorting { Direction = y.Sort.Direction == DataTables.AspNet.Core.SortDirection.Ascending ? Entity.SortDirection.Ascending : Entity.SortDirection.Descending, Column = y.Field })
+                                              .Select(y => new DataTableSorting { Direction = y.Sort.Direction == DataTables.AspNet.Core.SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Descending, Column = y.Field })
                                               .FirstOrDefault();
 
                 if (sortDetails != null)

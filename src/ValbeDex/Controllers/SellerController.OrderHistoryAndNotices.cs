@@ -83,7 +83,7 @@ namespace ValbeDex.Controllers
                 orderSearch.OrderDate = orderDate != null ? orderDate : null;
                 var sortDetails = request.Columns.Where(x => x.Sort != null).Select(y => new DataTableSorting
                 {
-                    Direction = y.Sort.Direction == SortDirection.Ascending ? 0 : 1,
+                    Direction = y.Sort.Direction == SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Descending,
                     Column = y.Field
                 }).FirstOrDefault();
 
@@ -164,7 +164,7 @@ namespace ValbeDex.Controllers
                 int ID = userSessionObject.profileID;
                 var sortDetails = request.Columns.Where(x => x.Sort != null).Select(y => new DataTableSorting
                 {
-                    Direction = y.Sort.Direction == SortDirection.Ascending ? 0 : 1,
+                    Direction = y.Sort.Direction == SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Descending,
                     Column = y.Field
                 }).FirstOrDefault();
 

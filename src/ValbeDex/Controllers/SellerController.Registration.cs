@@ -513,10 +513,10 @@ namespace ValbeDex.Controllers
                 MealSearch.PageSize = request.Length;
                 MealSearch.SortColumn = "mealID";
                 MealSearch.sellerID = profileID;
-                MealSearch.SortDirection = 1;
+                MealSearch.SortDirection = SortingDirection.Descending;
                 MealSearch.SearchedFilterText = request.Search.Value;
                 DataTableSorting sortDetails = request.Columns.Where(x => x.Sort != null)
-               .Select(y => new DataTableSorting { Direction = y.Sort.Direction == SortDirection.Ascending ? 0 : 1, Column = y.Field })
+               .Select(y => new DataTableSorting { Direction = y.Sort.Direction == SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Descending, Column = y.Field })
                 .FirstOrDefault();
                 if (sortDetails != null)
                 {

@@ -76,8 +76,7 @@ namespace ValbeDex.Controllers.Admin
 
                 var sortDetails = request.Columns.Where(x => x.Sort != null).Select(y => new DataTableSorting()
                 {
-                    //SortDirection.Ascending === 0 SortDirection.Descending === 1
-                    Direction = y.Sort.Direction == 0 ? Entity.SortDirection.Ascending : Entity.SortDirection.Descending,
+                    Direction = y.Sort.Direction == SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Descending,
                     Column = y.Field
                 }).FirstOrDefault();
                 if (sortDetails != null)

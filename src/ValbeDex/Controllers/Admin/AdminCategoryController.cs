@@ -43,7 +43,7 @@ namespace ValbeDex.Controllers.Admin
 
                 var sortDetails = request.Columns.Where(x => x.Sort != null).Select(y => new DataTableSorting
                 {
-                    Direction = y.Sort.Direction == SortDirection.Ascending ? SortOrder.ASC : SortOrder.DESC,
+                    Direction = y.Sort.Direction == SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Descending,
                     Column = y.Field
                 }).SingleOrDefault();
                 if (sortDetails != null)

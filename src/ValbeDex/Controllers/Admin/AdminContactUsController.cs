@@ -58,7 +58,7 @@ namespace ValbeDex.Controllers.Admin
                 objSearch.PageSize = request.Length;
                 objSearch.SortColumn = "email";
                 objSearch.SearchedFilterText = request.Search.Value;
-                var sortDetails = request.Columns.Where(x => x.Sort != null).Select(y => new DataTableSorting() { Direction = y.Sort.Direction == DataTables.AspNet.Core.SortDirection.Ascending ? 0 : 1, Column = y.Field }).FirstOrDefault();
+                var sortDetails = request.Columns.Where(x => x.Sort != null).Select(y => new DataTableSorting() { Direction = y.Sort.Direction == DataTables.AspNet.Core.SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Descending, Column = y.Field }).FirstOrDefault();
 
                 if (sortDetails != null)
                 {

@@ -78,7 +78,7 @@ namespace ValbeDex.Controllers.Admin
                 DealSearch.sellerID = string.IsNullOrEmpty(seller) ? 0 : Int32.Parse(seller);
                 DealSearch.title = seller;
                 DealSearch.SearchedFilterText = request.Search.Value;
-                var sortDetails = request.Columns.Where(x => x.Sort != null).Select(y => new DataTableSorting { Direction = y.Sort.Direction == DataTables.AspNet.Core.SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Decending, Column = y.Field }).SingleOrDefault();
+                var sortDetails = request.Columns.Where(x => x.Sort != null).Select(y => new DataTableSorting { Direction = y.Sort.Direction == DataTables.AspNet.Core.SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Descending, Column = y.Field }).SingleOrDefault();
 
                 if (sortDetails != null)
                 {

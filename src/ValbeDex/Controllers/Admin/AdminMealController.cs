@@ -110,7 +110,7 @@ namespace ValbeDex.Controllers.Admin
                               .Where(x => x.Sort != null)
                               .Select(y => new DataTableSorting()
                               {
-                                  Direction = y.Sort.Direction == SortDirection.Ascending ? 0 : 1,
+                                  Direction = y.Sort.Direction == SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Descending,
                                   Column = y.Field
                               })
                               .SingleOrDefault();

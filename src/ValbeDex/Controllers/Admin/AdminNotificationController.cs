@@ -87,7 +87,7 @@ namespace ValbeDex.Controllers.Admin
                 objSearch.groupID = string.IsNullOrEmpty(groupID) ? 0 : int.Parse(groupID);
                 objSearch.typeID = string.IsNullOrEmpty(typeID) ? 0 : int.Parse(typeID);
                 objSearch.noticeDate = noticeDate ?? (DateTime?)null;
-                var sortDetails = request.Columns.Where(x => x.Sort != null).Select(y => new DataTableSorting() { Direction = y.Sort.Direction == DataTables.AspNet.Core.SortDirection.Ascending ? 0 : 1, Column = y.Field }).FirstOrDefault();
+                var sortDetails = request.Columns.Where(x => x.Sort != null).Select(y => new DataTableSorting() { Direction = y.Sort.Direction == DataTables.AspNet.Core.SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Descending, Column = y.Field }).FirstOrDefault();
 
                 if (sortDetails != null)
                 {

@@ -101,7 +101,7 @@ namespace ValbeDex.Controllers.Admin
                                    where x.Sort != null
                                    select new DataTableSorting
                                    {
-                                       Direction = (x.Sort.Direction == SortDirection.Ascending) ? 0 : 1,
+                                       Direction = (x.Sort.Direction == SortDirection.Ascending) ? SortingDirection.Ascending : SortingDirection.Descending,
                                        Column = x.Field
                                    }).FirstOrDefault();
 

@@ -63,7 +63,7 @@ namespace ValbeDex.Controllers.Admin
                 DataTableSorting sortDetails = request.Columns.Where(x => x.Sort != null).
                     Select(y => new DataTableSorting
                     {
-                        Direction = y.Sort.Direction == SortDirection.Ascending ? 0 : 1,
+                        Direction = y.Sort.Direction == SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Descending,
                         Column = y.Field
                     }).FirstOrDefault();
 

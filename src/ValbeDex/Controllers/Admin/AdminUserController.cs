@@ -52,7 +52,7 @@ namespace ValbeDex.Controllers.Admin
                 Search.SortColumn = "username";
                 Search.SearchedFilterText = request.Search.Value;
 
-                var sortDetails = request.Columns.Where(x => x.Sort != null).Select(y => new DataTableSorting { Direction = y.Sort.Direction == SortDirection.Ascending ? (int)SortDirection.Ascending : (int)SortDirection.Descending, Column = y.Field }).FirstOrDefault();
+                var sortDetails = request.Columns.Where(x => x.Sort != null).Select(y => new DataTableSorting { Direction = y.Sort.Direction == SortDirection.Ascending ? SortingDirection.Ascending : SortingDirection.Descending, Column = y.Field }).FirstOrDefault();
 
                 if (sortDetails != null)
                 {
