@@ -4,3 +4,4 @@ namespace ValbeDex.Resources { }
 namespace ValbeDex.CustomAttribute { }
 namespace ValbeDex.RestClient { }
 namespace ValbeDex.Common { }
+namespace ValbeDex.Helpers.ModelBinders { }

@@ -160,7 +160,7 @@ namespace ValbeDex.Controllers{
             {
 
             }
-             JsonResult jr  = Json(new d<Profile>(obj));
+             JsonResult jr  = Json(new JsonValue<Profile>(obj));
              jr.MaxJsonLength = Int32.MaxValue;
             return jr;
         }
@@ -180,7 +180,7 @@ namespace ValbeDex.Controllers{
             {
 
             }
-            JsonResult jr = Json(new d<Entity.Seller>(obj));
+            JsonResult jr = Json(new JsonValue<Entity.Seller>(obj));
             jr.MaxJsonLength = Int32.MaxValue;
             return jr;
         }
@@ -200,7 +200,7 @@ namespace ValbeDex.Controllers{
             {
 
             }
-            JsonResult jr  = Json(new d<Entity.Seller>(obj));
+            JsonResult jr  = Json(new JsonValue<Entity.Seller>(obj));
             jr.MaxJsonLength = Int32.MaxValue;
             return jr;
         }
@@ -210,7 +210,7 @@ namespace ValbeDex.Controllers{
             Client userSessionObject = (Client)Session["ClientInfo"];
             if (userSessionObject == null)
             {
-                JsonResult jr1 = Json(new d<string>("error session"));
+                JsonResult jr1 = Json(new JsonValue<string>("error session"));
                 jr1.MaxJsonLength = Int32.MaxValue;
                 return jr1;
             }
@@ -224,7 +224,7 @@ namespace ValbeDex.Controllers{
             {
 
             }
-           JsonResult jr  = Json(new d<List<Meal>>(obj));
+           JsonResult jr  = Json(new JsonValue<List<Meal>>(obj));
            jr.MaxJsonLength = Int32.MaxValue;
            return jr;
         }
@@ -234,7 +234,7 @@ namespace ValbeDex.Controllers{
             Client userSessionObject = (Client)Session["ClientInfo"];
             if (userSessionObject == null)
             {
-                JsonResult jr1 = Json(new d<string>("error"));
+                JsonResult jr1 = Json(new JsonValue<string>("error"));
                 jr1.MaxJsonLength = Int32.MaxValue;
                 return jr1;
             }
@@ -248,7 +248,7 @@ namespace ValbeDex.Controllers{
             {
 
             }
-            JsonResult jr  = Json(new d<List<Entity.Deal>>(obj));
+            JsonResult jr  = Json(new JsonValue<List<Entity.Deal>>(obj));
             jr.MaxJsonLength = Int32.MaxValue;
             return jr;
         }

@@ -1,17 +1,13 @@
 namespace ValbeDex.Helpers
 {
     /// <summary>Wraps a JSON answer as { "value": ... }.</summary>
-    public class d<T>
+    public class JsonValue<T>
     {
-        public d(T value)
+        public JsonValue(T value)
         {
             this.value = value;
         }
 
         public T value { get; set; }
     }
-}
-
-namespace ValbeDex.Helpers.ModelBinders
-{
 }
