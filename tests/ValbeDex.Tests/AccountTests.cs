@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ValbeDex.Tests
 {
-    /// <summary>Issue 3: sign-up, sign-in, password recovery, social sign-in, buyer registration and profile, seller password.</summary>
+    /// <summary>Sign-up, sign-in, password recovery, social sign-in, buyer registration and profile, seller password.</summary>
     [Collection("Site")]
     public class AccountTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ValbeDex.Tests;
 
-/// <summary>Issue 7: admin meals, deals, orders, notices, contact-us queries, timeline, feature requests, look-ups.</summary>
+/// <summary>Admin meals, deals, orders, notices, contact-us queries, timeline, feature requests, look-ups.</summary>
 [Collection("Site")]
 public class AdminCatalogueTests
 {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ValbeDex.Tests;
 
-/// <summary>Issue 7: dashboard, categories, sub-categories, countries, sellers, buyers, administrators.</summary>
+/// <summary>Dashboard, categories, sub-categories, countries, sellers, buyers, administrators.</summary>
 [Collection("Site")]
 public class AdminPeopleTests
 {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ValbeDex.Tests;
 
-/// <summary>Issue 6: carts, orders, coupons, notices, ratings, favourites.</summary>
+/// <summary>Carts, orders, coupons, notices, ratings, favourites.</summary>
 [Collection("Site")]
 public class OrderTests
 {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ValbeDex.Tests
 {
-    /// <summary>Issue 5, the public site: country choice, discover foods and chefs, seller search answers, packages, contact us, newsletter.</summary>
+    /// <summary>The public site: country choice, discover foods and chefs, seller search answers, packages, contact us, newsletter.</summary>
     [Collection("Site")]
     public class PublicSiteTests
     {

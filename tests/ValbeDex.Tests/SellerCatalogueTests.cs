@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ValbeDex.Tests
 {
-    /// <summary>A seller's meals, deals and packages (issue 4), through the site as the seller's pages use it.</summary>
+    /// <summary>A seller's meals, deals and packages, through the site as the seller's pages use it.</summary>
     [Collection("Site")]
     public class SellerCatalogueTests
     {
