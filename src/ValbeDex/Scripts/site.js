@@ -52,10 +52,10 @@ var valbedex = {
                 pager.innerHTML = '';
                 var total = answer.recordsFiltered || 0;
                 for (var p = 0; p * state.length < total; p++) {
-                    var a = document.createElement('button');
-                    a.textContent = p + 1;
-                    a.onclick = (function (p) { return function () { state.start = p * state.length; load(); }; })(p);
-                    pager.appendChild(a);
+                    var button = document.createElement('button');
+                    button.textContent = p + 1;
+                    button.onclick = (function (p) { return function () { state.start = p * state.length; load(); }; })(p);
+                    pager.appendChild(button);
                 }
             });
         }
