@@ -115,8 +115,7 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetBuyer(string id)
         {
-            int BuyerID = 0;
-            BuyerID = Int32.Parse(id);
+            int BuyerID = Int32.Parse(id);
             Profile obj = new Profile();
             #region service call
             try
@@ -137,8 +136,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> DeleteBuyer(string id)
         {
             string result = string.Empty;
-            int BuyerID = 0;
-            BuyerID = Int32.Parse(id);
+            int BuyerID = Int32.Parse(id);
             int AdminID = 0;
             if (Session["UserInfo"] != null)
             {
@@ -166,8 +164,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> MarkActiveBuyer(string id, bool isActive)
         {
             string result = string.Empty;
-            int BuyerID = 0;
-            BuyerID = Int32.Parse(id);
+            int BuyerID = Int32.Parse(id);
             int AdminID = 0;
             if (Session["UserInfo"] != null)
             {
@@ -197,8 +194,7 @@ namespace ValbeDex.Controllers.Admin
             List<UserFavourites> FavouriteList = new List<UserFavourites>();
             try
             {
-                int ProfileID = 0;
-                ProfileID = Int32.Parse(id);
+                int ProfileID = Int32.Parse(id);
                 FavouriteList = await ServiceLink.Buyer.GetBuyerFavourite(ProfileID);
                 FavouriteList.ForEach(r => r.dateCreatedTicks = Convert.ToDateTime(r.dateCreated).Ticks);
             }

@@ -80,8 +80,7 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetCategory(string id)
         {
-            int CategoryID = 0;
-            CategoryID = int.Parse(id);
+            int CategoryID = int.Parse(id);
             Entity.Category result = new Entity.Category();
             try
             {
@@ -121,8 +120,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> DeleteCategory(string id)
         {
             string result = string.Empty;
-            int CategoryID = 0;
-            CategoryID = int.Parse(id);
+            int CategoryID = int.Parse(id);
             Entity.Category objCategory = new Entity.Category();
             if (Session["UserInfo"] != null)
             {
@@ -147,8 +145,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> MarkActiveCategory(string id, bool isActive)
         {
             string result = string.Empty;
-            int CategoryID = 0;
-            CategoryID = int.Parse(id);
+            int CategoryID = int.Parse(id);
             Entity.Category objCategory = new Entity.Category();
             if (Session["UserInfo"] != null)
             {

@@ -56,8 +56,7 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async System.Threading.Tasks.Task<JsonResult> GetCountry(string id)
         {
-            int countryID = 0;
-            countryID = Int32.Parse(id);
+            int countryID = Int32.Parse(id);
             Country obj = new Country();
             try
             {
@@ -101,8 +100,7 @@ namespace ValbeDex.Controllers.Admin
         public async System.Threading.Tasks.Task<JsonResult> MarkActiveCountry(string id, bool isActive)
         {
             string result = string.Empty;
-            int ID = 0;
-            ID = Int32.Parse(id);
+            int ID = Int32.Parse(id);
             Country obj = new Country();
             if (Session["UserInfo"] != null)
             {

@@ -117,9 +117,7 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetDeal(string id)
         {
-            int DealID = 0;
-
-            DealID = Int32.Parse(id);
+            int DealID = Int32.Parse(id);
             Entity.Deal Deal = new Entity.Deal();
             try
             {
@@ -138,9 +136,7 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetDealItemByID(string id)
         {
-            int DealID = 0;
-
-            DealID = Int32.Parse(id);
+            int DealID = Int32.Parse(id);
             List<Entity.DealItem> Deal = new List<Entity.DealItem>();
             try
             {
@@ -159,9 +155,7 @@ namespace ValbeDex.Controllers.Admin
         #region Get Seller Meal Item
         public async Task<List<Entity.Meal>> GetSellerMealItems(string id)
         {
-            int sellerID = 0;
-
-            sellerID = Int32.Parse(id);
+            int sellerID = Int32.Parse(id);
             List<Meal> sellerMeal = new List<Meal>();
             try
             {
@@ -182,8 +176,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> DeleteDeal(string id)
         {
             string result = string.Empty;
-            int DealID = 0;
-            DealID = Int32.Parse(id);
+            int DealID = Int32.Parse(id);
             Entity.Deal obj = new Entity.Deal();
             if (Session["UserInfo"] != null)
             {
@@ -209,8 +202,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> MarkActiveDeal(string id, bool isActive)
         {
             string result = string.Empty;
-            int DealID = 0;
-            DealID = Int32.Parse(id);
+            int DealID = Int32.Parse(id);
             Entity.Deal obj = new Entity.Deal();
             if (Session["UserInfo"] != null)
             {

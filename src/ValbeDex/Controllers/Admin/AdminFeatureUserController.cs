@@ -85,8 +85,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> MarkStatus(string requestID, int statusID)
         {
             string result = string.Empty;
-            int RequestID = 0;
-            RequestID = int.Parse(requestID);
+            int RequestID = int.Parse(requestID);
             int AdminID = 0;
             if (Session["UserInfo"] != null)
             {

@@ -146,8 +146,7 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetMeal(string id)
         {
-            int MealID = 0;
-            MealID = int.Parse(id);
+            int MealID = int.Parse(id);
             var obj = new Meal();
             try
             {
@@ -311,8 +310,7 @@ namespace ValbeDex.Controllers.Admin
         {
             string result = string.Empty;
 
-            int MealID = 0;
-            MealID = int.Parse(id);
+            int MealID = int.Parse(id);
             Meal obj = new Meal();
 
             if (Session["UserInfo"] != null)
@@ -343,8 +341,7 @@ namespace ValbeDex.Controllers.Admin
         {
             string result = string.Empty;
 
-            int MealID = 0;
-            MealID = int.Parse(id);
+            int MealID = int.Parse(id);
             Meal obj = new Meal();
 
             if (Session["UserInfo"] != null)
@@ -376,8 +373,7 @@ namespace ValbeDex.Controllers.Admin
         {
             string result = string.Empty;
 
-            int MealID = 0;
-            MealID = int.Parse(id);
+            int MealID = int.Parse(id);
             Meal obj = new Meal();
 
             if (Session["UserInfo"] != null)
@@ -409,8 +405,7 @@ namespace ValbeDex.Controllers.Admin
         {
             string result = string.Empty;
 
-            int MealID = 0;
-            MealID = int.Parse(id);
+            int MealID = int.Parse(id);
             Meal obj = new Meal();
 
             if (Session["UserInfo"] != null)

@@ -118,8 +118,7 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetNoticeficationByID(string id)
         {
-            int ID = 0;
-            ID = int.Parse(id);
+            int ID = int.Parse(id);
             Notification obj = new Notification();
             try
             {
@@ -162,8 +161,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> DeleteNotice(string id)
         {
             string result = string.Empty;
-            int NoticeID = 0;
-            NoticeID = int.Parse(id);
+            int NoticeID = int.Parse(id);
             Notification obj = new Notification();
             if (Session["UserInfo"] != null)
             {
@@ -188,8 +186,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> MarkActiveNotice(string id, bool isActive)
         {
             string result = string.Empty;
-            int ID = 0;
-            ID = int.Parse(id);
+            int ID = int.Parse(id);
             Notification obj = new Notification();
             if (Session["UserInfo"] != null)
             {

@@ -150,8 +150,7 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetOrderDetails(string id)
         {
-            int orderID = 0;
-            orderID = int.Parse(id);
+            int orderID = int.Parse(id);
             Entity.Order objOrderDetails = new Entity.Order();
 
             try

@@ -107,8 +107,7 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetSeller(string id)
         {
-            int SellerID = 0;
-            SellerID = int.Parse(id);
+            int SellerID = int.Parse(id);
 
             Seller objSeller = new Seller();
             try
@@ -155,9 +154,8 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> DeleteSeller(string id)
         {
             string result = string.Empty;
-            int profileID = 0;
+            int profileID = int.Parse(id);
             int AdminID = 0;
-            profileID = int.Parse(id);
             if (Session["UserInfo"] != null)
             {
                 User userInfo = (User)Session["UserInfo"];
@@ -180,8 +178,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> MarkActiveSeller(string id, bool isActive)
         {
             string result = string.Empty;
-            int SellerID = 0;
-            SellerID = int.Parse(id);
+            int SellerID = int.Parse(id);
 
             int AdminID = 0;
             if (Session["UserInfo"] != null)
@@ -206,10 +203,8 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> ChangeRegistrationStatus(string id, string pID, int statusID)
         {
             string result = string.Empty;
-            int SellerID = 0;
-            int ProfileID = 0;
-            SellerID = int.Parse(id);
-            ProfileID = int.Parse(pID);
+            int SellerID = int.Parse(id);
+            int ProfileID = int.Parse(pID);
             int AdminID = 0;
             if (Session["UserInfo"] != null)
             {
@@ -234,8 +229,7 @@ namespace ValbeDex.Controllers.Admin
             List<ProfileAddress> HistoryList = new List<ProfileAddress>();
             try
             {
-                int ProfileID = 0;
-                ProfileID = int.Parse(id);
+                int ProfileID = int.Parse(id);
                 HistoryList = await ServiceLink.Seller.GetSellerAddressHistory(ProfileID);
                 HistoryList.ForEach(r => r.dateCreatedTicks = Convert.ToDateTime(r.dateCreated).Ticks);
             }
@@ -253,8 +247,7 @@ namespace ValbeDex.Controllers.Admin
             List<RegistrationHistory> HistoryList = new List<RegistrationHistory>();
             try
             {
-                int ProfileID = 0;
-                ProfileID = int.Parse(id);
+                int ProfileID = int.Parse(id);
                 HistoryList = await ServiceLink.Seller.GetSellerRegistrationHistory(ProfileID);
                 HistoryList.ForEach(r => r.statusDateTicks = Convert.ToDateTime(r.statusDate).Ticks);
             }
@@ -272,8 +265,7 @@ namespace ValbeDex.Controllers.Admin
             List<Documents> HistoryList = new List<Documents>();
             try
             {
-                int ProfileID = 0;
-                ProfileID = int.Parse(id);
+                int ProfileID = int.Parse(id);
                 HistoryList = await ServiceLink.Seller.GetSellerDocuments(ProfileID);
                 HistoryList.ForEach(r => r.dateCreatedTicks =Convert.ToDateTime(r.dateCreated).Ticks);
             }

@@ -93,8 +93,7 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetSubCategory(string id)
         {
-            int CategoryID = 0;
-            CategoryID = int.Parse(id);
+            int CategoryID = int.Parse(id);
             Entity.SubCategory obj = new Entity.SubCategory();
             try
             {
@@ -135,8 +134,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> DeleteSubCategory(string id)
         {
             string result = string.Empty;
-            int CategoryID = 0;
-            CategoryID = int.Parse(id);
+            int CategoryID = int.Parse(id);
             Entity.SubCategory obj = new Entity.SubCategory();
             if (Session["UserInfo"] != null)
             {
@@ -162,8 +160,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> MarkActiveSubCategory(string id, Boolean isActive)
         {
             string result = string.Empty;
-            int SubCategoryID = 0;
-            SubCategoryID = int.Parse(id);
+            int SubCategoryID = int.Parse(id);
             Entity.SubCategory obj = new Entity.SubCategory();
             if (Session["UserInfo"] != null)
             {

@@ -95,8 +95,7 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetAdmin(string id)
         {
-            int ID = 0;
-            ID = int.Parse(id);
+            int ID = int.Parse(id);
             Profile obj = new Profile();
             try
             {
@@ -121,10 +120,8 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> DeleteAdmin(string id)
         {
             string result = string.Empty;
-            int profileID = 0;
+            int profileID = int.Parse(id);
             int AdminID = 0;
-
-            profileID = int.Parse(id);
 
             if (Session["UserInfo"] != null)
             {
@@ -156,9 +153,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> MarkActiveAdmin(string id, bool isActive)
         {
             string result = string.Empty;
-            int ID = 0;
-
-            ID = int.Parse(id);
+            int ID = int.Parse(id);
 
             int AdminID = 0;
 
