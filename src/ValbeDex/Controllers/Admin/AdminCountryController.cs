@@ -66,8 +66,7 @@ namespace ValbeDex.Controllers.Admin
             {
 
             }
-            var result = new { result = obj };
-            var jsonResult = Json(result);
+            var jsonResult = Json(new { result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -90,8 +89,7 @@ namespace ValbeDex.Controllers.Admin
             {
 
             }
-            var resultg = new { result = result };
-            var jsonResult = Json(resultg);
+            var jsonResult = Json(new { result = result });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -118,8 +116,7 @@ namespace ValbeDex.Controllers.Admin
             {
 
             }
-            var resultg = new { result = result };
-            var jsonResult = Json(resultg);
+            var jsonResult = Json(new { result = result });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -137,8 +134,7 @@ namespace ValbeDex.Controllers.Admin
             {
 
             }
-            var result = new { result = obj };
-            var jsonResult = Json(result);
+            var jsonResult = Json(new { result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }

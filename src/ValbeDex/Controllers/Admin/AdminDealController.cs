@@ -104,8 +104,7 @@ namespace ValbeDex.Controllers.Admin
             catch (Exception e)
             {
                 ExceptionLog.SaveLog(e);
-                JObject jsonObject = JObject.FromObject(new { ERROR = e.Message });
-                return Json(Convert.ToString(jsonObject), JsonRequestBehavior.AllowGet);
+                return Json(Convert.ToString(JObject.FromObject(new { ERROR = e.Message })), JsonRequestBehavior.AllowGet);
 
             }
             return new DataTablesJsonResult(response, JsonRequestBehavior.AllowGet);

@@ -133,8 +133,7 @@ namespace ValbeDex.Controllers.Admin
                 adminName = userInfo.firstName + " " + userInfo.lastName;
                 if (obj.profileID == 0)
                 {
-                    Guid FolderID = Guid.NewGuid();
-                    obj.FolderID = FolderID.ToString();
+                    obj.FolderID = Guid.NewGuid().ToString();
                 }
             }
 

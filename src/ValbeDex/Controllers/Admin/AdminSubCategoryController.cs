@@ -29,8 +29,7 @@ namespace ValbeDex.Controllers.Admin
             }
             if (Session["ListCategoryInfo"] == null)
             {
-                var ResultCategoryList = await Lookup.GetAllCategories();
-                objListCategory = ResultCategoryList;
+                objListCategory = await Lookup.GetAllCategories();
                 Session["ListCategoryInfo"] = objListCategory;
             }
             else

@@ -105,8 +105,7 @@ namespace ValbeDex.Controllers.Admin
             catch (Exception ex)
             {
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -137,8 +136,7 @@ namespace ValbeDex.Controllers.Admin
             {
 
             }
-            var results = new { Result = result };
-            JsonResult jsonResult = Json(results);
+            JsonResult jsonResult = Json(new { Result = result });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -172,8 +170,7 @@ namespace ValbeDex.Controllers.Admin
 
             }
 
-            var results = new { Result = result };
-            JsonResult jsonResult = Json(results);
+            JsonResult jsonResult = Json(new { Result = result });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -208,8 +205,7 @@ namespace ValbeDex.Controllers.Admin
             {
 
             }
-            var results = new { Result = result };
-            JsonResult jsonResult = Json(results);
+            JsonResult jsonResult = Json(new { Result = result });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -246,8 +242,7 @@ namespace ValbeDex.Controllers.Admin
             {
 
             }
-            var results = new { Result = result };
-            JsonResult jsonResult = Json(results);
+            JsonResult jsonResult = Json(new { Result = result });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
