@@ -550,12 +550,12 @@ namespace ValbeDex.Controllers.Admin
             {
                 if (fileData.ContentLength > 0)
                 {
-                    string currentPhoto = Path.GetExtension(fileData.FileName).ToLower();
+                    string fileExtension = Path.GetExtension(fileData.FileName).ToLower();
                     String[] strExtensions = { ".jpg", ".gif", ".png", ".bmp" };
                     Boolean fileok = false;
                     foreach (String extension in strExtensions)
                     {
-                        if (currentPhoto == extension)
+                        if (fileExtension == extension)
                             fileok = true;
                     }
                     if (fileok)
@@ -639,12 +639,12 @@ namespace ValbeDex.Controllers.Admin
                     {
                         if (fileData.ContentLength > 0)
                         {
-                            string currentPhoto = Path.GetExtension(fileData.FileName).ToLower();
+                            string fileExtension = Path.GetExtension(fileData.FileName).ToLower();
                             String[] strExtensions = { ".jpg", ".gif", ".png", ".bmp" };
                             Boolean fileok = false;
                             foreach (String extension in strExtensions)
                             {
-                                if (currentPhoto == extension)
+                                if (fileExtension == extension)
                                     fileok = true;
                             }
                             if (fileok)
