@@ -136,15 +136,15 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> GetDealItemByID(string id)
         {
             int DealID = Int32.Parse(id);
-            List<Entity.DealItem> Deal = new List<Entity.DealItem>();
+            List<Entity.DealItem> DealItems = new List<Entity.DealItem>();
             try
             {
-                Deal = await ServiceLink.Deal.GetDealItemByID(DealID);
+                DealItems = await ServiceLink.Deal.GetDealItemByID(DealID);
             }
             catch (Exception)
             {
             }
-            JsonResult result = Json(new { obj = Deal });
+            JsonResult result = Json(new { obj = DealItems });
             result.MaxJsonLength = int.MaxValue;
             return result;
         }
@@ -370,8 +370,8 @@ namespace ValbeDex.Controllers.Admin
                     }
                     if (isFileSupported)
                     {
-                        string filename = DateTime.Now.ToString("yyyyMMddHHmmssfff");
-                        fileName = filename + Path.GetFileName(fileData.FileName);
+                        string timestamp = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                        fileName = timestamp + Path.GetFileName(fileData.FileName);
                         fileName = fileName.Replace(" ", string.Empty);
                         string path = Path.Combine(Server.MapPath("~/uploads/Deal/" + FolderID + "/"), fileName);
 
@@ -425,8 +425,8 @@ namespace ValbeDex.Controllers.Admin
                         }
                         if (isFileSupported)
                         {
-                            string filename = DateTime.Now.ToString("yyyyMMddHHmmssfff");
-                            fileName = filename + Path.GetFileName(fileData.FileName);
+                            string timestamp = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                            fileName = timestamp + Path.GetFileName(fileData.FileName);
                             fileName = fileName.Replace(" ", string.Empty);
                             string path = Path.Combine(Server.MapPath("~/uploads/Deal/" + FolderID + "/"), fileName);
 
