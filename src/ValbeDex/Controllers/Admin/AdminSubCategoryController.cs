@@ -92,11 +92,11 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetSubCategory(string id)
         {
-            int CategoryID = int.Parse(id);
+            int SubCategoryID = int.Parse(id);
             Entity.SubCategory obj = new Entity.SubCategory();
             try
             {
-                obj = await ServiceLink.SubCategory.GetSubCategoryByID(CategoryID);
+                obj = await ServiceLink.SubCategory.GetSubCategoryByID(SubCategoryID);
             }
             catch (Exception)
             {
@@ -133,14 +133,14 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> DeleteSubCategory(string id)
         {
             string result = string.Empty;
-            int CategoryID = int.Parse(id);
+            int SubCategoryID = int.Parse(id);
             Entity.SubCategory obj = new Entity.SubCategory();
             if (Session["UserInfo"] != null)
             {
                 User userInfo = (User)Session["UserInfo"];
                 obj.modifiedBy = userInfo.profileID;
             }
-            obj.subCategoryID = CategoryID;
+            obj.subCategoryID = SubCategoryID;
 
             try
             {
