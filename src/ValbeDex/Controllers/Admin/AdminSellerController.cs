@@ -261,19 +261,19 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetSellerDocuments(string id)
         {
-            List<Documents> HistoryList = new List<Documents>();
+            List<Documents> DocumentList = new List<Documents>();
             try
             {
                 int ProfileID = int.Parse(id);
-                HistoryList = await ServiceLink.Seller.GetSellerDocuments(ProfileID);
-                HistoryList.ForEach(r => r.dateCreatedTicks =Convert.ToDateTime(r.dateCreated).Ticks);
+                DocumentList = await ServiceLink.Seller.GetSellerDocuments(ProfileID);
+                DocumentList.ForEach(r => r.dateCreatedTicks =Convert.ToDateTime(r.dateCreated).Ticks);
             }
             catch (Exception ex)
             {
                 Utilities.ExceptionHandler.ExceptionLog.SaveLog(ex);
                 return Json(JObject.FromObject(new { ERROR = ex.Message }).ToString(), JsonRequestBehavior.AllowGet);
             }
-            return Json(new { obj = HistoryList });
+            return Json(new { obj = DocumentList });
         }
 
         public object DownloadSellerAllFiles(string id)
@@ -282,9 +282,9 @@ namespace ValbeDex.Controllers.Admin
             if (System.IO.Directory.Exists(Server.MapPath(FolderName)) && System.IO.Path.GetFullPath(Server.MapPath(FolderName)).StartsWith(Server.MapPath("~/Uploads/")))
             {
                 var fileNames = new List<string>();
-                var files = Server.MapPath(FolderName);
+                var folderPath = Server.MapPath(FolderName);
 
-                var fileSet = new System.IO.DirectoryInfo(files);
+                var fileSet = new System.IO.DirectoryInfo(folderPath);
                 var index = 0;
                 foreach (var fileInfo in fileSet.GetFiles())
                 {
@@ -297,7 +297,7 @@ namespace ValbeDex.Controllers.Admin
                     using (var archive = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Create, true))
                         for (int i = 0; i < fileNames.Count; i++)
                         {
-                            System.IO.Compression.ZipFileExtensions.CreateEntryFromFile(archive, System.IO.Path.Combine(files, fileNames[i]), fileNames[i]);
+                            System.IO.Compression.ZipFileExtensions.CreateEntryFromFile(archive, System.IO.Path.Combine(folderPath, fileNames[i]), fileNames[i]);
                         }
 
                     return File(ms.ToArray(), "application/zip", "Attachments.zip");
