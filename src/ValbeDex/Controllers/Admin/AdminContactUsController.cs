@@ -75,8 +75,8 @@ namespace ValbeDex.Controllers.Admin
                 }
 
 
-                var List = await ServiceLink.ContactUs.GetAllContactUs(objSearch);
-                response = DataTablesResponse.Create(request, List.Count() > 0 ? List[0].TotalRecords : List.Count(), List.Count() > 0 ? List[0].TotalRecords : List.Count(), List);
+                var ContactUsList = await ServiceLink.ContactUs.GetAllContactUs(objSearch);
+                response = DataTablesResponse.Create(request, ContactUsList.Count() > 0 ? ContactUsList[0].TotalRecords : ContactUsList.Count(), ContactUsList.Count() > 0 ? ContactUsList[0].TotalRecords : ContactUsList.Count(), ContactUsList);
             }
             catch (Exception ex)
             {
