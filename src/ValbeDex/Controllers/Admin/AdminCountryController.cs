@@ -56,8 +56,7 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async System.Threading.Tasks.Task<JsonResult> GetCountry(string id)
         {
-            int countryID = 0;
-            countryID = Int32.Parse(id);
+            int countryID = Int32.Parse(id);
             Country obj = new Country();
             try
             {
@@ -67,8 +66,7 @@ namespace ValbeDex.Controllers.Admin
             {
 
             }
-            var result = new { result = obj };
-            var jsonResult = Json(result);
+            var jsonResult = Json(new { result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -91,8 +89,7 @@ namespace ValbeDex.Controllers.Admin
             {
 
             }
-            var resultg = new { result = result };
-            var jsonResult = Json(resultg);
+            var jsonResult = Json(new { result = result });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -101,8 +98,7 @@ namespace ValbeDex.Controllers.Admin
         public async System.Threading.Tasks.Task<JsonResult> MarkActiveCountry(string id, bool isActive)
         {
             string result = string.Empty;
-            int ID = 0;
-            ID = Int32.Parse(id);
+            int ID = Int32.Parse(id);
             Country obj = new Country();
             if (Session["UserInfo"] != null)
             {
@@ -120,8 +116,7 @@ namespace ValbeDex.Controllers.Admin
             {
 
             }
-            var resultg = new { result = result };
-            var jsonResult = Json(resultg);
+            var jsonResult = Json(new { result = result });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -139,8 +134,7 @@ namespace ValbeDex.Controllers.Admin
             {
 
             }
-            var result = new { result = obj };
-            var jsonResult = Json(result);
+            var jsonResult = Json(new { result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }

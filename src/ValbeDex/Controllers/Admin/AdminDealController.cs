@@ -104,8 +104,7 @@ namespace ValbeDex.Controllers.Admin
             catch (Exception e)
             {
                 ExceptionLog.SaveLog(e);
-                JObject jsonObject = JObject.FromObject(new { ERROR = e.Message });
-                return Json(Convert.ToString(jsonObject), JsonRequestBehavior.AllowGet);
+                return Json(Convert.ToString(JObject.FromObject(new { ERROR = e.Message })), JsonRequestBehavior.AllowGet);
 
             }
             return new DataTablesJsonResult(response, JsonRequestBehavior.AllowGet);
@@ -117,9 +116,7 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetDeal(string id)
         {
-            int DealID = 0;
-
-            DealID = Int32.Parse(id);
+            int DealID = Int32.Parse(id);
             Entity.Deal Deal = new Entity.Deal();
             try
             {
@@ -138,18 +135,16 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetDealItemByID(string id)
         {
-            int DealID = 0;
-
-            DealID = Int32.Parse(id);
-            List<Entity.DealItem> Deal = new List<Entity.DealItem>();
+            int DealID = Int32.Parse(id);
+            List<Entity.DealItem> DealItems = new List<Entity.DealItem>();
             try
             {
-                Deal = await ServiceLink.Deal.GetDealItemByID(DealID);
+                DealItems = await ServiceLink.Deal.GetDealItemByID(DealID);
             }
             catch (Exception)
             {
             }
-            JsonResult result = Json(new { obj = Deal });
+            JsonResult result = Json(new { obj = DealItems });
             result.MaxJsonLength = int.MaxValue;
             return result;
         }
@@ -159,9 +154,7 @@ namespace ValbeDex.Controllers.Admin
         #region Get Seller Meal Item
         public async Task<List<Entity.Meal>> GetSellerMealItems(string id)
         {
-            int sellerID = 0;
-
-            sellerID = Int32.Parse(id);
+            int sellerID = Int32.Parse(id);
             List<Meal> sellerMeal = new List<Meal>();
             try
             {
@@ -182,8 +175,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> DeleteDeal(string id)
         {
             string result = string.Empty;
-            int DealID = 0;
-            DealID = Int32.Parse(id);
+            int DealID = Int32.Parse(id);
             Entity.Deal obj = new Entity.Deal();
             if (Session["UserInfo"] != null)
             {
@@ -209,8 +201,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> MarkActiveDeal(string id, bool isActive)
         {
             string result = string.Empty;
-            int DealID = 0;
-            DealID = Int32.Parse(id);
+            int DealID = Int32.Parse(id);
             Entity.Deal obj = new Entity.Deal();
             if (Session["UserInfo"] != null)
             {
@@ -379,8 +370,8 @@ namespace ValbeDex.Controllers.Admin
                     }
                     if (isFileSupported)
                     {
-                        string filename = DateTime.Now.ToString("yyyyMMddHHmmssfff");
-                        fileName = filename + Path.GetFileName(fileData.FileName);
+                        string timestamp = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                        fileName = timestamp + Path.GetFileName(fileData.FileName);
                         fileName = fileName.Replace(" ", string.Empty);
                         string path = Path.Combine(Server.MapPath("~/uploads/Deal/" + FolderID + "/"), fileName);
 
@@ -434,8 +425,8 @@ namespace ValbeDex.Controllers.Admin
                         }
                         if (isFileSupported)
                         {
-                            string filename = DateTime.Now.ToString("yyyyMMddHHmmssfff");
-                            fileName = filename + Path.GetFileName(fileData.FileName);
+                            string timestamp = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                            fileName = timestamp + Path.GetFileName(fileData.FileName);
                             fileName = fileName.Replace(" ", string.Empty);
                             string path = Path.Combine(Server.MapPath("~/uploads/Deal/" + FolderID + "/"), fileName);
 

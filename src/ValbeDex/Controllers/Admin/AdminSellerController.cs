@@ -107,8 +107,7 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetSeller(string id)
         {
-            int SellerID = 0;
-            SellerID = int.Parse(id);
+            int SellerID = int.Parse(id);
 
             Seller objSeller = new Seller();
             try
@@ -134,8 +133,7 @@ namespace ValbeDex.Controllers.Admin
                 adminName = userInfo.firstName + " " + userInfo.lastName;
                 if (obj.profileID == 0)
                 {
-                    Guid FolderID = Guid.NewGuid();
-                    obj.FolderID = FolderID.ToString();
+                    obj.FolderID = Guid.NewGuid().ToString();
                 }
             }
 
@@ -155,9 +153,8 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> DeleteSeller(string id)
         {
             string result = string.Empty;
-            int profileID = 0;
+            int profileID = int.Parse(id);
             int AdminID = 0;
-            profileID = int.Parse(id);
             if (Session["UserInfo"] != null)
             {
                 User userInfo = (User)Session["UserInfo"];
@@ -180,8 +177,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> MarkActiveSeller(string id, bool isActive)
         {
             string result = string.Empty;
-            int SellerID = 0;
-            SellerID = int.Parse(id);
+            int SellerID = int.Parse(id);
 
             int AdminID = 0;
             if (Session["UserInfo"] != null)
@@ -206,10 +202,8 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> ChangeRegistrationStatus(string id, string pID, int statusID)
         {
             string result = string.Empty;
-            int SellerID = 0;
-            int ProfileID = 0;
-            SellerID = int.Parse(id);
-            ProfileID = int.Parse(pID);
+            int SellerID = int.Parse(id);
+            int ProfileID = int.Parse(pID);
             int AdminID = 0;
             if (Session["UserInfo"] != null)
             {
@@ -234,8 +228,7 @@ namespace ValbeDex.Controllers.Admin
             List<ProfileAddress> HistoryList = new List<ProfileAddress>();
             try
             {
-                int ProfileID = 0;
-                ProfileID = int.Parse(id);
+                int ProfileID = int.Parse(id);
                 HistoryList = await ServiceLink.Seller.GetSellerAddressHistory(ProfileID);
                 HistoryList.ForEach(r => r.dateCreatedTicks = Convert.ToDateTime(r.dateCreated).Ticks);
             }
@@ -253,8 +246,7 @@ namespace ValbeDex.Controllers.Admin
             List<RegistrationHistory> HistoryList = new List<RegistrationHistory>();
             try
             {
-                int ProfileID = 0;
-                ProfileID = int.Parse(id);
+                int ProfileID = int.Parse(id);
                 HistoryList = await ServiceLink.Seller.GetSellerRegistrationHistory(ProfileID);
                 HistoryList.ForEach(r => r.statusDateTicks = Convert.ToDateTime(r.statusDate).Ticks);
             }
@@ -269,20 +261,19 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetSellerDocuments(string id)
         {
-            List<Documents> HistoryList = new List<Documents>();
+            List<Documents> DocumentList = new List<Documents>();
             try
             {
-                int ProfileID = 0;
-                ProfileID = int.Parse(id);
-                HistoryList = await ServiceLink.Seller.GetSellerDocuments(ProfileID);
-                HistoryList.ForEach(r => r.dateCreatedTicks =Convert.ToDateTime(r.dateCreated).Ticks);
+                int ProfileID = int.Parse(id);
+                DocumentList = await ServiceLink.Seller.GetSellerDocuments(ProfileID);
+                DocumentList.ForEach(r => r.dateCreatedTicks =Convert.ToDateTime(r.dateCreated).Ticks);
             }
             catch (Exception ex)
             {
                 Utilities.ExceptionHandler.ExceptionLog.SaveLog(ex);
                 return Json(JObject.FromObject(new { ERROR = ex.Message }).ToString(), JsonRequestBehavior.AllowGet);
             }
-            return Json(new { obj = HistoryList });
+            return Json(new { obj = DocumentList });
         }
 
         public object DownloadSellerAllFiles(string id)
@@ -291,9 +282,9 @@ namespace ValbeDex.Controllers.Admin
             if (System.IO.Directory.Exists(Server.MapPath(FolderName)) && System.IO.Path.GetFullPath(Server.MapPath(FolderName)).StartsWith(Server.MapPath("~/Uploads/")))
             {
                 var fileNames = new List<string>();
-                var files = Server.MapPath(FolderName);
+                var folderPath = Server.MapPath(FolderName);
 
-                var fileSet = new System.IO.DirectoryInfo(files);
+                var fileSet = new System.IO.DirectoryInfo(folderPath);
                 var index = 0;
                 foreach (var fileInfo in fileSet.GetFiles())
                 {
@@ -306,7 +297,7 @@ namespace ValbeDex.Controllers.Admin
                     using (var archive = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Create, true))
                         for (int i = 0; i < fileNames.Count; i++)
                         {
-                            System.IO.Compression.ZipFileExtensions.CreateEntryFromFile(archive, System.IO.Path.Combine(files, fileNames[i]), fileNames[i]);
+                            System.IO.Compression.ZipFileExtensions.CreateEntryFromFile(archive, System.IO.Path.Combine(folderPath, fileNames[i]), fileNames[i]);
                         }
 
                     return File(ms.ToArray(), "application/zip", "Attachments.zip");

@@ -29,8 +29,7 @@ namespace ValbeDex.Controllers.Admin
             }
             if (Session["ListCategoryInfo"] == null)
             {
-                var ResultCategoryList = await Lookup.GetAllCategories();
-                objListCategory = ResultCategoryList;
+                objListCategory = await Lookup.GetAllCategories();
                 Session["ListCategoryInfo"] = objListCategory;
             }
             else
@@ -93,12 +92,11 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetSubCategory(string id)
         {
-            int CategoryID = 0;
-            CategoryID = int.Parse(id);
+            int SubCategoryID = int.Parse(id);
             Entity.SubCategory obj = new Entity.SubCategory();
             try
             {
-                obj = await ServiceLink.SubCategory.GetSubCategoryByID(CategoryID);
+                obj = await ServiceLink.SubCategory.GetSubCategoryByID(SubCategoryID);
             }
             catch (Exception)
             {
@@ -135,15 +133,14 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> DeleteSubCategory(string id)
         {
             string result = string.Empty;
-            int CategoryID = 0;
-            CategoryID = int.Parse(id);
+            int SubCategoryID = int.Parse(id);
             Entity.SubCategory obj = new Entity.SubCategory();
             if (Session["UserInfo"] != null)
             {
                 User userInfo = (User)Session["UserInfo"];
                 obj.modifiedBy = userInfo.profileID;
             }
-            obj.subCategoryID = CategoryID;
+            obj.subCategoryID = SubCategoryID;
 
             try
             {
@@ -162,8 +159,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> MarkActiveSubCategory(string id, Boolean isActive)
         {
             string result = string.Empty;
-            int SubCategoryID = 0;
-            SubCategoryID = int.Parse(id);
+            int SubCategoryID = int.Parse(id);
             Entity.SubCategory obj = new Entity.SubCategory();
             if (Session["UserInfo"] != null)
             {

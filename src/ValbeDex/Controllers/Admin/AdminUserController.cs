@@ -95,8 +95,7 @@ namespace ValbeDex.Controllers.Admin
         [HttpPost]
         public async Task<JsonResult> GetAdmin(string id)
         {
-            int ID = 0;
-            ID = int.Parse(id);
+            int ID = int.Parse(id);
             Profile obj = new Profile();
             try
             {
@@ -106,8 +105,7 @@ namespace ValbeDex.Controllers.Admin
             catch (Exception ex)
             {
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -121,10 +119,8 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> DeleteAdmin(string id)
         {
             string result = string.Empty;
-            int profileID = 0;
+            int profileID = int.Parse(id);
             int AdminID = 0;
-
-            profileID = int.Parse(id);
 
             if (Session["UserInfo"] != null)
             {
@@ -140,8 +136,7 @@ namespace ValbeDex.Controllers.Admin
             {
 
             }
-            var results = new { Result = result };
-            JsonResult jsonResult = Json(results);
+            JsonResult jsonResult = Json(new { Result = result });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -156,9 +151,7 @@ namespace ValbeDex.Controllers.Admin
         public async Task<JsonResult> MarkActiveAdmin(string id, bool isActive)
         {
             string result = string.Empty;
-            int ID = 0;
-
-            ID = int.Parse(id);
+            int ID = int.Parse(id);
 
             int AdminID = 0;
 
@@ -177,8 +170,7 @@ namespace ValbeDex.Controllers.Admin
 
             }
 
-            var results = new { Result = result };
-            JsonResult jsonResult = Json(results);
+            JsonResult jsonResult = Json(new { Result = result });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -213,8 +205,7 @@ namespace ValbeDex.Controllers.Admin
             {
 
             }
-            var results = new { Result = result };
-            JsonResult jsonResult = Json(results);
+            JsonResult jsonResult = Json(new { Result = result });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -251,8 +242,7 @@ namespace ValbeDex.Controllers.Admin
             {
 
             }
-            var results = new { Result = result };
-            JsonResult jsonResult = Json(results);
+            JsonResult jsonResult = Json(new { Result = result });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
