@@ -36,29 +36,29 @@ namespace ValbeDex.Controllers
                 return RedirectToAction("Index", "Home");
             }
             int profileID = userSessionObject.profileID;
-            Seller sellerList = new SellerFacade().GetSellerByID(profileID, Utilities.getConnectionString());
+            Seller objSeller = new SellerFacade().GetSellerByID(profileID, Utilities.getConnectionString());
             int cartCount = 0;
-            if (sellerList != null)
+            if (objSeller != null)
             {
-                sellerList.User = new UserFacade().GetUserByID(profileID, Utilities.getConnectionString());
-                if ((sellerList.isSeller == true && sellerList.registrationStatusID == 6) || (sellerList.registrationStatusID == 0 && string.IsNullOrEmpty(sellerList.User.firstName)))
+                objSeller.User = new UserFacade().GetUserByID(profileID, Utilities.getConnectionString());
+                if ((objSeller.isSeller == true && objSeller.registrationStatusID == 6) || (objSeller.registrationStatusID == 0 && string.IsNullOrEmpty(objSeller.User.firstName)))
                 {
                     ViewData["RegistrationPage"] = true;
                     return RedirectToAction("Registration", new { id = profileID });
                 }
-                else if (string.IsNullOrEmpty(sellerList.User.firstName))
+                else if (string.IsNullOrEmpty(objSeller.User.firstName))
                 {
                     return RedirectToAction("Registration", new { id = profileID });
                 }
-                sellerList.profilePhoto = sellerList.User.profilePhoto;
-                bool? isSeller = sellerList.User.isSeller;
+                objSeller.profilePhoto = objSeller.User.profilePhoto;
+                bool? isSeller = objSeller.User.isSeller;
                 if (isSeller == true)
                     ViewData["isSeller"] = true;
-                string folderID = sellerList.FolderID;
+                string folderID = objSeller.FolderID;
                 Session["FolderID"] = folderID;
-                Session["SellerID"] = sellerList.sellerID;
-                Session["logo"] = sellerList.logo;
-                Session["regID"] = sellerList.registrationStatusID;
+                Session["SellerID"] = objSeller.sellerID;
+                Session["logo"] = objSeller.logo;
+                Session["regID"] = objSeller.registrationStatusID;
                 ViewBag.profileID = profileID;
             }
 
@@ -136,8 +136,8 @@ namespace ValbeDex.Controllers
             {
                 ViewData["RedirectPage"] = Page;
             }
-            ViewData["profilePhoto"] = sellerList.profilePhoto;
-            if (!sellerList.isActive)
+            ViewData["profilePhoto"] = objSeller.profilePhoto;
+            if (!objSeller.isActive)
                 ViewData["IsAccountActive"] = false;
             if (cartCount > 0)
                 ViewData["CartItemsCount"] = cartCount;
@@ -157,12 +157,12 @@ namespace ValbeDex.Controllers
                 int profileID = userSessionObject.profileID;
                 List<Country> objCountry = new List<Country>();
                 objCountry = await Lookup.GetCountries();
-                Seller sellerList = new SellerFacade().GetSellerByID(profileID, Utilities.getConnectionString());
-                string folderID = sellerList.FolderID;
+                Seller objSeller = new SellerFacade().GetSellerByID(profileID, Utilities.getConnectionString());
+                string folderID = objSeller.FolderID;
                 Session["FolderID"] = folderID;
-                Session["SellerID"] = sellerList.sellerID;
-                Session["logo"] = sellerList.logo;
-                Session["regID"] = sellerList.registrationStatusID;
+                Session["SellerID"] = objSeller.sellerID;
+                Session["logo"] = objSeller.logo;
+                Session["regID"] = objSeller.registrationStatusID;
                 ViewBag.profileID = profileID;
                 return View();
             }
@@ -426,8 +426,8 @@ namespace ValbeDex.Controllers
                 {
                     return new HttpStatusCodeResult(System.Net.HttpStatusCode.Unauthorized);
                 }
-                var model = new MealFacade().GetGalleryItemOwnerID(id, Utilities.getConnectionString()) == userSessionObject.profileID && new MealFacade().DeleteMealGalleryItem(id, Utilities.getConnectionString());
-                return Json(model);
+                var deleted = new MealFacade().GetGalleryItemOwnerID(id, Utilities.getConnectionString()) == userSessionObject.profileID && new MealFacade().DeleteMealGalleryItem(id, Utilities.getConnectionString());
+                return Json(deleted);
             }
             catch (Exception ex)
             {
@@ -462,11 +462,11 @@ namespace ValbeDex.Controllers
                 int profileID = userSessionObject.profileID;
                 sellerID = userSessionObject.profileID;
                 objMeal = new MealFacade().ListMealBySellerID(profileID, Utilities.getConnectionString());
-                foreach (var objm in objMeal)
+                foreach (var meal in objMeal)
                 {
-                    objm.gallery = new MealFacade().GetGalleryByMealID(objm.mealID.Value, Utilities.getConnectionString()).FirstOrDefault();
-                    if (objm.gallery == null)
-                        objm.gallery = new Gallery();
+                    meal.gallery = new MealFacade().GetGalleryByMealID(meal.mealID.Value, Utilities.getConnectionString()).FirstOrDefault();
+                    if (meal.gallery == null)
+                        meal.gallery = new Gallery();
                 }
                 FolderID = (string)Session["FolderID"];
                 ViewBag.profileID = profileID;
@@ -508,16 +508,16 @@ namespace ValbeDex.Controllers
                 obj.modifiedBy = userSessionObject.profileID;
                 obj.profileID = userSessionObject.profileID;
 
-                DealFacade df = new DealFacade();
+                DealFacade dealFacade = new DealFacade();
                 if (Request.Form["category"] != null)
                     obj.category = Request.Form["category"];
                 if (obj.dealID > 0)
                 {
-                    df.UpdateDeal(obj, Utilities.getConnectionString());
+                    dealFacade.UpdateDeal(obj, Utilities.getConnectionString());
                 }
                 else
                 {
-                    obj.dealID = df.InsertDeal(obj, Utilities.getConnectionString());
+                    obj.dealID = dealFacade.InsertDeal(obj, Utilities.getConnectionString());
                 }
                 DealItem objItem = new Entity.DealItem();
                 string[] itemID = obj.MealItemIds.Split(',');
@@ -528,12 +528,12 @@ namespace ValbeDex.Controllers
                         objItem = new DealItem();
                         objItem.mealID = Convert.ToInt32(itemID[i]);
                         objItem.dealID = obj.dealID;
-                        objItem.itemID = df.InsertDealItem(objItem, Utilities.getConnectionString());
+                        objItem.itemID = dealFacade.InsertDealItem(objItem, Utilities.getConnectionString());
                     }
                 }
                 if (obj.isDealOftheDay)
                 {
-                    df.ChangeAllDealoftheDay(Convert.ToInt32(obj.dealID), Utilities.getConnectionString());
+                    dealFacade.ChangeAllDealoftheDay(Convert.ToInt32(obj.dealID), Utilities.getConnectionString());
                 }
                 return Json(obj.dealID);
             }
