@@ -30,20 +30,20 @@ namespace ValbeDex.Controllers
             try
             {
                 
-                PackageFacade mobj = new PackageFacade();
+                PackageFacade packageFacade = new PackageFacade();
                 Client userSessionObject = (Client)Session["ClientInfo"];
                 if (userSessionObject == null)
                 {
                     return new HttpStatusCodeResult(401);
                 }
-                if (obj.Package.SellerID != userSessionObject.profileID || (obj.Package.PackageID > 0 && mobj.GetPackageByID(obj.Package.PackageID, Models.Utilities.getConnectionString()).SellerID != userSessionObject.profileID))
+                if (obj.Package.SellerID != userSessionObject.profileID || (obj.Package.PackageID > 0 && packageFacade.GetPackageByID(obj.Package.PackageID, Models.Utilities.getConnectionString()).SellerID != userSessionObject.profileID))
                 {
                     return new HttpStatusCodeResult(400);
                 }
                
                 if (obj.Package.PackageID > 0)
                 {
-                    mobj.UpdatePackage(obj.Package, Models.Utilities.getConnectionString());
+                    packageFacade.UpdatePackage(obj.Package, Models.Utilities.getConnectionString());
                     foreach (var i in obj.packageDetailWeek1)
                     {
                         i.Week = 1;
@@ -56,11 +56,11 @@ namespace ValbeDex.Controllers
                         if (i.PackageDetailID > 0)
                         {
 
-                            mobj.UpdatePackageDetail(i, Models.Utilities.getConnectionString());
+                            packageFacade.UpdatePackageDetail(i, Models.Utilities.getConnectionString());
                         }
                         else
                         {
-                            mobj.InsertPackageDetail(i, Models.Utilities.getConnectionString());
+                            packageFacade.InsertPackageDetail(i, Models.Utilities.getConnectionString());
                         }
 
                        
@@ -76,11 +76,11 @@ namespace ValbeDex.Controllers
                         if (i.MealTime5array != null) i.MealTime5 = String.Join(",", i.MealTime5array);
                         if (i.PackageDetailID > 0)
                         {
-                            mobj.UpdatePackageDetail(i, Models.Utilities.getConnectionString());
+                            packageFacade.UpdatePackageDetail(i, Models.Utilities.getConnectionString());
                         }
                         else
                         {
-                            mobj.InsertPackageDetail(i, Models.Utilities.getConnectionString());
+                            packageFacade.InsertPackageDetail(i, Models.Utilities.getConnectionString());
                         }
                     }
                     foreach (var i in obj.packageDetailWeek3)
@@ -94,11 +94,11 @@ namespace ValbeDex.Controllers
                         if (i.MealTime5array != null) i.MealTime5 = String.Join(",", i.MealTime5array);
                         if (i.PackageDetailID > 0)
                         {
-                            mobj.UpdatePackageDetail(i, Models.Utilities.getConnectionString());
+                            packageFacade.UpdatePackageDetail(i, Models.Utilities.getConnectionString());
                         }
                         else
                         {
-                            mobj.InsertPackageDetail(i, Models.Utilities.getConnectionString());
+                            packageFacade.InsertPackageDetail(i, Models.Utilities.getConnectionString());
                         }
                     }
                     foreach (var i in obj.packageDetailWeek4)
@@ -112,11 +112,11 @@ namespace ValbeDex.Controllers
                         if (i.MealTime5array != null) i.MealTime5 = String.Join(",", i.MealTime5array);
                         if (i.PackageDetailID > 0)
                         {
-                            mobj.UpdatePackageDetail(i, Models.Utilities.getConnectionString());
+                            packageFacade.UpdatePackageDetail(i, Models.Utilities.getConnectionString());
                         }
                         else
                         {
-                            mobj.InsertPackageDetail(i, Models.Utilities.getConnectionString());
+                            packageFacade.InsertPackageDetail(i, Models.Utilities.getConnectionString());
                         }
                     }
                     
@@ -124,7 +124,7 @@ namespace ValbeDex.Controllers
                 }
                 else
                 {
-                    obj.Package.PackageID = mobj.InsertPackage(obj.Package, Models.Utilities.getConnectionString()).Value;
+                    obj.Package.PackageID = packageFacade.InsertPackage(obj.Package, Models.Utilities.getConnectionString()).Value;
 
                     foreach (var i in obj.packageDetailWeek1)
                     {
@@ -137,11 +137,11 @@ namespace ValbeDex.Controllers
                         if (i.MealTime5array != null) i.MealTime5 = String.Join(",", i.MealTime5array);
                         if (i.PackageDetailID > 0)
                         {
-                            mobj.UpdatePackageDetail(i, Models.Utilities.getConnectionString());
+                            packageFacade.UpdatePackageDetail(i, Models.Utilities.getConnectionString());
                         }
                         else
                         {
-                            mobj.InsertPackageDetail(i, Models.Utilities.getConnectionString());
+                            packageFacade.InsertPackageDetail(i, Models.Utilities.getConnectionString());
                         }
                     }
                     foreach (var i in obj.packageDetailWeek2)
@@ -155,11 +155,11 @@ namespace ValbeDex.Controllers
                         if (i.MealTime5array != null) i.MealTime5 = String.Join(",", i.MealTime5array);
                         if (i.PackageDetailID > 0)
                         {
-                            mobj.UpdatePackageDetail(i, Models.Utilities.getConnectionString());
+                            packageFacade.UpdatePackageDetail(i, Models.Utilities.getConnectionString());
                         }
                         else
                         {
-                            mobj.InsertPackageDetail(i, Models.Utilities.getConnectionString());
+                            packageFacade.InsertPackageDetail(i, Models.Utilities.getConnectionString());
                         }
                     }
                     foreach (var i in obj.packageDetailWeek3)
@@ -173,11 +173,11 @@ namespace ValbeDex.Controllers
                         if (i.MealTime5array != null) i.MealTime5 = String.Join(",", i.MealTime5array);
                         if (i.PackageDetailID > 0)
                         {
-                            mobj.UpdatePackageDetail(i, Models.Utilities.getConnectionString());
+                            packageFacade.UpdatePackageDetail(i, Models.Utilities.getConnectionString());
                         }
                         else
                         {
-                            mobj.InsertPackageDetail(i, Models.Utilities.getConnectionString());
+                            packageFacade.InsertPackageDetail(i, Models.Utilities.getConnectionString());
                         }
                     }
                     foreach (var i in obj.packageDetailWeek4)
@@ -191,11 +191,11 @@ namespace ValbeDex.Controllers
                         if (i.MealTime5array != null) i.MealTime5 = String.Join(",", i.MealTime5array);
                         if (i.PackageDetailID > 0)
                         {
-                            mobj.UpdatePackageDetail(i, Models.Utilities.getConnectionString());
+                            packageFacade.UpdatePackageDetail(i, Models.Utilities.getConnectionString());
                         }
                         else
                         {
-                            mobj.InsertPackageDetail(i, Models.Utilities.getConnectionString());
+                            packageFacade.InsertPackageDetail(i, Models.Utilities.getConnectionString());
                         }
                     }
                    
@@ -343,7 +343,7 @@ namespace ValbeDex.Controllers
 
             string result = string.Empty;
             Entity.ClientObject userSessionObject = new ClientObject();
-            Entity.Seller sel = new Entity.Seller();
+            Entity.Seller seller = new Entity.Seller();
             Client userObject = new Client();
             objSeller.isActive = true;
             try
@@ -351,11 +351,11 @@ namespace ValbeDex.Controllers
 
                 objSeller.profileID = ((Client)Session["ClientInfo"]).profileID;
                 result = await ClientRegistration.AddEditSellerAccInfo(objSeller);
-                sel = await ServiceLink.Seller.GetSellerByID(objSeller.profileID);
+                seller = await ServiceLink.Seller.GetSellerByID(objSeller.profileID);
                 if (isReg)
                 {
-                    userObject.profileID = sel.profileID;
-                    userObject = sel.profile;
+                    userObject.profileID = seller.profileID;
+                    userObject = seller.profile;
                     userObject.isSeller = true;
                     Session["ClientInfo"] = userObject;
                 }
