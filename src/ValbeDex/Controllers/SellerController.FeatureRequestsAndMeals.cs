@@ -136,11 +136,11 @@ namespace ValbeDex.Controllers
                 {
                     return RedirectToAction("index", "Home");
                 }
-                SellerSearchModel orderSearch = new SellerSearchModel();
-                orderSearch.PageNumber = (request.Start / request.Length) + 1;
-                orderSearch.PageSize = request.Length;
-                orderSearch.SortColumn = "featureRequestID";
-                orderSearch.SearchedFilterText = request.Search.Value;
+                SellerSearchModel featureRequestSearch = new SellerSearchModel();
+                featureRequestSearch.PageNumber = (request.Start / request.Length) + 1;
+                featureRequestSearch.PageSize = request.Length;
+                featureRequestSearch.SortColumn = "featureRequestID";
+                featureRequestSearch.SearchedFilterText = request.Search.Value;
 
                 int ID = userInfo.profileID;
 
@@ -155,16 +155,16 @@ namespace ValbeDex.Controllers
                     {
                         case "featureRequestID":
                             {
-                                orderSearch.SortColumn = " featureRequestID";
-                                orderSearch.SortDirection = sortDetails.Direction;
+                                featureRequestSearch.SortColumn = " featureRequestID";
+                                featureRequestSearch.SortDirection = sortDetails.Direction;
                                 break;
                             }
 
                     }
                 }
 
-                List<FeatureRequest> orderList = await ServiceLink.FeaturedUser.GetSellerFeature(orderSearch, ID);
-                response = DataTablesResponse.Create(request, orderList.Count() > 0 ? orderList[0].TotalRecords : orderList.Count(), orderList.Count() > 0 ? orderList[0].TotalRecords : orderList.Count(), orderList);
+                List<FeatureRequest> featureRequestList = await ServiceLink.FeaturedUser.GetSellerFeature(featureRequestSearch, ID);
+                response = DataTablesResponse.Create(request, featureRequestList.Count() > 0 ? featureRequestList[0].TotalRecords : featureRequestList.Count(), featureRequestList.Count() > 0 ? featureRequestList[0].TotalRecords : featureRequestList.Count(), featureRequestList);
             }
             catch (Exception ex)
             {
@@ -380,12 +380,12 @@ namespace ValbeDex.Controllers
                 int[] mealType = obj.mealTypeID.Split(',').Select(n => Convert.ToInt32(n)).ToArray();
                 if (obj.MealTypesList != null)
                 {
-                    foreach (MealItemTypes mti in obj.MealTypesList)
+                    foreach (MealItemTypes mealItemType in obj.MealTypesList)
                     {
-                        bool ItemExists = mealType.Any(x => x == mti.typeID);
+                        bool ItemExists = mealType.Any(x => x == mealItemType.typeID);
 
                         if (!ItemExists)
-                            mti.isDeleted = true;
+                            mealItemType.isDeleted = true;
                     }
                 }
 
@@ -431,9 +431,9 @@ namespace ValbeDex.Controllers
             {
                 if (obj.MealTypesList != null)
                 {
-                    foreach (MealItemTypes mti in obj.MealTypesList)
+                    foreach (MealItemTypes mealItemType in obj.MealTypesList)
                     {
-                        mti.isDeleted = true;
+                        mealItemType.isDeleted = true;
                     }
                 }
             }

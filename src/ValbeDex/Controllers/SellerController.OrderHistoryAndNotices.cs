@@ -156,11 +156,11 @@ namespace ValbeDex.Controllers
                 {
                     return RedirectToAction("index", "Home");
                 }
-                NoticeSearchModel orderSearch = new NoticeSearchModel();
-                orderSearch.PageNumber = (request.Start / request.Length) + 1;
-                orderSearch.PageSize = request.Length;
-                orderSearch.SortColumn = "displayTitle";
-                orderSearch.SearchedFilterText = request.Search.Value;
+                NoticeSearchModel noticeSearch = new NoticeSearchModel();
+                noticeSearch.PageNumber = (request.Start / request.Length) + 1;
+                noticeSearch.PageSize = request.Length;
+                noticeSearch.SortColumn = "displayTitle";
+                noticeSearch.SearchedFilterText = request.Search.Value;
                 int ID = userSessionObject.profileID;
                 var sortDetails = request.Columns.Where(x => x.Sort != null).Select(y => new DataTableSorting
                 {
@@ -173,14 +173,14 @@ namespace ValbeDex.Controllers
                     switch (sortDetails.Column)
                     {
                         case "displayTitle":
-                            orderSearch.SortColumn = " displayTitle";
-                            orderSearch.SortDirection = sortDetails.Direction;
+                            noticeSearch.SortColumn = " displayTitle";
+                            noticeSearch.SortDirection = sortDetails.Direction;
                             break;
                     }
                 }
 
-                var orderList = await ServiceLink.Notification.GetAllSellerNotifications(orderSearch, ID);
-                response = DataTablesResponse.Create(request, orderList.Count() > 0 ? orderList[0].TotalRecords : orderList.Count(), orderList.Count() > 0 ? orderList[0].TotalRecords : orderList.Count(), orderList);
+                var noticeList = await ServiceLink.Notification.GetAllSellerNotifications(noticeSearch, ID);
+                response = DataTablesResponse.Create(request, noticeList.Count() > 0 ? noticeList[0].TotalRecords : noticeList.Count(), noticeList.Count() > 0 ? noticeList[0].TotalRecords : noticeList.Count(), noticeList);
             }
             catch (Exception ex)
             {
