@@ -78,13 +78,13 @@ namespace ValbeDex.Controllers
             if (Request.Files.Count > 0)
             {
                 var file = Request.Files;
-                HttpPostedFileBase profilePicture = file[0];
-                if (profilePicture != null)
+                HttpPostedFileBase dealPicture = file[0];
+                if (dealPicture != null)
                 {
-                    if (profilePicture.ContentLength > 0)
+                    if (dealPicture.ContentLength > 0)
                     {
                         //GET FILE EXTENSION
-                        var extension = Path.GetExtension(profilePicture.FileName).ToLower();
+                        var extension = Path.GetExtension(dealPicture.FileName).ToLower();
                         var allowedExtensions = new[] {
                                                 ".jpg", ".gif", ".png", ".bmp"
                                             };
@@ -101,7 +101,7 @@ namespace ValbeDex.Controllers
                         if (isFile == true)
                         {
                             var prefix = DateTime.Now.ToString("yyyyMMddHHmmssfff");
-                            var name = prefix + Path.GetFileName(profilePicture.FileName);
+                            var name = prefix + Path.GetFileName(dealPicture.FileName);
                             fileName = name.Replace(" ", string.Empty);
                             var path = Path.Combine(Server.MapPath("~/uploads/Deal/" + FolderID + "/"), fileName);
 
@@ -115,7 +115,7 @@ namespace ValbeDex.Controllers
                                 Directory.CreateDirectory(Server.MapPath("~/uploads/Deal/" + FolderID + "/thumb-200/"));
                             }
 
-                            profilePicture.SaveAs(path);
+                            dealPicture.SaveAs(path);
                             Utilitie.CreateSquareThumb(Server.MapPath("~/Uploads/Deal/" + FolderID + "/") + fileName, Server.MapPath("~/Uploads/Deal/" + FolderID + "/thumb-60/") + fileName, 80);
                             Utilitie.CreateSquareThumb(Server.MapPath("~/Uploads/Deal/" + FolderID + "/") + fileName, Server.MapPath("~/Uploads/Deal/" + FolderID + "/thumb-200/") + fileName, 200);
                         }

@@ -83,8 +83,8 @@ namespace ValbeDex.Controllers
 
                             if (isAllowed)
                             {
-                                string actualFileName = DateTime.Now.ToString("yyyyMMddHHmmssfff");
-                                filename = actualFileName + Path.GetFileName(file.FileName);
+                                string timeStamp = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                                filename = timeStamp + Path.GetFileName(file.FileName);
                                 filename = filename.Replace(" ", string.Empty);
 
                                 var path = Path.Combine(Server.MapPath("~/uploads/Product/" + folderid + "/"), filename);
@@ -491,11 +491,11 @@ namespace ValbeDex.Controllers
                     if (objSeller.User.isSeller == true)
                     {
                         //Email notification for seller registration
-                        var SendSMS = SendSellerRegistrationEmail(objSeller.User.phoneNumber, objSeller.User.firstName, objSeller.User.email);
+                        var sendEmail = SendSellerRegistrationEmail(objSeller.User.phoneNumber, objSeller.User.firstName, objSeller.User.email);
                     }
                     else {
                         //Email notification for buyer modifying to seller
-                        var SendSMS = SendBuyerRegistrationEmail(objSeller.User.phoneNumber, objSeller.User.firstName, objSeller.User.email);
+                        var sendEmail = SendBuyerRegistrationEmail(objSeller.User.phoneNumber, objSeller.User.firstName, objSeller.User.email);
 
                     }
                 }

@@ -40,8 +40,8 @@ namespace ValbeDex.Controllers
                     if (flag)
                     {
                         // Upload Original Pics
-                        var file_name = DateTime.Now.ToString("yyyyMMddHHmmssfff");
-                        fileName = file_name + Path.GetFileName(file.FileName);
+                        var timeStamp = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                        fileName = timeStamp + Path.GetFileName(file.FileName);
                         fileName = fileName.Replace(" ", string.Empty);
                         var path = Path.Combine(Server.MapPath("~/uploads/ProfilePictures"), fileName);
                         if (!Directory.Exists(Server.MapPath("~/uploads/ProfilePictures/thumb-70/")))
@@ -87,8 +87,8 @@ namespace ValbeDex.Controllers
                     if (flag)
                     {
                         // Upload Original Pics
-                        var file_name = DateTime.Now.ToString("yyyyMMddHHmmssfff");
-                        fileName = file_name + Path.GetFileName(file.FileName);
+                        var timeStamp = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                        fileName = timeStamp + Path.GetFileName(file.FileName);
                         fileName = fileName.Replace(" ", string.Empty);
                         var path = Path.Combine(Server.MapPath("~/uploads/CNICFrontPic"), fileName);
                         if (!Directory.Exists(Server.MapPath("~/uploads/CNICFrontPic/thumb-70/")))
@@ -134,8 +134,8 @@ namespace ValbeDex.Controllers
                     if (flag)
                     {
                         // Upload Original Pics
-                        var file_name = DateTime.Now.ToString("yyyyMMddHHmmssfff");
-                        fileName = file_name + Path.GetFileName(file.FileName);
+                        var timeStamp = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                        fileName = timeStamp + Path.GetFileName(file.FileName);
                         fileName = fileName.Replace(" ", string.Empty);
                         var path = Path.Combine(Server.MapPath("~/uploads/CNICBackPic"), fileName);
                         if (!Directory.Exists(Server.MapPath("~/uploads/CNICBackPic/thumb-70/")))
@@ -181,8 +181,8 @@ namespace ValbeDex.Controllers
                     if (flag)
                     {
                         // Upload Original Pics
-                        var file_name = DateTime.Now.ToString("yyyyMMddHHmmssfff");
-                        fileName = file_name + Path.GetFileName(file.FileName);
+                        var timeStamp = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                        fileName = timeStamp + Path.GetFileName(file.FileName);
                         fileName = fileName.Replace(" ", string.Empty);
                         var path = Path.Combine(Server.MapPath("~/uploads/Logo"), fileName);
                         if (!Directory.Exists(Server.MapPath("~/uploads/Logo/thumb-70/")))
@@ -316,10 +316,10 @@ namespace ValbeDex.Controllers
             {
                 Client client = (Client)Session["ClientInfo"];
                 string encrypted = Encryption.passwordDecrypt(Order);
-                string[] c = encrypted.Split(',');
-                int OrderID = Convert.ToInt32(c[1]);
-                int profileID = Convert.ToInt32(c[0]);
-                string Type = c[2];
+                string[] parts = encrypted.Split(',');
+                int OrderID = Convert.ToInt32(parts[1]);
+                int profileID = Convert.ToInt32(parts[0]);
+                string Type = parts[2];
 
                 Session["RedirectPageFromEmail"] = Type;
 
