@@ -52,7 +52,7 @@ namespace ValbeDex.Controllers{
             try
             {
 
-                if ((List<Category>)Session["ListCategoryInfo"] == null)
+                if (Session["ListCategoryInfo"] == null)
                 {
                     objCategory = await Lookup.GetAllCategories();
                     Session["ListCategoryInfo"] = objCategory;
@@ -62,7 +62,7 @@ namespace ValbeDex.Controllers{
                     objCategory = (List<Category>)Session["ListCategoryInfo"];
                 } 
                 
-                 if ((List<MealType>)Session["ListMealType"] == null)
+                 if (Session["ListMealType"] == null)
                 {
                     objMealType = await Lookup.GetAllMealTypes();
                     Session["ListMealType"] = objMealType;
@@ -72,7 +72,7 @@ namespace ValbeDex.Controllers{
                     objMealType = (List<MealType>)Session["ListMealType"];
                 }
 
-                 if ((List<SubCategory>)Session["ListSubCategoryInfo"] == null)
+                 if (Session["ListSubCategoryInfo"] == null)
                 {
                     objSubCategory = await Lookup.GetAllSubCategories();
                     Session["ListSubCategoryInfo"] = objSubCategory;

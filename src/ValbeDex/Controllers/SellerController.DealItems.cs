@@ -134,7 +134,7 @@ namespace ValbeDex.Controllers
             try
             {
 
-                if ((List<Category>)Session["ListCategoryInfo"] == null)
+                if (Session["ListCategoryInfo"] == null)
                 {
                     //Get List of Categories
                     objCategory = await ServiceLink.Lookup.GetAllCategories();
@@ -146,7 +146,7 @@ namespace ValbeDex.Controllers
                     objCategory = ((List<Category>)Session["ListCategoryInfo"]);
 
 
-                if ((List<MealType>)Session["ListMealType"] == null)
+                if (Session["ListMealType"] == null)
                 {
                     objMealType = await ServiceLink.Lookup.GetAllMealTypes();
 
@@ -156,7 +156,7 @@ namespace ValbeDex.Controllers
                     objMealType = ((List<MealType>)Session["ListMealType"]);
 
 
-                if ((List<SubCategory>)Session["ListSubCategoryInfo"] == null)
+                if (Session["ListSubCategoryInfo"] == null)
                 {
 
                     //Get List of SubCategories
