@@ -147,8 +147,7 @@ namespace ValbeDex.Controllers{
         [HttpPost]
         public async Task<JsonResult> GetSellerPersonalInfo(string id)
         {
-            int SellerID = 0;
-            SellerID = Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
+            int SellerID = Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
             Profile obj = new Profile();
             try
             {
@@ -168,8 +167,7 @@ namespace ValbeDex.Controllers{
         [HttpPost]
         public async Task<JsonResult> GetSellerWorkInfo(string id)
         {
-            int SellerID = 0;
-            SellerID = Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
+            int SellerID = Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
             Entity.Seller obj = new Entity.Seller();
             try
             {
@@ -188,8 +186,7 @@ namespace ValbeDex.Controllers{
         [HttpPost]
         public async Task<JsonResult> GetSellerAccInfo(string id)
         {
-            int SellerID = 0;
-            SellerID = Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
+            int SellerID = Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
             Entity.Seller obj = new Entity.Seller();
             try
             {

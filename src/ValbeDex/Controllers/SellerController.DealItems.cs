@@ -91,8 +91,7 @@ namespace ValbeDex.Controllers
         public async Task<List<Meal>> GetSellerMealItems(string id)
         {
 
-            int sellerID = 0;
-            sellerID = int.Parse(id);
+            int sellerID = int.Parse(id);
 
             var obj = new List<Meal>();
 

@@ -286,8 +286,7 @@ namespace ValbeDex.Controllers
         [HttpPost]
         public async Task<JsonResult> GetMeal(string id)
         {
-            int MealID = 0;
-            MealID = int.Parse(id);
+            int MealID = int.Parse(id);
             Entity.Meal obj = new Entity.Meal();
 
             try
@@ -463,8 +462,7 @@ namespace ValbeDex.Controllers
         public async Task<JsonResult> MarkActiveMeal(string id, bool isActive)
         {
             string result = string.Empty;
-            int MealID = 0;
-            MealID = int.Parse(id);
+            int MealID = int.Parse(id);
             Entity.Meal obj = new Entity.Meal();
 
             if (Session["ClientInfo"] != null)
@@ -493,8 +491,7 @@ namespace ValbeDex.Controllers
         public async Task<JsonResult> MarkFeatureMeal(string id, bool isActive)
         {
             string result = string.Empty;
-            int MealID = 0;
-            MealID = int.Parse(id);
+            int MealID = int.Parse(id);
             Entity.Meal obj = new Entity.Meal();
 
             if (Session["ClientInfo"] != null)
@@ -522,8 +519,7 @@ namespace ValbeDex.Controllers
         public async Task<JsonResult> MarkSpecialityMeal(string id, bool isActive)
         {
             string result = string.Empty;
-            int MealID = 0;
-            MealID = int.Parse(id);
+            int MealID = int.Parse(id);
             Entity.Meal obj = new Entity.Meal();
 
             if (Session["ClientInfo"] != null)
@@ -553,8 +549,7 @@ namespace ValbeDex.Controllers
         [HttpPost]
         public async Task<JsonResult> GetDeal(string id)
         {
-            int DealID = 0;
-            DealID = int.Parse(id);
+            int DealID = int.Parse(id);
             Entity.Deal obj = new Entity.Deal();
 
             try
@@ -574,8 +569,7 @@ namespace ValbeDex.Controllers
         [HttpPost]
         public async Task<JsonResult> GetDealItemByID(string id)
         {
-            int DealID = 0;
-            DealID = int.Parse(id);
+            int DealID = int.Parse(id);
             List<DealItem> obj = new List<DealItem>();
 
             try
@@ -596,8 +590,7 @@ namespace ValbeDex.Controllers
         public async Task<JsonResult> MarkActiveDeal(string id, bool isActive)
         {
             string result = string.Empty;
-            int DealID = 0;
-            DealID = int.Parse(id);
+            int DealID = int.Parse(id);
             Entity.Deal obj = new Entity.Deal();
 
             Client ClientInfo = new Client();

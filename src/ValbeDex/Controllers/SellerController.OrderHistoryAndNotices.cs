@@ -33,8 +33,7 @@ namespace ValbeDex.Controllers
                 }
                 int profileID = userSessionObject.profileID;
                 Entity.Seller sellerObj = new Entity.Seller();
-                var objCountry = new List<Country>();
-                objCountry = await Lookup.GetCountries();
+                var objCountry = await Lookup.GetCountries();
 
                 sellerObj = await ServiceLink.Seller.GetSellerByID(profileID);
                 sellerObj.profile.DOBTicks = (float)Convert.ToDateTime(sellerObj.profile.DOB).Ticks;
@@ -119,8 +118,7 @@ namespace ValbeDex.Controllers
                 }
                 int profileID = userSessionObject.profileID;
                 Entity.Seller sellerObj = new Entity.Seller();
-                var objCountry = new List<Country>();
-                objCountry = await Lookup.GetCountries();
+                var objCountry = await Lookup.GetCountries();
 
                  sellerObj = await ServiceLink.Seller.GetSellerByID(profileID);
                 sellerObj.profile.DOBTicks = (float)Convert.ToDateTime(sellerObj.profile.DOB).Ticks;

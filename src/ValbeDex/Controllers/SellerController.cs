@@ -155,8 +155,7 @@ namespace ValbeDex.Controllers
                     return new HttpStatusCodeResult(System.Net.HttpStatusCode.Unauthorized);
                 }
                 int profileID = userSessionObject.profileID;
-                List<Country> objCountry = new List<Country>();
-                objCountry = await Lookup.GetCountries();
+                List<Country> objCountry = await Lookup.GetCountries();
                 Seller objSeller = new SellerFacade().GetSellerByID(profileID, Utilities.getConnectionString());
                 string folderID = objSeller.FolderID;
                 Session["FolderID"] = folderID;
