@@ -274,8 +274,7 @@ namespace ValbeDex.Controllers{
                     objOrderStatus = await Lookup.GetAllOrderStatus();
                     objOrderStatus = objOrderStatus.Where(o => o.orderStatusID == 3 || o.orderStatusID == 4 || o.orderStatusID == 5 || o.orderStatusID == 6 || o.orderStatusID == 7).ToList();
             
-                    string folderID = obj.FolderID;
-                     Session["FolderID"] = folderID;
+                    Session["FolderID"] = obj.FolderID;
                      Session["SellerID"] = obj.sellerID;
                     
             

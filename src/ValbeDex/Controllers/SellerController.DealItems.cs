@@ -51,8 +51,7 @@ namespace ValbeDex.Controllers
 
                 if (sortDetails != null)
                 {
-                    string field = sortDetails.Column;
-                    switch (field)
+                    switch (sortDetails.Column)
                     {
                         case "title":
                             DealSearch.SortColumn = " title";

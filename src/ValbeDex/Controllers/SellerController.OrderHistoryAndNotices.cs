@@ -37,8 +37,7 @@ namespace ValbeDex.Controllers
 
                 sellerObj = await ServiceLink.Seller.GetSellerByID(profileID);
                 sellerObj.profile.DOBTicks = (float)Convert.ToDateTime(sellerObj.profile.DOB).Ticks;
-                String folderID = sellerObj.FolderID;
-                Session["FolderID"] = folderID;
+                Session["FolderID"] = sellerObj.FolderID;
                 Session["SellerID"] = sellerObj.sellerID;
                 String currency = (String)Session["currency"];
                 int regID = (int)Session["regID"];
@@ -122,8 +121,7 @@ namespace ValbeDex.Controllers
 
                  sellerObj = await ServiceLink.Seller.GetSellerByID(profileID);
                 sellerObj.profile.DOBTicks = (float)Convert.ToDateTime(sellerObj.profile.DOB).Ticks;
-                String folderID = sellerObj.FolderID;
-                Session["FolderID"] = folderID;
+                Session["FolderID"] = sellerObj.FolderID;
                 Session["SellerID"] = sellerObj.sellerID;
                 String currency = (String)Session["currency"];
                 int regID = (int)Session["regID"];

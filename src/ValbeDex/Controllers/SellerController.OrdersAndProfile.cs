@@ -113,8 +113,7 @@ namespace ValbeDex.Controllers
                                 objGallery.sellerID = sellerID;
                                 objGallery.title = file.FileName;
 
-                                DealFacade facade = new DealFacade();
-                                facade.InsertGallery(objGallery, Models.Utilities.getConnectionString());
+                                new DealFacade().InsertGallery(objGallery, Models.Utilities.getConnectionString());
 
                             }
                         }
@@ -140,8 +139,7 @@ namespace ValbeDex.Controllers
                     return new HttpStatusCodeResult(401);
                 }
 
-                List<Gallery> objLists = new DealFacade().ListGalleryByDealID(id, Models.Utilities.getConnectionString());
-                return Json(objLists, JsonRequestBehavior.AllowGet);
+                return Json(new DealFacade().ListGalleryByDealID(id, Models.Utilities.getConnectionString()), JsonRequestBehavior.AllowGet);
             }
             catch (Exception ex)
             {

@@ -457,8 +457,7 @@ namespace ValbeDex.Controllers
                 }
 
                 int CurProfileID = CurrentUser.profileID;
-                int regID = (int)Session["regID"];
-                ViewBag.regID = regID;
+                ViewBag.regID = (int)Session["regID"];
                 ViewBag.profileID = CurrentUser.profileID;
                 ViewBag.photo = CurrentUser.profilePhoto;
             }
@@ -484,8 +483,7 @@ namespace ValbeDex.Controllers
                 }
 
                 int CurProfileID = CurrentUser.profileID;
-                int regID = (int)Session["regID"];
-                ViewBag.regID = regID;
+                ViewBag.regID = (int)Session["regID"];
                 ViewBag.profileID = CurrentUser.profileID;
                 ViewBag.photo = CurrentUser.profilePhoto;
             }

@@ -54,8 +54,7 @@ namespace ValbeDex.Controllers
                 bool? isSeller = objSeller.User.isSeller;
                 if (isSeller == true)
                     ViewData["isSeller"] = true;
-                string folderID = objSeller.FolderID;
-                Session["FolderID"] = folderID;
+                Session["FolderID"] = objSeller.FolderID;
                 Session["SellerID"] = objSeller.sellerID;
                 Session["logo"] = objSeller.logo;
                 Session["regID"] = objSeller.registrationStatusID;
@@ -157,8 +156,7 @@ namespace ValbeDex.Controllers
                 int profileID = userSessionObject.profileID;
                 List<Country> objCountry = await Lookup.GetCountries();
                 Seller objSeller = new SellerFacade().GetSellerByID(profileID, Utilities.getConnectionString());
-                string folderID = objSeller.FolderID;
-                Session["FolderID"] = folderID;
+                Session["FolderID"] = objSeller.FolderID;
                 Session["SellerID"] = objSeller.sellerID;
                 Session["logo"] = objSeller.logo;
                 Session["regID"] = objSeller.registrationStatusID;
@@ -407,8 +405,7 @@ namespace ValbeDex.Controllers
                 {
                     return new HttpStatusCodeResult(System.Net.HttpStatusCode.Unauthorized);
                 }
-                var models = new MealFacade().GetGalleryByMealID(id, Utilities.getConnectionString());
-                return Json(models, JsonRequestBehavior.AllowGet);
+                return Json(new MealFacade().GetGalleryByMealID(id, Utilities.getConnectionString()), JsonRequestBehavior.AllowGet);
             }
             catch (Exception ex)
             {
