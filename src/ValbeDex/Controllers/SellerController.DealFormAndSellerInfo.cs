@@ -52,7 +52,7 @@ namespace ValbeDex.Controllers{
             try
             {
 
-                if ((List<Category>)Session["ListCategoryInfo"] == null)
+                if (Session["ListCategoryInfo"] == null)
                 {
                     objCategory = await Lookup.GetAllCategories();
                     Session["ListCategoryInfo"] = objCategory;
@@ -62,7 +62,7 @@ namespace ValbeDex.Controllers{
                     objCategory = (List<Category>)Session["ListCategoryInfo"];
                 } 
                 
-                 if ((List<MealType>)Session["ListMealType"] == null)
+                 if (Session["ListMealType"] == null)
                 {
                     objMealType = await Lookup.GetAllMealTypes();
                     Session["ListMealType"] = objMealType;
@@ -72,7 +72,7 @@ namespace ValbeDex.Controllers{
                     objMealType = (List<MealType>)Session["ListMealType"];
                 }
 
-                 if ((List<SubCategory>)Session["ListSubCategoryInfo"] == null)
+                 if (Session["ListSubCategoryInfo"] == null)
                 {
                     objSubCategory = await Lookup.GetAllSubCategories();
                     Session["ListSubCategoryInfo"] = objSubCategory;
@@ -147,8 +147,7 @@ namespace ValbeDex.Controllers{
         [HttpPost]
         public async Task<JsonResult> GetSellerPersonalInfo(string id)
         {
-            int SellerID = 0;
-            SellerID = Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
+            int SellerID = Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
             Profile obj = new Profile();
             try
             {
@@ -168,8 +167,7 @@ namespace ValbeDex.Controllers{
         [HttpPost]
         public async Task<JsonResult> GetSellerWorkInfo(string id)
         {
-            int SellerID = 0;
-            SellerID = Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
+            int SellerID = Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
             Entity.Seller obj = new Entity.Seller();
             try
             {
@@ -188,8 +186,7 @@ namespace ValbeDex.Controllers{
         [HttpPost]
         public async Task<JsonResult> GetSellerAccInfo(string id)
         {
-            int SellerID = 0;
-            SellerID = Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
+            int SellerID = Session["ClientInfo"] != null ? ((Client)Session["ClientInfo"]).profileID : 0;
             Entity.Seller obj = new Entity.Seller();
             try
             {
@@ -277,8 +274,7 @@ namespace ValbeDex.Controllers{
                     objOrderStatus = await Lookup.GetAllOrderStatus();
                     objOrderStatus = objOrderStatus.Where(o => o.orderStatusID == 3 || o.orderStatusID == 4 || o.orderStatusID == 5 || o.orderStatusID == 6 || o.orderStatusID == 7).ToList();
             
-                    string folderID = obj.FolderID;
-                     Session["FolderID"] = folderID;
+                    Session["FolderID"] = obj.FolderID;
                      Session["SellerID"] = obj.sellerID;
                     
             

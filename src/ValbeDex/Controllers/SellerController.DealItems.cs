@@ -51,8 +51,7 @@ namespace ValbeDex.Controllers
 
                 if (sortDetails != null)
                 {
-                    string field = sortDetails.Column;
-                    switch (field)
+                    switch (sortDetails.Column)
                     {
                         case "title":
                             DealSearch.SortColumn = " title";
@@ -91,8 +90,7 @@ namespace ValbeDex.Controllers
         public async Task<List<Meal>> GetSellerMealItems(string id)
         {
 
-            int sellerID = 0;
-            sellerID = int.Parse(id);
+            int sellerID = int.Parse(id);
 
             var obj = new List<Meal>();
 
@@ -134,7 +132,7 @@ namespace ValbeDex.Controllers
             try
             {
 
-                if ((List<Category>)Session["ListCategoryInfo"] == null)
+                if (Session["ListCategoryInfo"] == null)
                 {
                     //Get List of Categories
                     objCategory = await ServiceLink.Lookup.GetAllCategories();
@@ -146,7 +144,7 @@ namespace ValbeDex.Controllers
                     objCategory = ((List<Category>)Session["ListCategoryInfo"]);
 
 
-                if ((List<MealType>)Session["ListMealType"] == null)
+                if (Session["ListMealType"] == null)
                 {
                     objMealType = await ServiceLink.Lookup.GetAllMealTypes();
 
@@ -156,7 +154,7 @@ namespace ValbeDex.Controllers
                     objMealType = ((List<MealType>)Session["ListMealType"]);
 
 
-                if ((List<SubCategory>)Session["ListSubCategoryInfo"] == null)
+                if (Session["ListSubCategoryInfo"] == null)
                 {
 
                     //Get List of SubCategories

@@ -136,11 +136,11 @@ namespace ValbeDex.Controllers
                 {
                     return RedirectToAction("index", "Home");
                 }
-                SellerSearchModel orderSearch = new SellerSearchModel();
-                orderSearch.PageNumber = (request.Start / request.Length) + 1;
-                orderSearch.PageSize = request.Length;
-                orderSearch.SortColumn = "featureRequestID";
-                orderSearch.SearchedFilterText = request.Search.Value;
+                SellerSearchModel featureRequestSearch = new SellerSearchModel();
+                featureRequestSearch.PageNumber = (request.Start / request.Length) + 1;
+                featureRequestSearch.PageSize = request.Length;
+                featureRequestSearch.SortColumn = "featureRequestID";
+                featureRequestSearch.SearchedFilterText = request.Search.Value;
 
                 int ID = userInfo.profileID;
 
@@ -155,16 +155,16 @@ namespace ValbeDex.Controllers
                     {
                         case "featureRequestID":
                             {
-                                orderSearch.SortColumn = " featureRequestID";
-                                orderSearch.SortDirection = sortDetails.Direction;
+                                featureRequestSearch.SortColumn = " featureRequestID";
+                                featureRequestSearch.SortDirection = sortDetails.Direction;
                                 break;
                             }
 
                     }
                 }
 
-                List<FeatureRequest> orderList = await ServiceLink.FeaturedUser.GetSellerFeature(orderSearch, ID);
-                response = DataTablesResponse.Create(request, orderList.Count() > 0 ? orderList[0].TotalRecords : orderList.Count(), orderList.Count() > 0 ? orderList[0].TotalRecords : orderList.Count(), orderList);
+                List<FeatureRequest> featureRequestList = await ServiceLink.FeaturedUser.GetSellerFeature(featureRequestSearch, ID);
+                response = DataTablesResponse.Create(request, featureRequestList.Count() > 0 ? featureRequestList[0].TotalRecords : featureRequestList.Count(), featureRequestList.Count() > 0 ? featureRequestList[0].TotalRecords : featureRequestList.Count(), featureRequestList);
             }
             catch (Exception ex)
             {
@@ -286,8 +286,7 @@ namespace ValbeDex.Controllers
         [HttpPost]
         public async Task<JsonResult> GetMeal(string id)
         {
-            int MealID = 0;
-            MealID = int.Parse(id);
+            int MealID = int.Parse(id);
             Entity.Meal obj = new Entity.Meal();
 
             try
@@ -380,12 +379,12 @@ namespace ValbeDex.Controllers
                 int[] mealType = obj.mealTypeID.Split(',').Select(n => Convert.ToInt32(n)).ToArray();
                 if (obj.MealTypesList != null)
                 {
-                    foreach (MealItemTypes mti in obj.MealTypesList)
+                    foreach (MealItemTypes mealItemType in obj.MealTypesList)
                     {
-                        bool ItemExists = mealType.Any(x => x == mti.typeID);
+                        bool ItemExists = mealType.Any(x => x == mealItemType.typeID);
 
                         if (!ItemExists)
-                            mti.isDeleted = true;
+                            mealItemType.isDeleted = true;
                     }
                 }
 
@@ -431,9 +430,9 @@ namespace ValbeDex.Controllers
             {
                 if (obj.MealTypesList != null)
                 {
-                    foreach (MealItemTypes mti in obj.MealTypesList)
+                    foreach (MealItemTypes mealItemType in obj.MealTypesList)
                     {
-                        mti.isDeleted = true;
+                        mealItemType.isDeleted = true;
                     }
                 }
             }
@@ -463,8 +462,7 @@ namespace ValbeDex.Controllers
         public async Task<JsonResult> MarkActiveMeal(string id, bool isActive)
         {
             string result = string.Empty;
-            int MealID = 0;
-            MealID = int.Parse(id);
+            int MealID = int.Parse(id);
             Entity.Meal obj = new Entity.Meal();
 
             if (Session["ClientInfo"] != null)
@@ -493,8 +491,7 @@ namespace ValbeDex.Controllers
         public async Task<JsonResult> MarkFeatureMeal(string id, bool isActive)
         {
             string result = string.Empty;
-            int MealID = 0;
-            MealID = int.Parse(id);
+            int MealID = int.Parse(id);
             Entity.Meal obj = new Entity.Meal();
 
             if (Session["ClientInfo"] != null)
@@ -522,8 +519,7 @@ namespace ValbeDex.Controllers
         public async Task<JsonResult> MarkSpecialityMeal(string id, bool isActive)
         {
             string result = string.Empty;
-            int MealID = 0;
-            MealID = int.Parse(id);
+            int MealID = int.Parse(id);
             Entity.Meal obj = new Entity.Meal();
 
             if (Session["ClientInfo"] != null)
@@ -553,8 +549,7 @@ namespace ValbeDex.Controllers
         [HttpPost]
         public async Task<JsonResult> GetDeal(string id)
         {
-            int DealID = 0;
-            DealID = int.Parse(id);
+            int DealID = int.Parse(id);
             Entity.Deal obj = new Entity.Deal();
 
             try
@@ -574,8 +569,7 @@ namespace ValbeDex.Controllers
         [HttpPost]
         public async Task<JsonResult> GetDealItemByID(string id)
         {
-            int DealID = 0;
-            DealID = int.Parse(id);
+            int DealID = int.Parse(id);
             List<DealItem> obj = new List<DealItem>();
 
             try
@@ -596,8 +590,7 @@ namespace ValbeDex.Controllers
         public async Task<JsonResult> MarkActiveDeal(string id, bool isActive)
         {
             string result = string.Empty;
-            int DealID = 0;
-            DealID = int.Parse(id);
+            int DealID = int.Parse(id);
             Entity.Deal obj = new Entity.Deal();
 
             Client ClientInfo = new Client();

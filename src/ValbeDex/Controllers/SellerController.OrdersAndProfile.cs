@@ -83,8 +83,8 @@ namespace ValbeDex.Controllers
 
                             if (isAllowed)
                             {
-                                string actualFileName = DateTime.Now.ToString("yyyyMMddHHmmssfff");
-                                filename = actualFileName + Path.GetFileName(file.FileName);
+                                string timeStamp = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                                filename = timeStamp + Path.GetFileName(file.FileName);
                                 filename = filename.Replace(" ", string.Empty);
 
                                 var path = Path.Combine(Server.MapPath("~/uploads/Product/" + folderid + "/"), filename);
@@ -113,8 +113,7 @@ namespace ValbeDex.Controllers
                                 objGallery.sellerID = sellerID;
                                 objGallery.title = file.FileName;
 
-                                DealFacade facade = new DealFacade();
-                                facade.InsertGallery(objGallery, Models.Utilities.getConnectionString());
+                                new DealFacade().InsertGallery(objGallery, Models.Utilities.getConnectionString());
 
                             }
                         }
@@ -140,8 +139,7 @@ namespace ValbeDex.Controllers
                     return new HttpStatusCodeResult(401);
                 }
 
-                List<Gallery> objLists = new DealFacade().ListGalleryByDealID(id, Models.Utilities.getConnectionString());
-                return Json(objLists, JsonRequestBehavior.AllowGet);
+                return Json(new DealFacade().ListGalleryByDealID(id, Models.Utilities.getConnectionString()), JsonRequestBehavior.AllowGet);
             }
             catch (Exception ex)
             {
@@ -491,11 +489,11 @@ namespace ValbeDex.Controllers
                     if (objSeller.User.isSeller == true)
                     {
                         //Email notification for seller registration
-                        var SendSMS = SendSellerRegistrationEmail(objSeller.User.phoneNumber, objSeller.User.firstName, objSeller.User.email);
+                        var sendEmail = SendSellerRegistrationEmail(objSeller.User.phoneNumber, objSeller.User.firstName, objSeller.User.email);
                     }
                     else {
                         //Email notification for buyer modifying to seller
-                        var SendSMS = SendBuyerRegistrationEmail(objSeller.User.phoneNumber, objSeller.User.firstName, objSeller.User.email);
+                        var sendEmail = SendBuyerRegistrationEmail(objSeller.User.phoneNumber, objSeller.User.firstName, objSeller.User.email);
 
                     }
                 }
