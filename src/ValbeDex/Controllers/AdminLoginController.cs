@@ -20,7 +20,7 @@ namespace ValbeDex.Controllers
     public class AdminLoginController : Controller
     {
         /// <summary>
-        /// Default loggedIn page for app 1.1.1
+        /// Default loggedIn page for app
         /// </summary>
         public ActionResult Index()
         {
@@ -37,7 +37,7 @@ namespace ValbeDex.Controllers
         }
 
         /// <summary>
-        /// Post MEthod for 1.1.2 login
+        /// Post MEthod for login
         /// </summary>
         /// <param name="loginViewModel">LoginViewModel</param>
         [HttpPost]
@@ -88,7 +88,7 @@ namespace ValbeDex.Controllers
         }
 
         /// <summary>
-        /// Default for Change Password 1.1.3
+        /// Default for Change Password
         /// </summary>
         public ActionResult ChangePassword()
         {
@@ -116,7 +116,7 @@ namespace ValbeDex.Controllers
 
 
         /// <summary>
-        /// Post for Change Password 1.1.3
+        /// Post for Change Password
         /// </summary>
         /// <param name="changePasswordModel">ViewModel.Login.ChangePassword</param>
         [HttpPost]
