@@ -50,8 +50,7 @@ namespace ValbeDex.Controllers
                 {
                     return View(loginViewModel);
                 }
-                var password = Encryption.GetEncryptedStringOld(loginViewModel.Password);
-                loginViewModel.Password = password;
+                loginViewModel.Password = Encryption.GetEncryptedStringOld(loginViewModel.Password);
 
                 SessionObject userSessionObject = await Login.LoginMethod(new LoginRequestModel
                 {
@@ -66,8 +65,7 @@ namespace ValbeDex.Controllers
 
                 if (userSessionObject != null && userSessionObject.node != null && userSessionObject.node.profileID > 0)
                 {
-                    User userObject = userSessionObject.node;
-                    Session["UserInfo"] = userObject;
+                    Session["UserInfo"] = userSessionObject.node;
                     return Json((JObject.FromObject(new { status = "SUCCESS", page = "AdminHome" })).ToString(), JsonRequestBehavior.AllowGet);
                 }
                 #endregion
