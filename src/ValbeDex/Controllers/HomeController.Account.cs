@@ -220,7 +220,7 @@ namespace ValbeDex.Controllers
             catch (Exception ex)
             {
                 HttpContext.Response.StatusCode = 400;
-                this.HttpContext.Response.Write((object)ex.Message);
+                this.HttpContext.Response.Write(ex.Message);
                 return new HttpStatusCodeResult(400);
             }
         }
@@ -345,7 +345,7 @@ namespace ValbeDex.Controllers
             catch (Exception ex)
             {
                 HttpContext.Response.StatusCode = 400;
-                this.HttpContext.Response.Write((object)ex.Message);
+                this.HttpContext.Response.Write(ex.Message);
                 return new HttpStatusCodeResult(400);
             }
         }
@@ -380,7 +380,7 @@ namespace ValbeDex.Controllers
             catch (Exception ex)
             {
                 HttpContext.Response.StatusCode = 400;
-                this.HttpContext.Response.Write((object)ex.Message);
+                this.HttpContext.Response.Write(ex.Message);
                 return new HttpStatusCodeResult(400);
             }
         }
@@ -410,7 +410,7 @@ namespace ValbeDex.Controllers
             catch (Exception ex)
             {
                 HttpContext.Response.StatusCode = 400;
-                this.HttpContext.Response.Write((object)ex.Message);
+                this.HttpContext.Response.Write(ex.Message);
                 return new HttpStatusCodeResult(400);
             }
         }

@@ -50,7 +50,7 @@ namespace ValbeDex.Controllers
 
 
 
-                if ((List<Category>)Session["ListCategoryInfo"] == null)
+                if (Session["ListCategoryInfo"] == null)
                 {
                     objListCategory = await ServiceLink.Lookup.GetAllCategories();
                     Session["ListCategoryInfo"] = objListCategory;

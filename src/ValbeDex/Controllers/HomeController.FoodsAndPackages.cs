@@ -42,7 +42,7 @@ namespace ValbeDex.Controllers
 
 
                 // lookup 
-                if ((List<Entity.Category>)Session["ListCategoryInfo"] == null)
+                if (Session["ListCategoryInfo"] == null)
                 {
                     objListCategory = await ServiceLink.Lookup.GetAllCategories();
                     Session["ListCategoryInfo"] = objListCategory;

@@ -32,7 +32,7 @@ namespace ValbeDex.Controllers
                 isSeller = userSessionObject.isSeller;
             }
 
-            if ((List<Category>)Session["ListCategoryInfo"] == null)
+            if (Session["ListCategoryInfo"] == null)
             {
                 objListCategory = await Lookup.GetAllCategories();
                 Session["ListCategoryInfo"] = objListCategory;

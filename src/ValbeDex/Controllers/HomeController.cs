@@ -83,7 +83,7 @@ namespace ValbeDex.Controllers
                     CartCount = CartCount + ((string)ViewData["CartdealID"]).ToString().Split(',').Count();
                 }
                
-                if ((List<Category>)Session["ListCategoryInfo"] == null)
+                if (Session["ListCategoryInfo"] == null)
                 {
                     objListCategory = await ServiceLink.Lookup.GetAllCategories();
                     Session["ListCategoryInfo"] = objListCategory;
