@@ -59,15 +59,11 @@ namespace ValbeDex.Controllers
             ViewBag.username = username;
             ViewBag.isSeller = isSeller;
 
-            string FbAppID = ConfigurationManager.AppSettings["FacebookAppID"];
-            string FbAppKey = ConfigurationManager.AppSettings["FacebookAppSecret"];
-            ViewBag.fbAppID = FbAppID;
-            ViewBag.fbAppKey = FbAppKey;
+            ViewBag.fbAppID = ConfigurationManager.AppSettings["FacebookAppID"];
+            ViewBag.fbAppKey = ConfigurationManager.AppSettings["FacebookAppSecret"];
 
-            string gglAppID = ConfigurationManager.AppSettings["ClientID"];
-            string gglAppKey = ConfigurationManager.AppSettings["ClientSecret"];
-            ViewBag.gglAppID = gglAppID;
-            ViewBag.gglAppKey = gglAppKey;
+            ViewBag.gglAppID = ConfigurationManager.AppSettings["ClientID"];
+            ViewBag.gglAppKey = ConfigurationManager.AppSettings["ClientSecret"];
 
             #endregion
 
@@ -119,15 +115,11 @@ namespace ValbeDex.Controllers
             ViewBag.username = username;
             ViewBag.isSeller = isSeller;
 
-            string FbAppID = ConfigurationManager.AppSettings["FacebookAppID"];
-            string FbAppKey = ConfigurationManager.AppSettings["FacebookAppSecret"];
-            ViewBag.fbAppID = FbAppID;
-            ViewBag.fbAppKey = FbAppKey;
+            ViewBag.fbAppID = ConfigurationManager.AppSettings["FacebookAppID"];
+            ViewBag.fbAppKey = ConfigurationManager.AppSettings["FacebookAppSecret"];
 
-            string gglAppID = ConfigurationManager.AppSettings["ClientID"];
-            string gglAppKey = ConfigurationManager.AppSettings["ClientSecret"];
-            ViewBag.gglAppID = gglAppID;
-            ViewBag.gglAppKey = gglAppKey;
+            ViewBag.gglAppID = ConfigurationManager.AppSettings["ClientID"];
+            ViewBag.gglAppKey = ConfigurationManager.AppSettings["ClientSecret"];
 
             #endregion
 

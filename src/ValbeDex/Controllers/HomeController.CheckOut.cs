@@ -124,14 +124,10 @@ namespace ValbeDex.Controllers
             {
                 isHalal = (bool)Session["halal"];
             }
-            string FbAppID = ConfigurationManager.AppSettings["FacebookAppID"];
-            string FbAppKey = ConfigurationManager.AppSettings["FacebookAppSecret"];
-            string gglAppID = ConfigurationManager.AppSettings["ClientID"];
-            string gglAppKey = ConfigurationManager.AppSettings["ClientSecret"];
-            ViewBag.fbAppID = FbAppID;
-            ViewBag.fbAppKey = FbAppKey;
-            ViewBag.gglAppID = gglAppID;
-            ViewBag.gglAppKey = gglAppKey;
+            ViewBag.fbAppID = ConfigurationManager.AppSettings["FacebookAppID"];
+            ViewBag.fbAppKey = ConfigurationManager.AppSettings["FacebookAppSecret"];
+            ViewBag.gglAppID = ConfigurationManager.AppSettings["ClientID"];
+            ViewBag.gglAppKey = ConfigurationManager.AppSettings["ClientSecret"];
             ViewBag.CountryID = countryID;
             ViewBag.Currency = currency;
             ViewBag.unit = unit;

@@ -159,14 +159,10 @@ namespace ValbeDex.Controllers
             ViewBag.username = username;
             ViewBag.isSeller = isSeller;
 
-            var FbAppID = System.Configuration.ConfigurationManager.AppSettings["FacebookAppID"];
-            var FbAppKey = System.Configuration.ConfigurationManager.AppSettings["FacebookAppSecret"];
-            var gglAppID = System.Configuration.ConfigurationManager.AppSettings["ClientID"];
-            var gglAppKey = System.Configuration.ConfigurationManager.AppSettings["ClientSecret"];
-            ViewBag.fbAppID = FbAppID;
-            ViewBag.fbAppKey = FbAppKey;
-            ViewBag.gglAppID = gglAppID;
-            ViewBag.gglAppKey = gglAppKey;
+            ViewBag.fbAppID = System.Configuration.ConfigurationManager.AppSettings["FacebookAppID"];
+            ViewBag.fbAppKey = System.Configuration.ConfigurationManager.AppSettings["FacebookAppSecret"];
+            ViewBag.gglAppID = System.Configuration.ConfigurationManager.AppSettings["ClientID"];
+            ViewBag.gglAppKey = System.Configuration.ConfigurationManager.AppSettings["ClientSecret"];
 
             return View();
         }
@@ -201,14 +197,10 @@ namespace ValbeDex.Controllers
             ViewBag.username = username;
             ViewBag.isSeller = isSeller;
 
-            var FbAppID = System.Configuration.ConfigurationManager.AppSettings["FacebookAppID"];
-            var FbAppKey = System.Configuration.ConfigurationManager.AppSettings["FacebookAppSecret"];
-            var gglAppID = System.Configuration.ConfigurationManager.AppSettings["ClientID"];
-            var gglAppKey = System.Configuration.ConfigurationManager.AppSettings["ClientSecret"];
-            ViewBag.fbAppID = FbAppID;
-            ViewBag.fbAppKey = FbAppKey;
-            ViewBag.gglAppID = gglAppID;
-            ViewBag.gglAppKey = gglAppKey;
+            ViewBag.fbAppID = System.Configuration.ConfigurationManager.AppSettings["FacebookAppID"];
+            ViewBag.fbAppKey = System.Configuration.ConfigurationManager.AppSettings["FacebookAppSecret"];
+            ViewBag.gglAppID = System.Configuration.ConfigurationManager.AppSettings["ClientID"];
+            ViewBag.gglAppKey = System.Configuration.ConfigurationManager.AppSettings["ClientSecret"];
             return View();
         }
     }
