@@ -153,8 +153,7 @@ namespace ValbeDex.Controllers
         [HttpPost]
         public async Task<JsonResult> SetCountryData(string id)
         {
-            int cID = 0;
-            cID = int.Parse(id);
+            int cID = int.Parse(id);
             Entity.Country obj = new Entity.Country();
             try
             {

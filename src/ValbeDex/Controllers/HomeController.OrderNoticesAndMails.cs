@@ -157,8 +157,7 @@ namespace ValbeDex.Controllers
         [HttpPost]
         public async Task<JsonResult> GetOrderDetails(string id)
         {
-            int orderID = 0;
-            orderID = int.Parse(id);
+            int orderID = int.Parse(id);
             Entity.Order obj = new Entity.Order();
             try
             {

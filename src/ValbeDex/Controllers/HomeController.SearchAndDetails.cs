@@ -65,8 +65,7 @@ namespace ValbeDex.Controllers
         [HttpPost]
         public async Task<JsonResult> GetSellerDetail(string id)
         {
-            int SellerID = 0;
-            SellerID = int.Parse(id);
+            int SellerID = int.Parse(id);
             SellerMeals obj = new SellerMeals();
             try
             {
@@ -84,8 +83,7 @@ namespace ValbeDex.Controllers
         [HttpPost]
         public async Task<JsonResult> GetMealDetail(string id)
         {
-            int mealID = 0;
-            mealID = int.Parse(id);
+            int mealID = int.Parse(id);
             Entity.Meal obj = new Entity.Meal();
             try
             {
@@ -101,8 +99,7 @@ namespace ValbeDex.Controllers
         [HttpPost]
         public async Task<JsonResult> GetDealDetail(string id)
         {
-            int mealID = 0;
-            mealID = int.Parse(id);
+            int mealID = int.Parse(id);
             Entity.Deal obj = new Entity.Deal();
             try
             {
