@@ -442,19 +442,19 @@ namespace ValbeDex.Controllers
         private bool SendForgotPasswordEmail(string email, string name, string link)
         {
             bool emailStatus = false;
-            String FilePath = "";
-            string FilePath1 = Server.MapPath("~/App_Data/EmailTemplates/forgot-password.html");
+            String MailBody = "";
+            string FullTemplatePath = Server.MapPath("~/App_Data/EmailTemplates/forgot-password.html");
             //Reads file
             try
             {
-                StreamReader str = new StreamReader(FilePath1);
-                FilePath = str.ReadToEnd();
+                StreamReader str = new StreamReader(FullTemplatePath);
+                MailBody = str.ReadToEnd();
                 str.Close();
 
-                FilePath = FilePath.Replace("[Name]", (name ?? string.Empty).Trim());
-                FilePath = FilePath.Replace("[Link]", link);
+                MailBody = MailBody.Replace("[Name]", (name ?? string.Empty).Trim());
+                MailBody = MailBody.Replace("[Link]", link);
                 Emailer emailer = new Emailer();
-                bool SendEmail = Email.AsyncSendEmail(email, "no-reply@shop.example", "Forgot Password", FilePath, true, 2);
+                bool SendEmail = Email.AsyncSendEmail(email, "no-reply@shop.example", "Forgot Password", MailBody, true, 2);
                 emailStatus = true;
             }
             catch (Exception ex)

@@ -123,7 +123,7 @@ namespace ValbeDex.Controllers
                 if (DeliveryTime == "0")
                     DeliveryTime = "";
 
-                int DTotalPages = 1;
+                int totalItems = 1;
 
                 if (!string.IsNullOrEmpty(term) || !string.IsNullOrEmpty(DeliveryTime))
                 {
@@ -136,12 +136,12 @@ namespace ValbeDex.Controllers
                 vm.Deals = new DealFacade().GetAllDeals(2, term, pageIndex, PageSize, DeliveryTime, StartPrice, EndPrice, CategoryID, Models.Utilities.getConnectionString());
                 vm.DealsCount = new DealFacade().GetAllDealsCount(2, term, DeliveryTime, StartPrice, EndPrice, CategoryID, Models.Utilities.getConnectionString());
 
-                DTotalPages = vm.FoodsCount;
+                totalItems = vm.FoodsCount;
 
                 if (vm.DealsCount > vm.FoodsCount)
-                    DTotalPages = vm.DealsCount;
+                    totalItems = vm.DealsCount;
 
-                vm.Pager = new Models.Pager(DTotalPages, pageIndex, PageSize);
+                vm.Pager = new Models.Pager(totalItems, pageIndex, PageSize);
 
                 return View(vm);
             }

@@ -55,7 +55,7 @@ namespace ValbeDex.Controllers
                 bodyEmail = bodyEmail.Replace("[Address]", ContactUs.Address);
 
                 UserFacade userF = new UserFacade();
-                int customerID = userF.InsertContactUs(ContactUs, Models.Utilities.getConnectionString());
+                int contactUsID = userF.InsertContactUs(ContactUs, Models.Utilities.getConnectionString());
 
                 var sentM = Email.AsyncSendEmailWithAcc("support@homefood.example", "no-reply@homefood.example", "Application Client Query : Contact-us", bodyEmail, true, ContactUs.email, ContactUs.name);
 
@@ -196,21 +196,21 @@ namespace ValbeDex.Controllers
         {
             try
             {
-                DiscoveredFoodViewModel vd = new DiscoveredFoodViewModel();
+                DiscoveredFoodViewModel vm = new DiscoveredFoodViewModel();
 
-                vd.CountryID = 2;
+                vm.CountryID = 2;
 
-                vd.AllFoods = new MealFacade().GetAllFoods(vd.CountryID, term, pageIndex, PageSize, "", "", "", 0,
+                vm.AllFoods = new MealFacade().GetAllFoods(vm.CountryID, term, pageIndex, PageSize, "", "", "", 0,
 
                     Models.Utilities.getConnectionString());
 
 
-                vd.FoodsCount = new MealFacade().GetAllFoodsCount(vd.CountryID, term, "", "", "", 0,
+                vm.FoodsCount = new MealFacade().GetAllFoodsCount(vm.CountryID, term, "", "", "", 0,
                    Models.Utilities.getConnectionString());
 
-                vd.Pager = new Pager(vd.FoodsCount, pageIndex, PageSize: PageSize);
+                vm.Pager = new Pager(vm.FoodsCount, pageIndex, PageSize: PageSize);
 
-                return View(vd);
+                return View(vm);
             }
             catch (Exception ex)
             {

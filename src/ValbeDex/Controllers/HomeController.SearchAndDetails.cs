@@ -99,11 +99,11 @@ namespace ValbeDex.Controllers
         [HttpPost]
         public async Task<JsonResult> GetDealDetail(string id)
         {
-            int mealID = int.Parse(id);
+            int dealID = int.Parse(id);
             Entity.Deal obj = new Entity.Deal();
             try
             {
-                obj = await ServiceLink.Deal.GetDealByID(mealID);
+                obj = await ServiceLink.Deal.GetDealByID(dealID);
             }
             catch (Exception)
             {
