@@ -37,8 +37,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result, JsonRequestBehavior.AllowGet);
+            JsonResult jsonResult = Json(new { Result = obj }, JsonRequestBehavior.AllowGet);
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -60,8 +59,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result, JsonRequestBehavior.AllowGet);
+            JsonResult jsonResult = Json(new { Result = obj }, JsonRequestBehavior.AllowGet);
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -83,8 +81,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -106,8 +103,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result, JsonRequestBehavior.AllowGet);
+            JsonResult jsonResult = Json(new { Result = obj }, JsonRequestBehavior.AllowGet);
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -129,8 +125,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result, JsonRequestBehavior.AllowGet);
+            JsonResult jsonResult = Json(new { Result = obj }, JsonRequestBehavior.AllowGet);
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -152,8 +147,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result, JsonRequestBehavior.AllowGet);
+            JsonResult jsonResult = Json(new { Result = obj }, JsonRequestBehavior.AllowGet);
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -175,8 +169,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result, JsonRequestBehavior.AllowGet);
+            JsonResult jsonResult = Json(new { Result = obj }, JsonRequestBehavior.AllowGet);
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -198,8 +191,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result, JsonRequestBehavior.AllowGet);
+            JsonResult jsonResult = Json(new { Result = obj }, JsonRequestBehavior.AllowGet);
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -221,8 +213,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -244,8 +235,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -267,8 +257,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -290,8 +279,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -313,8 +301,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -336,8 +323,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -359,8 +345,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -382,8 +367,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -404,8 +388,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -427,8 +410,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -450,8 +432,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -473,8 +454,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -496,8 +476,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -519,8 +498,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = obj };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = obj });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
@@ -552,8 +530,7 @@ namespace ValbeDex.Controllers.Common
             {
 
             }
-            var result = new { Result = FilteredList };
-            JsonResult jsonResult = Json(result);
+            JsonResult jsonResult = Json(new { Result = FilteredList });
             jsonResult.MaxJsonLength = int.MaxValue;
             return jsonResult;
         }
