@@ -20,7 +20,7 @@ namespace ValbeDex.Controllers
     public class AdminLoginController : Controller
     {
         /// <summary>
-        /// Default loggedIn page for app 1.1.1
+        /// Default loggedIn page for app
         /// </summary>
         public ActionResult Index()
         {
@@ -37,7 +37,7 @@ namespace ValbeDex.Controllers
         }
 
         /// <summary>
-        /// Post MEthod for 1.1.2 login
+        /// Post MEthod for login
         /// </summary>
         /// <param name="loginViewModel">LoginViewModel</param>
         [HttpPost]
@@ -50,8 +50,7 @@ namespace ValbeDex.Controllers
                 {
                     return View(loginViewModel);
                 }
-                var password = Encryption.GetEncryptedStringOld(loginViewModel.Password);
-                loginViewModel.Password = password;
+                loginViewModel.Password = Encryption.GetEncryptedStringOld(loginViewModel.Password);
 
                 SessionObject userSessionObject = await Login.LoginMethod(new LoginRequestModel
                 {
@@ -66,8 +65,7 @@ namespace ValbeDex.Controllers
 
                 if (userSessionObject != null && userSessionObject.node != null && userSessionObject.node.profileID > 0)
                 {
-                    User userObject = userSessionObject.node;
-                    Session["UserInfo"] = userObject;
+                    Session["UserInfo"] = userSessionObject.node;
                     return Json((JObject.FromObject(new { status = "SUCCESS", page = "AdminHome" })).ToString(), JsonRequestBehavior.AllowGet);
                 }
                 #endregion
@@ -88,7 +86,7 @@ namespace ValbeDex.Controllers
         }
 
         /// <summary>
-        /// Default for Change Password 1.1.3
+        /// Default for Change Password
         /// </summary>
         public ActionResult ChangePassword()
         {
@@ -116,7 +114,7 @@ namespace ValbeDex.Controllers
 
 
         /// <summary>
-        /// Post for Change Password 1.1.3
+        /// Post for Change Password
         /// </summary>
         /// <param name="changePasswordModel">ViewModel.Login.ChangePassword</param>
         [HttpPost]

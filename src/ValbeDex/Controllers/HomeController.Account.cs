@@ -220,7 +220,7 @@ namespace ValbeDex.Controllers
             catch (Exception ex)
             {
                 HttpContext.Response.StatusCode = 400;
-                this.HttpContext.Response.Write((object)ex.Message);
+                this.HttpContext.Response.Write(ex.Message);
                 return new HttpStatusCodeResult(400);
             }
         }
@@ -345,7 +345,7 @@ namespace ValbeDex.Controllers
             catch (Exception ex)
             {
                 HttpContext.Response.StatusCode = 400;
-                this.HttpContext.Response.Write((object)ex.Message);
+                this.HttpContext.Response.Write(ex.Message);
                 return new HttpStatusCodeResult(400);
             }
         }
@@ -380,7 +380,7 @@ namespace ValbeDex.Controllers
             catch (Exception ex)
             {
                 HttpContext.Response.StatusCode = 400;
-                this.HttpContext.Response.Write((object)ex.Message);
+                this.HttpContext.Response.Write(ex.Message);
                 return new HttpStatusCodeResult(400);
             }
         }
@@ -410,7 +410,7 @@ namespace ValbeDex.Controllers
             catch (Exception ex)
             {
                 HttpContext.Response.StatusCode = 400;
-                this.HttpContext.Response.Write((object)ex.Message);
+                this.HttpContext.Response.Write(ex.Message);
                 return new HttpStatusCodeResult(400);
             }
         }
@@ -442,19 +442,19 @@ namespace ValbeDex.Controllers
         private bool SendForgotPasswordEmail(string email, string name, string link)
         {
             bool emailStatus = false;
-            String FilePath = "";
-            string FilePath1 = Server.MapPath("~/App_Data/EmailTemplates/forgot-password.html");
+            String MailBody = "";
+            string FullTemplatePath = Server.MapPath("~/App_Data/EmailTemplates/forgot-password.html");
             //Reads file
             try
             {
-                StreamReader str = new StreamReader(FilePath1);
-                FilePath = str.ReadToEnd();
+                StreamReader str = new StreamReader(FullTemplatePath);
+                MailBody = str.ReadToEnd();
                 str.Close();
 
-                FilePath = FilePath.Replace("[Name]", (name ?? string.Empty).Trim());
-                FilePath = FilePath.Replace("[Link]", link);
+                MailBody = MailBody.Replace("[Name]", (name ?? string.Empty).Trim());
+                MailBody = MailBody.Replace("[Link]", link);
                 Emailer emailer = new Emailer();
-                bool SendEmail = Email.AsyncSendEmail(email, "no-reply@shop.example", "Forgot Password", FilePath, true, 2);
+                bool SendEmail = Email.AsyncSendEmail(email, "no-reply@shop.example", "Forgot Password", MailBody, true, 2);
                 emailStatus = true;
             }
             catch (Exception ex)

@@ -65,8 +65,7 @@ namespace ValbeDex.Controllers
         [HttpPost]
         public async Task<JsonResult> GetSellerDetail(string id)
         {
-            int SellerID = 0;
-            SellerID = int.Parse(id);
+            int SellerID = int.Parse(id);
             SellerMeals obj = new SellerMeals();
             try
             {
@@ -84,8 +83,7 @@ namespace ValbeDex.Controllers
         [HttpPost]
         public async Task<JsonResult> GetMealDetail(string id)
         {
-            int mealID = 0;
-            mealID = int.Parse(id);
+            int mealID = int.Parse(id);
             Entity.Meal obj = new Entity.Meal();
             try
             {
@@ -101,12 +99,11 @@ namespace ValbeDex.Controllers
         [HttpPost]
         public async Task<JsonResult> GetDealDetail(string id)
         {
-            int mealID = 0;
-            mealID = int.Parse(id);
+            int dealID = int.Parse(id);
             Entity.Deal obj = new Entity.Deal();
             try
             {
-                obj = await ServiceLink.Deal.GetDealByID(mealID);
+                obj = await ServiceLink.Deal.GetDealByID(dealID);
             }
             catch (Exception)
             {
@@ -159,14 +156,10 @@ namespace ValbeDex.Controllers
             ViewBag.username = username;
             ViewBag.isSeller = isSeller;
 
-            var FbAppID = System.Configuration.ConfigurationManager.AppSettings["FacebookAppID"];
-            var FbAppKey = System.Configuration.ConfigurationManager.AppSettings["FacebookAppSecret"];
-            var gglAppID = System.Configuration.ConfigurationManager.AppSettings["ClientID"];
-            var gglAppKey = System.Configuration.ConfigurationManager.AppSettings["ClientSecret"];
-            ViewBag.fbAppID = FbAppID;
-            ViewBag.fbAppKey = FbAppKey;
-            ViewBag.gglAppID = gglAppID;
-            ViewBag.gglAppKey = gglAppKey;
+            ViewBag.fbAppID = System.Configuration.ConfigurationManager.AppSettings["FacebookAppID"];
+            ViewBag.fbAppKey = System.Configuration.ConfigurationManager.AppSettings["FacebookAppSecret"];
+            ViewBag.gglAppID = System.Configuration.ConfigurationManager.AppSettings["ClientID"];
+            ViewBag.gglAppKey = System.Configuration.ConfigurationManager.AppSettings["ClientSecret"];
 
             return View();
         }
@@ -201,14 +194,10 @@ namespace ValbeDex.Controllers
             ViewBag.username = username;
             ViewBag.isSeller = isSeller;
 
-            var FbAppID = System.Configuration.ConfigurationManager.AppSettings["FacebookAppID"];
-            var FbAppKey = System.Configuration.ConfigurationManager.AppSettings["FacebookAppSecret"];
-            var gglAppID = System.Configuration.ConfigurationManager.AppSettings["ClientID"];
-            var gglAppKey = System.Configuration.ConfigurationManager.AppSettings["ClientSecret"];
-            ViewBag.fbAppID = FbAppID;
-            ViewBag.fbAppKey = FbAppKey;
-            ViewBag.gglAppID = gglAppID;
-            ViewBag.gglAppKey = gglAppKey;
+            ViewBag.fbAppID = System.Configuration.ConfigurationManager.AppSettings["FacebookAppID"];
+            ViewBag.fbAppKey = System.Configuration.ConfigurationManager.AppSettings["FacebookAppSecret"];
+            ViewBag.gglAppID = System.Configuration.ConfigurationManager.AppSettings["ClientID"];
+            ViewBag.gglAppKey = System.Configuration.ConfigurationManager.AppSettings["ClientSecret"];
             return View();
         }
     }
