@@ -789,15 +789,15 @@ namespace ValbeDex.Controllers
         private bool SendBuyerRegistrationEmail(String phone, String name, String email)
         {
             Boolean result = false;
-            string operationText = "";
+            string mailContent = "";
             string filePath = Server.MapPath("~/App_Data/EmailTemplates/registered-buyer.html");
             try
             {
                 StreamReader streamReader = new StreamReader(filePath);
-                operationText = streamReader.ReadToEnd();
+                mailContent = streamReader.ReadToEnd();
                 streamReader.Close();
 
-                bool email_status = Email.AsyncSendEmail(email, "order@shop.example", "Allano Buyer Registration : Completed ", operationText, true, null);
+                bool email_status = Email.AsyncSendEmail(email, "order@shop.example", "Allano Buyer Registration : Completed ", mailContent, true, null);
             }
             catch (Exception)
             {
