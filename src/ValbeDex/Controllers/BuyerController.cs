@@ -615,16 +615,16 @@ namespace ValbeDex.Controllers
             DataTablesResponse response = DataTablesResponse.Create(request, "");
             try
             {
-                FavouriteSearchModel orderSearch = new FavouriteSearchModel();
-                orderSearch.PageNumber = (request.Start / request.Length) + 1;//<< calculating the current page
-                orderSearch.PageSize = request.Length;
+                FavouriteSearchModel favouriteSearch = new FavouriteSearchModel();
+                favouriteSearch.PageNumber = (request.Start / request.Length) + 1;//<< calculating the current page
+                favouriteSearch.PageSize = request.Length;
                 //<< Page Size configured in the server side DataTables control (defaults to 10). If 
                 // you change the page size of the table to 20, for example, your API call will be 
                 // made requesting 20 records.
-                orderSearch.SortColumn = "userfavouriteID";
-                orderSearch.SearchedFilterText = request.Search.Value;
+                favouriteSearch.SortColumn = "userfavouriteID";
+                favouriteSearch.SearchedFilterText = request.Search.Value;
                 Client userSessionObject = (Client)Session["ClientInfo"];
-                orderSearch.buyerID = userSessionObject != null ? userSessionObject.profileID : 0;
+                favouriteSearch.buyerID = userSessionObject != null ? userSessionObject.profileID : 0;
                 var sortDetails = request.Columns.Where(x => x.Sort != null)
                     .Select(y => new DataTableSorting()
                     {
@@ -637,15 +637,15 @@ namespace ValbeDex.Controllers
                     switch (sortDetails.Column)
                     {
                         case "Title":
-                            orderSearch.SortColumn = " title";
-                            orderSearch.SortDirection = sortDetails.Direction;
+                            favouriteSearch.SortColumn = " title";
+                            favouriteSearch.SortDirection = sortDetails.Direction;
                             break;
                     }
                 }
 
-                var orderList = await ServiceLink.UserFavourites.GetBuyerAllFavourites(orderSearch);
-                response = DataTablesResponse.Create(request, orderList.Count > 0 ? orderList[0].TotalRecords : orderList.Count,
-                    orderList.Count > 0 ? orderList[0].TotalRecords : orderList.Count, orderList);
+                var favourites = await ServiceLink.UserFavourites.GetBuyerAllFavourites(favouriteSearch);
+                response = DataTablesResponse.Create(request, favourites.Count > 0 ? favourites[0].TotalRecords : favourites.Count,
+                    favourites.Count > 0 ? favourites[0].TotalRecords : favourites.Count, favourites);
             }
             catch (Exception ex)
             {
@@ -720,14 +720,14 @@ namespace ValbeDex.Controllers
             DataTablesResponse response = DataTablesResponse.Create(request, "");
             try
             {
-                NoticeSearchModel orderSearch = new NoticeSearchModel();
-                orderSearch.PageNumber = (request.Start / request.Length) + 1;//<< calculating the current page
-                orderSearch.PageSize = request.Length;
+                NoticeSearchModel noticeSearch = new NoticeSearchModel();
+                noticeSearch.PageNumber = (request.Start / request.Length) + 1;//<< calculating the current page
+                noticeSearch.PageSize = request.Length;
                 //<< Page Size configured in the server side DataTables control (defaults to 10). If 
                 // you change the page size of the table to 20, for example, your API call will be 
                 // made requesting 20 records.
-                orderSearch.SortColumn = "displayTitle";
-                orderSearch.SearchedFilterText = request.Search.Value;
+                noticeSearch.SortColumn = "displayTitle";
+                noticeSearch.SearchedFilterText = request.Search.Value;
                 Client userSessionObject = (Client)Session["ClientInfo"];
                 int ID = userSessionObject != null ? userSessionObject.profileID : 0;
                 var sortDetails = request.Columns.Where(x => x.Sort != null)
@@ -742,15 +742,15 @@ namespace ValbeDex.Controllers
                     switch (sortDetails.Column)
                     {
                         case "displayTitle":
-                            orderSearch.SortColumn = " displayTitle";
-                            orderSearch.SortDirection = sortDetails.Direction;
+                            noticeSearch.SortColumn = " displayTitle";
+                            noticeSearch.SortDirection = sortDetails.Direction;
                             break;
                     }
                 }
 
-                var orderList = await ServiceLink.Notification.GetAllBuyerNotifications(orderSearch, ID);
-                response = DataTablesResponse.Create(request, orderList.Count > 0 ? orderList[0].TotalRecords : orderList.Count,
-                    orderList.Count > 0 ? orderList[0].TotalRecords : orderList.Count, orderList);
+                var notices = await ServiceLink.Notification.GetAllBuyerNotifications(noticeSearch, ID);
+                response = DataTablesResponse.Create(request, notices.Count > 0 ? notices[0].TotalRecords : notices.Count,
+                    notices.Count > 0 ? notices[0].TotalRecords : notices.Count, notices);
             }
             catch (Exception ex)
             {
