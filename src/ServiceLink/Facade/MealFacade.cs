@@ -8,15 +8,15 @@ namespace ServiceLink.Facade
 {
     public class MealFacade
     {
-        /// <summary>WHERE of the public meal/deal searches over table alias a and owner profile p; arguments from SearchArgs.</summary>
-        internal static string PublicFilter(string a)
+        /// <summary>WHERE of the public meal/deal searches over the table with the given alias and owner profile p; arguments from SearchArgs.</summary>
+        internal static string PublicFilter(string alias)
         {
             return (@" WHERE x.isActive = 1 AND x.isDeleted = 0 AND p.isActive = 1 AND p.isDeleted = 0
                 AND p.profileID IN " + ServiceLink.Seller.ActiveProfileIDs + @"
                 AND IFNULL(" + ServiceLink.Seller.CountryOf + @", @p0) = @p0
                 AND (@p1 = '' OR x.title LIKE '%' || @p1 || '%' OR x.description LIKE '%' || @p1 || '%')
                 AND (@p2 IS NULL OR x.deliveryTime <= @p2) AND (@p3 IS NULL OR x.price >= @p3) AND (@p4 IS NULL OR x.price <= @p4)
-                AND (@p5 = 0 OR ',' || REPLACE(IFNULL(x.category, ''), ' ', '') || ',' LIKE '%,' || @p5 || ',%') ").Replace("x.", a + ".");
+                AND (@p5 = 0 OR ',' || REPLACE(IFNULL(x.category, ''), ' ', '') || ',' LIKE '%,' || @p5 || ',%') ").Replace("x.", alias + ".");
         }
 
         internal static object[] SearchArgs(int countryID, string term, string deliveryTime, string startPrice, string endPrice, int categoryID, params object[] more)
