@@ -34,9 +34,7 @@ namespace ValbeDex.Controllers
                 string unit = string.Empty;
                 bool isHalal = false;
 
-                List<Country> objCountry = new List<Country>();
-
-                objCountry = await ServiceLink.Lookup.GetCountries();
+                List<Country> objCountry = await ServiceLink.Lookup.GetCountries();
 
                 Entity.Client userSessionObject = (Entity.Client)Session["ClientInfo"];
                 if (userSessionObject != null)
@@ -80,12 +78,6 @@ namespace ValbeDex.Controllers
                     isHalal = (bool)Session["halal"];
                 }
 
-                String FbAppID = ConfigurationManager.AppSettings["FacebookAppID"];
-                String FbAppKey = ConfigurationManager.AppSettings["FacebookAppSecret"];
-
-                string gglAppID = ConfigurationManager.AppSettings["ClientID"];
-                string gglAppKey = ConfigurationManager.AppSettings["ClientSecret"];
-
                 ViewBag.CountryID = countryID;
                 ViewBag.Currency = currency;
                 ViewBag.unit = unit;
@@ -95,11 +87,11 @@ namespace ValbeDex.Controllers
                 ViewBag.photo = photo;
                 ViewBag.username = username;
                 ViewBag.isSeller = isSeller;
-                ViewBag.fbAppID = FbAppID;
-                ViewBag.fbAppKey = FbAppKey;
+                ViewBag.fbAppID = ConfigurationManager.AppSettings["FacebookAppID"];
+                ViewBag.fbAppKey = ConfigurationManager.AppSettings["FacebookAppSecret"];
 
-                ViewBag.gglAppID = gglAppID;
-                ViewBag.gglAppKey = gglAppKey;
+                ViewBag.gglAppID = ConfigurationManager.AppSettings["ClientID"];
+                ViewBag.gglAppKey = ConfigurationManager.AppSettings["ClientSecret"];
                 ViewBag.ListCountries = objCountry;
 
 

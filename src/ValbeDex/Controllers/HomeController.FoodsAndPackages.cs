@@ -28,8 +28,7 @@ namespace ValbeDex.Controllers
                 string currency = string.Empty;
                 string unit = string.Empty;
                 bool isHalal = false;
-                List<Entity.Country> objCountry = new List<Entity.Country>();
-                objCountry = await ServiceLink.Lookup.GetCountries();
+                List<Entity.Country> objCountry = await ServiceLink.Lookup.GetCountries();
 
                 Entity.Client UserSessionObject = (Entity.Client)Session["ClientInfo"];
                 if (UserSessionObject != null)
@@ -69,11 +68,6 @@ namespace ValbeDex.Controllers
                     isHalal = (bool)Session["halal"];
                 }
 
-                string FbAppID = System.Configuration.ConfigurationManager.AppSettings["FacebookAppID"];
-                string FbAppKey = System.Configuration.ConfigurationManager.AppSettings["FacebookAppSecret"];
-                string gglAppID = System.Configuration.ConfigurationManager.AppSettings["ClientID"];
-                string gglAppKey = System.Configuration.ConfigurationManager.AppSettings["ClientSecret"];
-
                 ViewBag.CountryID = countryID;
                 ViewBag.Currency = currency;
                 ViewBag.unit = unit;
@@ -83,10 +77,10 @@ namespace ValbeDex.Controllers
                 ViewBag.photo = photo;
                 ViewBag.username = username;
                 ViewBag.isSeller = isSeller;
-                ViewBag.fbAppID = FbAppID;
-                ViewBag.fbAppKey = FbAppKey;
-                ViewBag.gglAppID = gglAppID;
-                ViewBag.gglAppKey = gglAppKey;
+                ViewBag.fbAppID = System.Configuration.ConfigurationManager.AppSettings["FacebookAppID"];
+                ViewBag.fbAppKey = System.Configuration.ConfigurationManager.AppSettings["FacebookAppSecret"];
+                ViewBag.gglAppID = System.Configuration.ConfigurationManager.AppSettings["ClientID"];
+                ViewBag.gglAppKey = System.Configuration.ConfigurationManager.AppSettings["ClientSecret"];
                 ViewBag.ListCountries = objCountry;
 
                 ViewBag.Categories = new LookupFacade().ListCategories(Models.Utilities.getConnectionString());
@@ -279,8 +273,7 @@ namespace ValbeDex.Controllers
 
         public async System.Threading.Tasks.Task<ActionResult> OverlaySelection()
         {
-            List<Entity.Country> objCountry = new List<Entity.Country>();
-            objCountry = await ServiceLink.Lookup.GetCountries();
+            List<Entity.Country> objCountry = await ServiceLink.Lookup.GetCountries();
 
             ViewBag.ListCountries = objCountry;
 

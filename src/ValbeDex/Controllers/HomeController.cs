@@ -40,8 +40,7 @@ namespace ValbeDex.Controllers
                     ViewData["Page"]=Page;
                 }
 
-                List<Country> objCountry=new List<Country>();
-                objCountry = await ServiceLink.Lookup.GetCountries();
+                List<Country> objCountry = await ServiceLink.Lookup.GetCountries();
 
                 Client userSessionObject = (Client)Session["ClientInfo"];
                 if (userSessionObject != null)
@@ -109,11 +108,6 @@ namespace ValbeDex.Controllers
                     isHalal = (bool)Session["halal"];
                 }
 
-                string FbAppID = System.Configuration.ConfigurationManager.AppSettings["FacebookAppID"];
-                string FbAppKey = System.Configuration.ConfigurationManager.AppSettings["FacebookAppSecret"];
-                string gglAppID = System.Configuration.ConfigurationManager.AppSettings["ClientID"];
-                string gglAppKey = System.Configuration.ConfigurationManager.AppSettings["ClientSecret"];
-
                 ViewBag.CountryID = countryID;
                 ViewBag.Currency = currency;
                 ViewBag.unit = unit;
@@ -124,10 +118,10 @@ namespace ValbeDex.Controllers
                 ViewBag.photo = photo;
                 ViewBag.username = username;
                 ViewBag.isSeller = isSeller;
-                ViewBag.fbAppID = FbAppID;
-                ViewBag.fbAppKey = FbAppKey;
-                ViewBag.gglAppID = gglAppID;
-                ViewBag.gglAppKey = gglAppKey;
+                ViewBag.fbAppID = System.Configuration.ConfigurationManager.AppSettings["FacebookAppID"];
+                ViewBag.fbAppKey = System.Configuration.ConfigurationManager.AppSettings["FacebookAppSecret"];
+                ViewBag.gglAppID = System.Configuration.ConfigurationManager.AppSettings["ClientID"];
+                ViewBag.gglAppKey = System.Configuration.ConfigurationManager.AppSettings["ClientSecret"];
 
                 ViewBag.ListCountries = objCountry;
 
