@@ -42,11 +42,3 @@ namespace Utilities
         }
     }
 }
-
-namespace Utilities.Cryptography
-{
-}
-
-namespace Utilities.Paging
-{
-}
